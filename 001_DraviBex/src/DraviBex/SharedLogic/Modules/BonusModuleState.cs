@@ -1,0 +1,11 @@
+using MessagePack;
+
+namespace DraviBex.SharedLogic.Modules
+{
+    [MessagePackObject]
+    public class BonusModuleState
+    {
+        [Key(1)]
+        public long LastBonusTimestamp;
+    }
+}

@@ -1,0 +1,79 @@
+using DraviBex.Analytics;
+using DraviBex.ArgsChecker;
+using DraviBex.Serialization;
+using DraviBex.ServerShared;
+using DraviBex.ServerShared.AutoLogic;
+using DraviBex.SharedLogicBase;
+using DraviBex.SharedLogicBase.AutoLogicErrors;
+using DraviBex.UserSpecific;
+using UnityDI;
+
+namespace DraviBex.SharedLogic.Modules
+{
+    public class PlayerIdentity : SharedLogicModule<PlayerIdentityState>
+    {
+        public ScheduledAction<string> OnPlayerNameChanged;
+
+        [Dependency]
+        private RandomModule _randomModule;
+
+        public PlayerIdentity()
+        {
+            OnPlayerNameChanged = new ScheduledAction<string>(ScheduledActionCaller);
+        }
+
+        public override void MakeDefaultState()
+        {
+            base.MakeDefaultState();
+            State.PlayerName = "Player" + _randomModule.RandomInt(1000, 9999);
+        }
+
+        [SharedCommand]
+        internal void SetPlayerName(string name)
+        {
+            State.PlayerName = name;
+            State.IsNameOverridenByPlayer = true;
+            OnPlayerNameChanged.Schedule(name);
+        }
+
+        [SharedCommand]
+        internal void SetSocialNetworkName(string name)
+        {
+            if (State.IsNameOverridenByPlayer)
+                return;
+
+            State.PlayerName = name;
+            OnPlayerNameChanged.Schedule(name);
+        }
+
+        public string PlayerName
+        {
+            get { return State.PlayerName; }
+        }
+    }
+
+    [MessagePack.MessagePackObject(false)]
+    public class PlayerIdentityState
+    {
+        [MessagePack.Key(0)]
+        public string PlayerName;
+
+        [MessagePack.Key(1)]
+        public bool IsNameOverridenByPlayer;
+    }
+}
+
+namespace S
+{
+    [MessagePack.MessagePackObject(false)]
+    public class PlayerIdentity_SetPlayerName
+    {
+        [MessagePack.Key(1)] public string name { get; set; }
+    }
+
+    [MessagePack.MessagePackObject(false)]
+    public class PlayerIdentity_SetSocialNetworkName
+    {
+        [MessagePack.Key(1)] public string name { get; set; }
+    }
+}

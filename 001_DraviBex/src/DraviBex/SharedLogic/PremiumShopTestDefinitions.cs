@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+using DraviBex.Analytics;
+using DraviBex.ServerShared;
+using DraviBex.Serialization;
+using DraviBex.SharedLogic.Modules;
+using DraviBex.SharedLogicBase.Ab;
+using DraviBex.Utils;
+
+#if SERVER && !CLIENT
+#endif
+
+namespace DraviBex.SharedLogic
+{
+    [Serializable]
+    public class PremiumShopTestDefinitions
+    {
+        [GooglePageRef("DailyRewards")]
+        public List<PremiumShopItemDef> PremiumShopDefs;
+        public Dictionary<string, PremiumShopItemDef> PremiumShopDefDict = new Dictionary<string, PremiumShopItemDef>();
+        
+        public void OnAfterDeserialize()
+        {
+            PremiumShopDefDict.Clear();
+            for (int i = 0; PremiumShopDefs != null && i < PremiumShopDefs.Count; i++)
+            {
+                var obj = PremiumShopDefs[i];
+                PremiumShopDefDict.Add(obj.Id, obj);
+            }
+        }
+    }
+}

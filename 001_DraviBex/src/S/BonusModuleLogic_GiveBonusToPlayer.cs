@@ -1,0 +1,9 @@
+namespace S
+{
+    using MessagePack;
+
+    [MessagePackObject]
+    public class BonusModuleLogic_GiveBonusToPlayer
+    {
+    }
+}

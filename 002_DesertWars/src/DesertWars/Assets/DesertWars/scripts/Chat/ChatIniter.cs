@@ -1,0 +1,74 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using DesertWars;
+using log4net;
+using DraviBex.ChatClient;
+using DraviBex.SharedLogic.Modules;
+using UnityDI;
+using UnityEngine;
+
+namespace DesertWars.Assets.DesertWars.scripts.Chat
+{
+    /// <summary>
+    /// A test chat client that connects under a fixed name and posts a message every six seconds.
+    /// </summary>
+    public class ChatIniter : MonoBehaviour {
+
+        private ChatClientUnity _chat;
+        ILog _log = LogManager.GetLogger(typeof(ChatIniter));
+        
+        void Start()
+        {
+            _chat = GetComponent<ChatClientUnity>();
+
+            // Init is deferred until the client is ready, and if it is already ready it is called
+            // right away.
+            if (!_chat.Inited)
+                _chat.OnInit += OnChatInited;
+            else
+                OnChatInited();
+            
+        }
+
+        private void OnChatInited()
+        {
+            _chat.Init("Player11","localhost",8001);
+            
+            // The handlers are attached after Init, so anything Init raises synchronously is not
+            // logged by them.
+            _chat.OnConnected += () => { Debug.LogFormat("ChatClient: Connected"); };
+            _chat.OnDisconnected += () => { Debug.LogFormat("ChatClient: Disconnected"); };
+            _chat.OnJoinChannel += s => { Debug.LogFormat("ChatClient: Joined channel {0}",s); };
+            _chat.OnLeaveChannel += s => { Debug.LogFormat("ChatClient: Left channel {0}",s); };
+            _chat.OnReceiveMessage += OnRecieveMessage;
+            
+            // A fresh Guid is passed on every start.
+            _chat.Connect("main",Guid.NewGuid());
+            
+            StartCoroutine(RepeatMessages());
+        }
+
+        /// <summary>
+        /// This loops for the life of this behaviour and stops when the object is disabled or
+        /// destroyed.
+        /// </summary>
+        private IEnumerator RepeatMessages()
+        {
+            while (true)
+            {
+                yield return new WaitForSeconds(6);
+                var msg = Time.time + "P1";
+                _chat.SendChatMessage(msg,new System.Action<bool>(x =>Debug.Log($"result fro sending {msg} is {x}")));    
+            }
+            
+        }
+
+        private void OnRecieveMessage(string arg1, string arg2)
+        {
+            Debug.Log("Atata " + arg1 + " mes " + arg2);
+        }
+
+      
+    }
+}

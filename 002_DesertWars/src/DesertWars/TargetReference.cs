@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace DesertWars {
+    public class TargetReference : MonoBehaviour {
+
+        public Transform Target;
+		
+	}
+    
+}

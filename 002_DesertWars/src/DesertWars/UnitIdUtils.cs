@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace DesertWars
+{
+	public class UnitIdUtils
+	{
+		public static int GetUnitId(int photonViewId)
+		{
+			// With MAX_VIEW_IDS at 1000, view 2005 gives 2. IDs up to MAX_VIEW_IDS return
+			// unchanged.
+			if (photonViewId > PhotonNetwork.MAX_VIEW_IDS)
+			{
+				return photonViewId / PhotonNetwork.MAX_VIEW_IDS;
+			}
+			return photonViewId;
+		}
+	}
+}
