@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DraviBex.ConcreteSharedLogic.Modules.TutorialModule;
 using DraviBex.SharedLogic.Modules;
 using DraviBex.SharedLogicBase;
 using DraviBex.Serialization;
-using DraviBex.SocialLib;
-using DraviBex.SocialServer;
-using DraviBex.TimeSynchronization;
 using UnityDI;
 
 namespace DesertWars

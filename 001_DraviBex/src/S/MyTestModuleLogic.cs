@@ -64,4 +64,31 @@ namespace DraviBex.SharedLogic.Modules
 		public string PlayerName { get; set; }
 	}
 
+	/// <summary>A module for trying the command path: money counters and a name.</summary>
+	public class MyTestModuleLogic : SharedLogicModule<MyTestModuleState>
+	{
+		[SharedCommand]
+		internal void IncrementMoney()
+		{
+			State.Ingame++;
+		}
+
+		[SharedCommand]
+		internal void AnotherTestCommand()
+		{
+			State.Real++;
+		}
+
+		/// <summary>Definitions hold no sheet for this module, so no id adds anything.</summary>
+		[SharedCommand]
+		internal void AddByDefinition(string id)
+		{
+		}
+
+		[SharedCommand]
+		internal void SetPlayerName(string newName)
+		{
+			State.PlayerName = newName;
+		}
+	}
 }

@@ -1,4 +1,3 @@
-using DraviBex.SharedLogic.LogicEvents;
 using System.Collections.Generic;
 using MessagePack;
 using DraviBex.SharedLogic.Modules;

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
-using DraviBex.Analytics;
-using DraviBex.ServerShared;
 using DraviBex.Serialization;
 using DraviBex.SharedLogic.Modules;
-using DraviBex.SharedLogicBase.Ab;
-using DraviBex.Utils;
 
 #if SERVER && !CLIENT
 #endif

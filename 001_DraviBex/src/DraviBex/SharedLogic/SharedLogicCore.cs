@@ -1,6 +1,5 @@
 namespace DraviBex.SharedLogic
 {
-    using S = Shared.Core;
     using DraviBex.SharedLogic.Modules;
     using DraviBex.SharedLogic;
     using DraviBex.SharedLogicBase;
@@ -21,7 +20,7 @@ namespace DraviBex.SharedLogic
         /// <summary>
         /// <paramref name="autoCommand"/> contains nested generated commands
         /// </summary>
-        protected T ProcessAutoCommand<T>(S.CommandContainer autoCommand)
+        protected override T ProcessAutoCommand<T>(S.CommandContainer autoCommand)
         {
             // Stays default(T) unless the matched branch produces a value. Void commands and
             // unmatched ids therefore give the caller null, zero or false, depending on T, and

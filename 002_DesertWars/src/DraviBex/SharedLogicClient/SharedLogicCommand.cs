@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using MessagePack;
 using UnityEngine;
-using S = DraviBex.SharedLogic.SharedModel;
 
 namespace DraviBex.SharedLogicClient
 {

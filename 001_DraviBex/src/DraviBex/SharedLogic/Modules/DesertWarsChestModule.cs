@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MessagePack;
-using DraviBex.ServerShared;
 using DraviBex.SharedLogicBase;
 using UnityDI;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MessagePack;
 using DraviBex.Serialization;
-using DraviBex.ServerShared;
 using DraviBex.SharedLogicBase;
 using S;
 using UnityDI;

@@ -79,7 +79,7 @@ namespace DraviBex.SharedLogic.Modules
 		/// reports the first short currency in the order soft, hard, tokens, with the shortfall:
 		/// price 50 soft with 30 held schedules (Ingame, 20).
 		/// </summary>
-		public static bool Buy(ScheduledAction onFailedToBuy, MoneyModule moneyModule, int priceIngame, int priceReal, KeyValuePair<string, int>? tokensCount)
+		public static bool Buy(ScheduledAction onFailedToBuy, MoneyModule moneyModule, int priceIngame, int priceReal, KeyValuePair<string, int>? tokensCount = null)
 		{
 			var buyAccepted = true;
 			var type = MoneyType.Ingame;
@@ -135,6 +135,7 @@ namespace DraviBex.SharedLogic.Modules
 			else
 			{
 				moneyModule.OnOutOfMoney.Schedule(type, count);
+				onFailedToBuy?.Schedule();
 			}
 
 			return buyAccepted;

@@ -1,11 +1,5 @@
-using DraviBex.Analytics;
-using DraviBex.ArgsChecker;
 using DraviBex.Serialization;
-using DraviBex.ServerShared;
-using DraviBex.ServerShared.AutoLogic;
 using DraviBex.SharedLogicBase;
-using DraviBex.SharedLogicBase.AutoLogicErrors;
-using DraviBex.UserSpecific;
 using UnityDI;
 
 namespace DraviBex.SharedLogic.Modules

@@ -1,12 +1,7 @@
 using System;
+using System.Collections.Generic;
 using MessagePack;
-using DraviBex.Analytics;
-using DraviBex.ServerShared;
-using DraviBex.ServerShared.AutoLogic;
-using DraviBex.SharedDomain;
 using DraviBex.SharedLogicBase;
-using DraviBex.Shop;
-using ComponentAce.Compression.Libs.zlib;
 using DraviBex.Serialization;
 using UnityDI;
 
@@ -15,6 +10,27 @@ namespace DraviBex.SharedLogic.Modules
 	[MessagePackObject]
 	public class PremiumShopState
 	{
+		[Key(0)]
+		public List<string> ClaimedTransactions = new List<string>();
+	}
+
+	/// <summary>
+	/// Grants store purchases: a receipt for the sku whose transaction was not claimed before
+	/// gives the item once; any other receipt gives nothing.
+	/// </summary>
+	public abstract class PremiumShopModule : SharedLogicModule<PremiumShopState>
+	{
+		[SharedCommand]
+		internal void ClaimItem(string skuId, S.UnityPurchaseReceipt receipt)
+		{
+			if (receipt == null || receipt.ProductId != skuId || string.IsNullOrEmpty(receipt.TransactionID)
+				|| State.ClaimedTransactions.Contains(receipt.TransactionID))
+				return;
+			State.ClaimedTransactions.Add(receipt.TransactionID);
+			ClaimItemReward(skuId);
+		}
+
+		protected abstract void ClaimItemReward(string skuId);
 	}
 
 	[Serializable]
@@ -41,6 +57,20 @@ namespace DraviBex.SharedLogic.Modules
 
 namespace S
 {
+	/// <summary>What the store hands over for a completed purchase.</summary>
+	[MessagePackObject]
+	public class UnityPurchaseReceipt
+	{
+		[Key(0)]
+		public string Store { get; set; }
+		[Key(1)]
+		public string TransactionID { get; set; }
+		[Key(2)]
+		public string ProductId { get; set; }
+		[Key(3)]
+		public string Payload { get; set; }
+	}
+
 	[MessagePackObject]
 	public class PremiumShopModule_ClaimItem
 	{

@@ -1,9 +1,5 @@
 using System.Collections.Generic;
-using DraviBex.Analytics;
-using DraviBex.ServerShared;
-using DraviBex.ServerShared.AutoLogic;
 using DraviBex.SharedLogicBase;
-using DraviBex.UserSpecific;
 using UnityDI;
 
 namespace DraviBex.SharedLogic.Modules
@@ -17,6 +13,42 @@ namespace DraviBex.SharedLogic.Modules
         public List<string> UnlockedLockers = new List<string>();
         [MessagePack.Key(2)]
         public List<string> SpottedItems = new List<string>();
+    }
+
+    public class PropertyModule : SharedLogicModule<PropertyModuleState>
+    {
+        [Dependency]
+        private Dictionary<string, PropertyDef> _propertyDefs;
+
+        [Dependency]
+        private MoneyModule _moneyModule;
+
+        public bool IsPropertyOwned(string propertyId) => State.OwnedProperty.Contains(propertyId);
+
+        [SharedCommand]
+        internal void BuyProperty(string propertyId)
+        {
+            if (IsPropertyOwned(propertyId))
+                return;
+            var def = _propertyDefs[propertyId];
+            if (MoneyModule.Buy(null, _moneyModule, def.PriceIngame, def.PriceReal))
+                SetPropertyAsOwned(propertyId);
+        }
+
+        [SharedCommand]
+        internal void SetPropertyAsOwned(string propertyId)
+        {
+            if (IsPropertyOwned(propertyId))
+                return;
+            State.OwnedProperty.Add(propertyId);
+        }
+
+        [SharedCommand]
+        internal void SetSpotted(string id)
+        {
+            if (!State.SpottedItems.Contains(id))
+                State.SpottedItems.Add(id);
+        }
     }
 }
 
