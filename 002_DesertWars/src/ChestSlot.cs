@@ -1,10 +1,7 @@
 using DraviBex;
-using DraviBex.ArdFullClient;
 using System.Text;
-using Assets.Scripts;
 using DraviBex.Localization;
 using DraviBex.ServerClientUtils;
-using DraviBex.Serialized_Data;
 using DraviBex.SharedLogic;
 using DraviBex.SharedLogic.Modules;
 using DraviBex.SharedLogicClient;
@@ -146,12 +143,12 @@ public class ChestSlot : MonoBehaviour
             // The tag is read before TryOpenChest, which may empty the slot.
             var ChestTag = _chestSlotsModule.GetSlotInfo(slotId).ChestTag;
             var list = SharedLogicCommand.ChestSlotsModule.TryOpenChest(slotId, _purchaser.IsAnySubscriptionActive());
-            var reward = _gui.Show<ChestPopupScreen>(GuiScreenType.PopUp);
+            var reward = _gui.Show<ChestPopupScreen>(GuiScreenType.Popup);
             reward.ShowRewards(ChestTag, list);
         }
         else if (slotInfo.HasChest) //View chest content
         {
-            var chest = _gui.Show<ChestPopupScreen>(GuiScreenType.PopUp);
+            var chest = _gui.Show<ChestPopupScreen>(GuiScreenType.Popup);
             chest.ShowChestInfo(slotId);
         }
         else

@@ -2,20 +2,14 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ClassLibrary1;
 using DesertWars;
-using DraviBex.ArdFullClient.SerializedData;
 using DraviBex.Localization;
-using DraviBex.Serialized_Data;
 using DraviBex.SharedLogic;
 using DraviBex.SharedLogic.Modules;
 using DraviBex.UI;
-using DraviBex.Utils;
-using SubjectNerd.Utilities;
 using TMPro;
 using UnityDI;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 using DG.Tweening;
 using DraviBex;
@@ -341,7 +335,7 @@ public class RewardsPopupScreen : MonoBehaviour
             else
             {
                 StringCache.builder.Length = 0;
-                StringCache.builder.ConcatFormat("<color=#{0}>{1}", rarityDef.GetHexColor(), _localizationData.Get(reward.ItemId));
+                StringCache.builder.ConcatFormat("<color=#{0}>{1}", rarityDef.GetHexColor(), _localizationData.Get(_definitions.WeaponDefDict[reward.ItemId].Name));
                 rewardName.SetText(StringCache.builder);
                 currentAmount = _moneyModule.Tokens(reward.ItemId);
                 beforeAmount = currentAmount - reward.Amount;

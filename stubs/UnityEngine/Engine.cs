@@ -748,15 +748,16 @@ namespace UnityEngine
 
 		internal static void FillFields(Component c, int depth)
 		{
-			if (!EngineHost.FillSerializedFields || c.GetType().Assembly == _engineAssembly)
+			if (!EngineHost.FillSerializedFields)
 			{
 				return;
 			}
-			for (var t = c.GetType(); t != null && t.Assembly != _engineAssembly; t = t.BaseType)
+			// Of the engine's own components, only the references a widget's template holds ([SerializeField]).
+			for (var t = c.GetType(); t != null && t != typeof(Component); t = t.BaseType)
 			{
 				foreach (var f in t.GetFields(InstanceFields))
 				{
-					if (!IsSerialized(f) || f.GetValue(c) != null)
+					if (!IsSerialized(f) || f.GetValue(c) != null || (t.Assembly == _engineAssembly && !f.IsDefined(typeof(SerializeField), false)))
 					{
 						continue;
 					}

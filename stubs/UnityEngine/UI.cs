@@ -369,7 +369,8 @@ namespace UnityEngine.UI
 		private int _value;
 
 		public List<OptionData> options { get => _options; set => _options = value ?? new List<OptionData>(); }
-		public Text captionText { get; set; }
+		[SerializeField] private Text m_CaptionText;
+		public Text captionText { get => m_CaptionText; set => m_CaptionText = value; }
 		public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
 
 		public int value

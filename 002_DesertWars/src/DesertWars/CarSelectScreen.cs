@@ -290,7 +290,7 @@ namespace DesertWars
 		{
 			// Coming back from the token shop restores the car that was selected when the shop was
 			// opened.
-			if (from != null && from.GetType() == typeof(TokenPacksScreen))
+			if (from != null && from.GetType() == typeof(TokenPacksScreen) && _selectedBeforeBuyTokens != null)
 			{
 				OnSelect(_selectedBeforeBuyTokens);
 			}
@@ -515,7 +515,7 @@ namespace DesertWars
 					if (!_definitions.CarDefDict.ContainsKey (_upgradesModule.CurrentUpgrade.Value.Def.ItemId)) {
 						if (_moneyModule.Tokens (_selectedItemView.ItemId) >= nextUpgrade.TokenPrice) {
 							
-							_dialogUtils.ShowUpgradeConflict();
+							_dialogUtils.ShowUpgradeConflict(new UpgradeInfo(nextUpgrade));
 						} else {
 							ShowNotEnoughTokens();
 						}
@@ -529,7 +529,7 @@ namespace DesertWars
 						updScreen.ShowUpgrade (new UpgradeInfo (nextUpgrade), _definitions.CarUpgradeDefs);
 					} else {
 						if (_moneyModule.Tokens (_selectedItemView.ItemId) >= nextUpgrade.TokenPrice) {
-							_dialogUtils.ShowUpgradeConflict();
+							_dialogUtils.ShowUpgradeConflict(new UpgradeInfo(nextUpgrade));
 						} else {
 							ShowNotEnoughTokens ();
 						}
@@ -562,9 +562,9 @@ namespace DesertWars
 
 		public void StartUpgrade()
 		{
-			// Buys the upgrade of the last redrawn car's current upgrade definition, so
-			// UpdateButtons must have run for the selected car.
-			SharedLogicCommand.UpgradesModule.BuyUpgrade(_currUpgradeDef.Id);
+			// Buys the next upgrade of the last redrawn car, so UpdateButtons must have run for the
+			// selected car.
+			SharedLogicCommand.UpgradesModule.BuyUpgrade(_nextUpgrade.Id);
 		}
 	}
 }

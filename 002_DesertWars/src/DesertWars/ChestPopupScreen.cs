@@ -309,7 +309,7 @@ namespace DesertWars
 
             // Full duration used as the slider's denominator, scaled by
             // PremiumModule.ChestOpenTimeFactor while a subscription is active.
-            var timeForEndTime = chestDef.OpenTimeSeconds;
+            float timeForEndTime = chestDef.OpenTimeSeconds;
             if (_purchaser.IsAnySubscriptionActive())
             {
                 timeForEndTime *= PremiumModule.ChestOpenTimeFactor;

@@ -1,7 +1,5 @@
 using System.Globalization;
 using DraviBex.SharedLogic;
-using DraviBex.SharedLogic.PackedConfigs;
-using DraviBex.SharedLogic.Unlocks;
 using DraviBex.UI.Loot;
 using UnityDI;
 using UnityEngine;

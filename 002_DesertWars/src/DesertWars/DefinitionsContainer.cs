@@ -3,11 +3,8 @@ using DraviBex.SharedLogic;
 using DraviBex.SharedLogic.Defs;
 using UnityEngine;
 using DraviBex.SharedLogic.Modules;
-using TestPlugins.DesertWars.Protobuff;
 using System.Linq;
-using DraviBex.Utils.Loader;
 using UnityDI;
-using DraviBex.Utils;
 
 namespace DesertWars
 {

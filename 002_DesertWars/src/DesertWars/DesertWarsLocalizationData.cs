@@ -1,4 +1,3 @@
-using DraviBex.SharedLogic.Localization;
 using UnityDI;
 using UnityEngine;
 using DraviBex.Localization;

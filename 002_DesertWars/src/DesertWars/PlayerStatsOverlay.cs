@@ -7,7 +7,6 @@ using DraviBex.ServerClientUtils;
 using DraviBex.SharedLogic;
 using DraviBex.SharedLogic.Modules;
 using DraviBex.UI;
-using DraviBex.Utils;
 using TMPro;
 using UnityDI;
 using UnityEngine;

@@ -77,8 +77,8 @@ namespace DesertWars
 
             _blocker.SetActiveFast(false);
 
-            // Subscribed only after initialization, but unsubscribed in OnDisable, so disabling
-            // and re-enabling the screen does not subscribe again.
+            // Subscribed after initialization; OnEnable subscribes again each later time the
+            // screen is shown, since OnDisable unsubscribes.
             _moneyModule.OnOutOfMoney.Subscribe(GoToPremiumShop);
 
             for (var i = 0; i < _definitions.PremiumPackDefs.Count; i++)
@@ -133,6 +133,12 @@ namespace DesertWars
         void Update()
         {
             _premiumCrown.SetActive(_purchaser.IsAnySubscriptionActive());
+        }
+
+        private void OnEnable()
+        {
+            if (_moneyModule != null && _purchaser.IsInitialized())
+                _moneyModule.OnOutOfMoney.Subscribe(GoToPremiumShop);
         }
 
         private void OnDisable()

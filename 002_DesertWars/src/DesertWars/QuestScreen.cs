@@ -1,5 +1,4 @@
 using DraviBex.UI;
-using DraviBex.UI.Elements;
 using UnityDI;
 using UnityEngine;
 using UnityEngine.UI;

@@ -252,6 +252,12 @@ namespace DesertWars
             _upgradeMode = UpgradeMode.UpgradeCompleted;
         }
 
+        public void CompleteUpgrade()
+        {
+            SharedLogicCommand.UpgradesModule.UseReadyUpgrade();
+            Close();
+        }
+
         public void StartUpgrade()
         {
             switch (_currentUpgradeInfo.Def.UpgradeType)

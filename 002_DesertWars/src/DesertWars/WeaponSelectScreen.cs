@@ -333,7 +333,7 @@ namespace DesertWars
                         {
                             if (_moneyModule.Tokens(_selectedItemView.ItemId) >= weaponUpgradeDef.TokenPrice)
                             {
-                                _dialogUtils.ShowUpgradeConflict();
+                                _dialogUtils.ShowUpgradeConflict(new UpgradeInfo(weaponUpgradeDef));
                             }
                             else
                             {
@@ -345,7 +345,7 @@ namespace DesertWars
                     {
                         if (_moneyModule.Tokens(_selectedItemView.ItemId) >= weaponUpgradeDef.TokenPrice)
                         {
-                            _dialogUtils.ShowUpgradeConflict();
+                            _dialogUtils.ShowUpgradeConflict(new UpgradeInfo(weaponUpgradeDef));
                         }
                         else
                         {

@@ -72,6 +72,9 @@ namespace DraviBex.SharedLogicBase
 
 		public S.UserProfile Profile => _profile;
 
+		/// <summary>Holds the modules (each also under its base module types) and the definitions.</summary>
+		public Container Container => _container;
+
 		public T GetModule<T>() => _container.Resolve<T>();
 
 		/// <summary>Runs one command at the given time, keeps the states in the profile, then

@@ -1,0 +1,22 @@
+using DraviBex.UI;
+using UnityDI;
+using UnityEngine;
+
+namespace DesertWars
+{
+    /// <summary>The leaderboard screen, opened from the menu header.</summary>
+    public class DesertWarsLeaderboard : MonoBehaviour
+    {
+        [Dependency] private Gui _gui;
+
+        private void Awake()
+        {
+            ContainerHolder.Container.BuildUp(this);
+        }
+
+        public void Close()
+        {
+            _gui.Close(gameObject);
+        }
+    }
+}

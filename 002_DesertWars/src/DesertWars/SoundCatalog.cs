@@ -1,0 +1,8 @@
+namespace DesertWars
+{
+    /// <summary>MasterAudio sound names.</summary>
+    public static class SoundCatalog
+    {
+        public const string UiClick = "UiClick";
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace DraviBex.ClientConfig
+{
+	/// <summary>The client's settings asset.</summary>
+	public class Config : ScriptableObject
+	{
+		/// <summary>The profile is kept on this device, with no game server behind it.</summary>
+		public bool UseLocalState = true;
+	}
+}
