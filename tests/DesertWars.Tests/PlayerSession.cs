@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using DraviBex.SharedLogicClient;
+using UnityDI;
+using UnityEngine;
+
+namespace DesertWars.Tests
+{
+	/// <summary>
+	/// Starts the game in this process as stubs/Player starts it, on a fresh engine and container,
+	/// and types the given lines; an Action among them is a test's own call, run between two lines.
+	/// </summary>
+	public sealed class PlayerSession : IDisposable
+	{
+		public readonly string DataPath = Path.Combine(Path.GetTempPath(), "desertwars-" + Guid.NewGuid().ToString("N"));
+
+		public string Run(params object[] steps)
+		{
+			foreach (var root in EngineHost.GetRootObjects(false))
+				UnityEngine.Object.DestroyImmediate(root);
+			ContainerHolder.Container = new Container();
+			typeof(SharedLogicCommand).GetField("_commandProcessor", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			EngineHost.QuitRequested = false;
+
+			var input = Console.In;
+			var output = Console.Out;
+			var written = new StringWriter();
+			Console.SetIn(new StepReader(steps));
+			Console.SetOut(written);
+			try
+			{
+				UnityPlayer.Program.Main(new[] { "--data", DataPath });
+			}
+			finally
+			{
+				Console.SetIn(input);
+				Console.SetOut(output);
+			}
+			return written.ToString();
+		}
+
+		public void Dispose()
+		{
+			if (Directory.Exists(DataPath))
+				Directory.Delete(DataPath, true);
+		}
+
+		private sealed class StepReader : TextReader
+		{
+			private readonly Queue<object> _steps;
+
+			public StepReader(object[] steps) => _steps = new Queue<object>(steps);
+
+			public override string ReadLine()
+			{
+				while (_steps.Count > 0)
+				{
+					var step = _steps.Dequeue();
+					if (step is Action call)
+						call();
+					else
+						return (string)step;
+				}
+				return null;
+			}
+		}
+	}
+}
