@@ -165,10 +165,10 @@ namespace UnityPlayer
 			return "press: " + component.GetType().Name + " has no public method " + methodName + " taking " + args.Length + " argument(s) like " + string.Join(" ", args);
 		}
 
-		// tap Name: a click on the active, interactable Button of that object name (or path end), sent to the object's click handlers.
+		// tap Name: a click on the active, interactable Button (or Toggle) of that object name (or path end), sent to the object's click handlers.
 		private static string Tap(string name)
 		{
-			var button = Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.IsActive() && b.IsInteractable()
+			var button = Object.FindObjectsOfType<Selectable>().FirstOrDefault(b => (b is Button || b is Toggle) && b.IsActive() && b.IsInteractable()
 				&& (b.gameObject.name == name || (name.Contains('/') && ("/" + EngineHost.GetPath(b.gameObject)).EndsWith("/" + name))));
 			if (button == null)
 			{
@@ -191,7 +191,7 @@ namespace UnityPlayer
 			return null;
 		}
 
-		// screen: the top screen of the Gui, the active screens, then every active text with its object path.
+		// screen: the top screen of the Gui, the active screens, then every active text, slider and toggle with its object path.
 		private static void PrintScreen()
 		{
 			var guiType = typeof(SharedLogicCore).Assembly.GetType("DraviBex.UI.Gui");
@@ -217,6 +217,17 @@ namespace UnityPlayer
 				if (!string.IsNullOrEmpty(text))
 				{
 					Console.WriteLine("text " + EngineHost.GetPath(b.gameObject) + ": " + text.Replace("\r", "").Replace("\n", "\\n"));
+				}
+			}
+			foreach (var b in behaviours)
+			{
+				if (b.isActiveAndEnabled && b is Slider slider)
+				{
+					Console.WriteLine("slider " + EngineHost.GetPath(b.gameObject) + ": " + slider.value.ToString(Inv));
+				}
+				else if (b.isActiveAndEnabled && b is Toggle toggle)
+				{
+					Console.WriteLine("toggle " + EngineHost.GetPath(b.gameObject) + ": " + (toggle.isOn ? "on" : "off"));
 				}
 			}
 		}

@@ -1,12 +1,66 @@
-// Stand-in for the game's request server (account requests such as DeleteUser): runs in-process, no socket.
+// Stand-in for the game's request server (account requests such as DeleteUser): a TCP server on 127.0.0.1 only,
+// started by the first request that needs it and stopped with the process. One request a connection: the request
+// name, then the MessagePack request as a length-prefixed block; the answer is the MessagePack response, likewise.
 // It keeps no accounts, so it answers DeleteUser with success and any other request with an error.
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using MessagePack;
 
 namespace RequestServerStub
 {
 	public static class RequestServer
 	{
-		public static byte[] Handle(string name, byte[] data)
+		private static readonly object _lock = new object();
+		private static TcpListener _listener;
+
+		/// <summary>Where the server listens; the first call starts it.</summary>
+		public static IPEndPoint EndPoint
+		{
+			get
+			{
+				lock (_lock)
+				{
+					if (_listener == null)
+					{
+						_listener = new TcpListener(IPAddress.Loopback, 0);
+						_listener.Start();
+						new Thread(Serve) { IsBackground = true, Name = "RequestServer" }.Start();
+					}
+					return (IPEndPoint)_listener.LocalEndpoint;
+				}
+			}
+		}
+
+		private static void Serve()
+		{
+			while (true)
+			{
+				using (var client = _listener.AcceptTcpClient())
+				{
+					try
+					{
+						var stream = client.GetStream();
+						var reader = new BinaryReader(stream);
+						var name = reader.ReadString();
+						var answer = Handle(name, reader.ReadBytes(reader.ReadInt32()));
+						var writer = new BinaryWriter(stream);
+						writer.Write(answer.Length);
+						writer.Write(answer);
+						writer.Flush();
+					}
+					catch (Exception e)
+					{
+						// A broken request only drops its own connection.
+						Console.WriteLine("RequestServer: " + e.Message);
+					}
+				}
+			}
+		}
+
+		private static byte[] Handle(string name, byte[] data)
 		{
 			var request = MessagePackSerializer.Deserialize<S.Request>(data);
 			var response = new S.Response();

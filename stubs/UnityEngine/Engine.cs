@@ -350,6 +350,7 @@ namespace UnityEngine
 				try
 				{
 					RunMessage("FixedUpdate");
+					Triggers.Step();
 				}
 				finally
 				{

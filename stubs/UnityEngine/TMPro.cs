@@ -70,12 +70,26 @@ namespace TMPro
 		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 
+		// As in Unity, a validator sees the new text one character at a time; a '\0' it returns is dropped.
 		public string text
 		{
 			get => _text;
 			set
 			{
 				string v = value ?? "";
+				if (onValidateInput != null && v != _text)
+				{
+					var validated = "";
+					foreach (char c in v)
+					{
+						char kept = onValidateInput(validated, validated.Length, c);
+						if (kept != '\0')
+						{
+							validated += kept;
+						}
+					}
+					v = validated;
+				}
 				if (v != _text)
 				{
 					_text = v;

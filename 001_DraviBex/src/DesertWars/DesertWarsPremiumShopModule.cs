@@ -22,9 +22,12 @@ namespace DesertWars
 		[Dependency]
 		private PremiumModule _premiumModule;
 
+		[Dependency]
+		private OffersModule _offersModule;
+
 		/// <summary>
 		/// Grants the reward for a completed store purchase; which def list holds the sku decides
-		/// whether the money or the premium module handles it.
+		/// whether the money, the premium or the offers module handles it.
 		/// </summary>
 		protected override void ClaimItemReward(string skuId)
 		{
@@ -40,8 +43,10 @@ namespace DesertWars
 				break;
 
 			default:
-				// A sku found in neither list throws here instead of granting nothing.
-				throw new NotImplementedException(GetPurchaseType(skuId).ToString());
+				// Any other sku is an offer's bank id: the offer grants its prizes and ends. BuyOffer
+				// throws for a sku of no offer, or of an offer not yet given or already bought.
+				this._offersModule.BuyOffer(skuId);
+				break;
 			}
 		}
 

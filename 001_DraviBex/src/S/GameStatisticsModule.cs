@@ -60,6 +60,14 @@ namespace DraviBex.SharedLogic.Modules
     /// </summary>
     public class GameStatisticsModule : SharedLogicModule<GameStatisticModuleState>
     {
+        public int TotalKills { get { return State.TotalKills; } }
+
+        public int TotalDeaths { get { return State.TotalDeaths; } }
+
+        public int TravelledDistance { get { return State.TravelledDistance; } }
+
+        public int PlayedGames { get { return State.PlayedGames; } }
+
         //================== Commands ========================\\
 
         [SharedCommand]

@@ -14,10 +14,15 @@ namespace DesertWars
         [UnityDI.Dependency] private BattleResultsModule _battleResultsModule;
         [UnityDI.Dependency] private Gui _gui;
         [UnityDI.Dependency] private DesertWarsConfig _config;
+        [UnityDI.Dependency] private DraviBex.SharedLogic.Definitions _definitions;
+
+        // The sku that the last purchase credited, shown once the purchase is recorded.
+        private string _claimedSkuId;
 
         void Awake()
         {
             UnityDI.ContainerHolder.Container.BuildUp(this);
+            _premiumShopModule.OnItemClaimed.Subscribe(skuId => _claimedSkuId = skuId);
         }
 
 		/// <summary>
@@ -75,6 +80,7 @@ namespace DesertWars
         /// </summary>
         protected override void AddPurchasedItemById(string skuId, PurchaseEventArgs args)
         {
+            _claimedSkuId = null;
             base.AddPurchasedItemById(skuId, args);
             string name = this._gui.TopScreen.name;
             // An open dialog takes precedence over the screen under it as the purchase context.
@@ -97,6 +103,22 @@ namespace DesertWars
                 PlayerPrefs.SetInt("FirstPurchse", 1);
             }
             GameAnalyticsIntegration.OnInAppPurchase(args, name);
+            if (_claimedSkuId != null)
+                ShowReceivedItem(_claimedSkuId);
+        }
+
+        /// <summary>
+        /// Shows what a credited purchase brought: a premium pack, an offer, or a bank card.
+        /// </summary>
+        private void ShowReceivedItem(string skuId)
+        {
+            var screen = this._gui.Show<ReceivedItemScreen>(GuiScreenType.Dialog);
+            if (this._definitions.PremiumPackDefDict.ContainsKey(skuId))
+                screen.AddPremiumPacket(skuId);
+            else if (this._definitions.OfferDefs.Exists(x => x.BankId == skuId))
+                screen.AddOffer(skuId);
+            else
+                screen.AddMoneyPacket(skuId);
         }
     }
 }

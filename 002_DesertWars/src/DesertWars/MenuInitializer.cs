@@ -30,6 +30,9 @@ namespace DesertWars
 		[SerializeField] private Rarity _rarity;
 		[SerializeField] private AdsManager _adsManager;
 		[SerializeField] private AudioMixerSettingsLoader _audioMixerSettingsLoader;
+		[SerializeField] private SwitchCamerasWithAnim _switchCamerasWithAnim;
+		[SerializeField] private BodyChanger _garageCar;
+		[SerializeField] private BodyChanger _currentCar;
 
 		private string ProfilePath => Path.Combine(Application.persistentDataPath, ProfileFile);
 
@@ -42,6 +45,8 @@ namespace DesertWars
 			}
 			DontDestroyOnLoad(gameObject);
 			BuildContainer(FindObjectOfType<DefinitionsContainer>());
+			SetupCarScreen.GarageCar = _garageCar;
+			SetupCarScreen.CurrentCar = _currentCar;
 		}
 
 		private void Start()
@@ -93,6 +98,8 @@ namespace DesertWars
 			container.RegisterInstance(_rarity);
 			container.RegisterInstance(_adsManager);
 			container.RegisterInstance(_audioMixerSettingsLoader);
+			container.RegisterInstance(_switchCamerasWithAnim);
+			container.RegisterInstance(new CameraStack());
 			container.RegisterInstance(new LevelInitializer());
 			container.RegisterInstance(new SpritesDatabase());
 			container.RegisterInstance(new QualitySettingsManager());

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityDI;
@@ -17,6 +18,14 @@ namespace DesertWars
         private ExperienceModule _experienceModule;
         [Dependency]
         private LocalizationData _localizationData;
+        [Dependency]
+        private PlayerIdentity _playerIdentity;
+        [Dependency]
+        private DesertWarsLeaderboardModule _leaderboardModule;
+        [Dependency]
+        private GameStatisticsModule _gameStatisticsModule;
+        [Dependency]
+        private MoneyModule _moneyModule;
 
         [SerializeField] private Text _playerName;
         [SerializeField] private Text _level;
@@ -38,6 +47,25 @@ namespace DesertWars
             {
                 b.onClick.AddListener(() => DarkTonic.MasterAudio.MasterAudio.PlaySound("UiClick"));
             }
+        }
+
+        private void OnEnable()
+        {
+            _playerName.text = _playerIdentity.PlayerName;
+            _level.text = _experienceModule.Level.ToString(CultureInfo.InvariantCulture);
+            _cups.text = _leaderboardModule.HonorPoints.ToString(CultureInfo.InvariantCulture);
+
+            var kills = _gameStatisticsModule.TotalKills;
+            var deaths = _gameStatisticsModule.TotalDeaths;
+            _totalKills.text = kills.ToString(CultureInfo.InvariantCulture);
+            _totalDeaths.text = deaths.ToString(CultureInfo.InvariantCulture);
+            // With no deaths yet the ratio is the kills themselves.
+            _killDeathCoeff.text = (deaths == 0 ? kills : kills / (float)deaths).ToString("0.00", CultureInfo.InvariantCulture);
+            _travelledDistance.text = FormatTravelledDistance(_gameStatisticsModule.TravelledDistance);
+            _playedGames.text = _gameStatisticsModule.PlayedGames.ToString(CultureInfo.InvariantCulture);
+
+            _credits.text = _moneyModule.Ingame.ToString(CultureInfo.InvariantCulture);
+            _crystalls.text = _moneyModule.Real.ToString(CultureInfo.InvariantCulture);
         }
 
         /// <summary>

@@ -63,7 +63,7 @@ namespace DesertWars
 
             // Asks for quest events to be refreshed each time the page is shown, before the list
             // is rebuilt.
-            SharedLogicCommand.QuestEventsModule.UpdateEvent();
+            CommandProcessor.Process<object, S.QuestEventsModule_UpdateEvent>(new S.QuestEventsModule_UpdateEvent());
 
             Rebuild();
         }

@@ -395,8 +395,13 @@ namespace DesertWars
         [ContextMenu("DebugIncrease")]
         public void DebugIncrease()
         {
-            // Debug-only: increments this quest by 2.
-            SharedLogicCommand.QuestModule.IncrementQuestById(QuestState.Id, 2);
+            // Debug-only: increments this quest by 2 through the command processor.
+            var command = new S.QuestModule_IncrementQuestById()
+            {
+                delta = 2, questId = QuestState.Id
+            };
+
+            DraviBex.SharedLogicClient.CommandProcessor.Process<object, S.QuestModule_IncrementQuestById>(command);
             Debug.Log(QuestState.Id + " Completed " + QuestState.Completed);
         }
     }

@@ -22,7 +22,7 @@ namespace DesertWars
         [Dependency] private WeaponsModule _weaponsModule;
 
         /// <summary>
-        /// Shared statically across screens; nothing here assigns them.
+        /// Shared statically across screens: the garage scene's cars, set by MenuInitializer.
         /// </summary>
         public static BodyChanger GarageCar;
         public static BodyChanger CurrentCar;

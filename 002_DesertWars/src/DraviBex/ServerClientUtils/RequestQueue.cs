@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Net.Sockets;
 using MessagePack;
 using UnityEngine;
 
 namespace DraviBex.ServerClientUtils
 {
 	/// <summary>
-	/// Sends requests to the request server one at a time, in order. Each response is handed to its
+	/// Sends requests to the request server (over TCP) one at a time, in order. Each response is handed to its
 	/// callback on the main thread during a later frame, never inside SendRequest.
 	/// </summary>
 	public class RequestQueue
@@ -39,7 +41,20 @@ namespace DraviBex.ServerClientUtils
 				return;
 			}
 			var pending = _queue.Dequeue();
-			var response = MessagePackSerializer.Deserialize<S.Response>(RequestServerStub.RequestServer.Handle(pending.Name, pending.Data));
+			byte[] answer;
+			using (var client = new TcpClient())
+			{
+				client.Connect(RequestServerStub.RequestServer.EndPoint);
+				var stream = client.GetStream();
+				var writer = new BinaryWriter(stream);
+				writer.Write(pending.Name);
+				writer.Write(pending.Data.Length);
+				writer.Write(pending.Data);
+				writer.Flush();
+				var reader = new BinaryReader(stream);
+				answer = reader.ReadBytes(reader.ReadInt32());
+			}
+			var response = MessagePackSerializer.Deserialize<S.Response>(answer);
 			if (!response.Success)
 			{
 				Debug.Log("RequestQueue: " + pending.Name + " failed: " + response.Error);

@@ -20,6 +20,13 @@ namespace DraviBex.SharedLogic.Modules
 	/// </summary>
 	public abstract class PremiumShopModule : SharedLogicModule<PremiumShopState>
 	{
+		public ScheduledAction<string> OnItemClaimed;
+
+		protected PremiumShopModule()
+		{
+			OnItemClaimed = new ScheduledAction<string>(ScheduledActionCaller);
+		}
+
 		[SharedCommand]
 		internal void ClaimItem(string skuId, S.UnityPurchaseReceipt receipt)
 		{
@@ -28,6 +35,7 @@ namespace DraviBex.SharedLogic.Modules
 				return;
 			State.ClaimedTransactions.Add(receipt.TransactionID);
 			ClaimItemReward(skuId);
+			OnItemClaimed.Schedule(skuId);
 		}
 
 		protected abstract void ClaimItemReward(string skuId);
