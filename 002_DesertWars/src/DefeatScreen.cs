@@ -2,7 +2,6 @@ using DesertWars;
 using DraviBex.SharedLogic.Modules;
 using UnityDI;
 using UnityEngine;
-using UnityEngine.Video;
 using DG.Tweening;
 
 /// <summary>

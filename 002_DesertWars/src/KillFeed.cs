@@ -1,5 +1,6 @@
 using System.Collections;
 using DG.Tweening;
+using DraviBex.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

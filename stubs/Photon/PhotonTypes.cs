@@ -140,7 +140,7 @@ public struct PhotonMessageInfo
 
 	public double timestamp => _timestamp;
 
-	internal PhotonMessageInfo(PhotonPlayer sender, double timestamp)
+	public PhotonMessageInfo(PhotonPlayer sender, double timestamp)
 	{
 		this.sender = sender;
 		_timestamp = timestamp;
@@ -159,6 +159,18 @@ public class PhotonStream
 	{
 		isWriting = write;
 	}
+
+	// As in PUN: a stream to read the values another client wrote (its ToArray).
+	public PhotonStream(bool write, object[] incomingData)
+	{
+		isWriting = write;
+		foreach (var value in incomingData ?? new object[0])
+		{
+			_values.Enqueue(value);
+		}
+	}
+
+	public object[] ToArray() => _values.ToArray();
 
 	public void SendNext(object obj) => _values.Enqueue(obj);
 

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
@@ -366,6 +367,7 @@ namespace UnityEngine
 			RunCoroutines(false);
 			RunMessage("LateUpdate");
 			RunCoroutines(true);
+			RenderCameras();
 			RunDestroys();
 			if (PendingScene != null)
 			{
@@ -374,6 +376,56 @@ namespace UnityEngine
 				SceneManagement.SceneManager.LoadNow(scene);
 			}
 			Input.EndFrame();
+		}
+
+		// Nothing is drawn, but each enabled camera, by depth, raises Camera.onPreRender, then OnRenderImage(source, destination)
+		// on its object's behaviours, as Unity's render would.
+		private static void RenderCameras()
+		{
+			var cameras = new List<Camera>();
+			foreach (var go in Objects.ToArray())
+			{
+				if (!go._destroyed && go.activeInHierarchy)
+				{
+					cameras.AddRange(go._components.OfType<Camera>().Where(c => c.enabled));
+				}
+			}
+			foreach (var cam in cameras.OrderBy(c => c.depth).ToList())
+			{
+				if (cam._destroyed || !cam.enabled || !cam.gameObject.activeInHierarchy)
+				{
+					continue;
+				}
+				try
+				{
+					Camera.onPreRender?.Invoke(cam);
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+				}
+				var source = RenderTexture.GetTemporary(cam.pixelWidth, cam.pixelHeight, 24, RenderTextureFormat.Default);
+				foreach (var mb in cam.gameObject._components.OfType<MonoBehaviour>().ToList())
+				{
+					MethodInfo method = null;
+					for (var t = mb.GetType(); t != typeof(MonoBehaviour) && method == null && mb._started && mb._enabledState && !mb._destroyed; t = t.BaseType)
+					{
+						method = t.GetMethod("OnRenderImage", InstanceFields | BindingFlags.DeclaredOnly, null, new[] { typeof(RenderTexture), typeof(RenderTexture) }, null);
+					}
+					if (method == null)
+					{
+						continue;
+					}
+					try
+					{
+						method.Invoke(mb, new object[] { source, cam.targetTexture });
+					}
+					catch (TargetInvocationException e)
+					{
+						Debug.LogException(e.InnerException ?? e);
+					}
+				}
+			}
 		}
 
 		private static List<MonoBehaviour> LiveBehaviours()

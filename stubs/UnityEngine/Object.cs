@@ -226,10 +226,14 @@ namespace UnityEngine
 			_components.Add(component);
 			if (!_isAsset && Engine.Suspend == 0)
 			{
-				Engine.FillFields(component, _fillDepth);
+				// One added at run time to a live object has no scene data behind it: it starts with its defaults.
 				if (activeInHierarchy)
 				{
 					Engine.Wake(component);
+				}
+				else
+				{
+					Engine.FillFields(component, _fillDepth);
 				}
 			}
 			return component;
@@ -286,10 +290,11 @@ namespace UnityEngine
 			return null;
 		}
 
+		// An object's own components, whether it is active or not (as GetComponent).
 		public T[] GetComponents<T>()
 		{
 			var list = new List<T>();
-			Collect(list, false, true);
+			Collect(list, true, true);
 			return list.ToArray();
 		}
 

@@ -363,8 +363,75 @@ namespace UnityEngine
 	}
 
 	[Serializable]
+	public struct Keyframe
+	{
+		public Keyframe(float time, float value) : this(time, value, 0f, 0f)
+		{
+		}
+
+		public Keyframe(float time, float value, float inTangent, float outTangent)
+		{
+			this.time = time;
+			this.value = value;
+			this.inTangent = inTangent;
+			this.outTangent = outTangent;
+		}
+
+		public float time { get; set; }
+		public float value { get; set; }
+		public float inTangent { get; set; }
+		public float outTangent { get; set; }
+	}
+
+	// Keys sorted by time; between two keys a cubic Hermite of their values and tangents, clamped outside them.
 	public class AnimationCurve
 	{
+		public AnimationCurve(params Keyframe[] keys)
+		{
+			this.keys = keys ?? new Keyframe[0];
+		}
+
+		public Keyframe[] keys { get; set; }
+
+		public int length => keys.Length;
+
+		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			float tangent = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
+			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
+		}
+
+		public float Evaluate(float time)
+		{
+			if (keys.Length == 0)
+			{
+				return 0f;
+			}
+			var sorted = (Keyframe[])keys.Clone();
+			Array.Sort(sorted, (x, y) => x.time.CompareTo(y.time));
+			if (time <= sorted[0].time)
+			{
+				return sorted[0].value;
+			}
+			for (int i = 1; i < sorted.Length; i++)
+			{
+				var a = sorted[i - 1];
+				var b = sorted[i];
+				if (time <= b.time)
+				{
+					float dt = b.time - a.time;
+					if (dt <= 0f)
+					{
+						return b.value;
+					}
+					float t = (time - a.time) / dt;
+					float t2 = t * t, t3 = t2 * t;
+					return (2f * t3 - 3f * t2 + 1f) * a.value + (t3 - 2f * t2 + t) * dt * a.outTangent
+						+ (-2f * t3 + 3f * t2) * b.value + (t3 - t2) * dt * b.inTangent;
+				}
+			}
+			return sorted[sorted.Length - 1].value;
+		}
 	}
 
 	public class ParticleSystem : Component
@@ -530,7 +597,8 @@ namespace UnityEngine
 
 	public class WheelCollider : Collider
 	{
-		public bool isGrounded => false;
+		// Nothing falls, so a wheel in play stands on the ground.
+		public bool isGrounded => enabled && gameObject.activeInHierarchy;
 
 		public void GetWorldPose(out Vector3 pos, out Quaternion quat)
 		{
@@ -613,7 +681,7 @@ namespace UnityEngine
 		public Transform transform => collider != null ? collider.transform : null;
 	}
 
-	// No physics world: casts hit nothing.
+	// No physics world: casts meet the colliders' world bounds, as the triggers do (nearest first).
 	public static class Physics
 	{
 		public const int AllLayers = -1;
@@ -621,11 +689,21 @@ namespace UnityEngine
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
 		{
-			hitInfo = default;
-			return false;
+			var hits = Triggers.Cast(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
+			hitInfo = hits.Count > 0 ? hits[0] : default;
+			return hits.Count > 0;
 		}
 
-		public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction) => 0;
+		public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
+		{
+			var hits = Triggers.Cast(origin, direction, maxDistance, layerMask, queryTriggerInteraction);
+			int count = Mathf.Min(hits.Count, results.Length);
+			for (int i = 0; i < count; i++)
+			{
+				results[i] = hits[i];
+			}
+			return count;
+		}
 		public static void IgnoreCollision(Collider collider1, Collider collider2) { }
 		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore) { }
 	}

@@ -1,7 +1,7 @@
 // Stand-in for the trigger part of Unity's physics: once per fixed step, after FixedUpdate, a trigger collider whose world
 // bounds begin, go on or stop overlapping another active collider's raises OnTriggerEnter, OnTriggerStay or
-// OnTriggerExit on both objects and on their attached Rigidbody's objects. Colliders of one body never meet. No other
-// physics: nothing collides or falls.
+// OnTriggerExit on both objects and on their attached Rigidbody's objects. Colliders of one body never meet. Ray casts
+// (Physics.Raycast*) meet the same bounds. No other physics: nothing collides or falls.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,24 +9,13 @@ namespace UnityEngine
 	internal static class Triggers
 	{
 		private static HashSet<(Collider trigger, Collider other)> _touching = new HashSet<(Collider, Collider)>();
+		private static List<(Collider collider, Bounds bounds)> _castLive;
+		private static int _castFrame;
+		private static float _castFixedTime;
 
 		internal static void Step()
 		{
-			var live = new List<(Collider collider, Bounds bounds)>();
-			foreach (var go in Engine.Objects.ToArray())
-			{
-				if (go._destroyed || go._isAsset || !go.activeInHierarchy)
-				{
-					continue;
-				}
-				foreach (var c in go._components)
-				{
-					if (c is Collider collider && collider.enabled && !c._destroyed && TryGetBounds(collider, out var bounds))
-					{
-						live.Add((collider, bounds));
-					}
-				}
-			}
+			var live = Live();
 
 			var now = new HashSet<(Collider, Collider)>();
 			for (int i = 0; i < live.Count; i++)
@@ -62,6 +51,95 @@ namespace UnityEngine
 					Raise(pair, "OnTriggerExit");
 				}
 			}
+		}
+
+		// Active, enabled colliders that have world bounds, with those bounds.
+		internal static List<(Collider collider, Bounds bounds)> Live()
+		{
+			var live = new List<(Collider collider, Bounds bounds)>();
+			foreach (var go in Engine.Objects.ToArray())
+			{
+				if (go._destroyed || go._isAsset || !go.activeInHierarchy)
+				{
+					continue;
+				}
+				foreach (var c in go._components)
+				{
+					if (c is Collider collider && collider.enabled && !c._destroyed && TryGetBounds(collider, out var bounds))
+					{
+						live.Add((collider, bounds));
+					}
+				}
+			}
+			return live;
+		}
+
+		// The colliders a ray meets within maxDistance (their world bounds, as the triggers see them), nearest first.
+		internal static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction query)
+		{
+			var hits = new List<RaycastHit>();
+			if (direction.sqrMagnitude < 1E-12f)
+			{
+				return hits;
+			}
+			var dir = direction.normalized;
+			// The bounds are taken once a frame and a fixed step, as the triggers take them.
+			if (_castFrame != Time.frameCount || _castFixedTime != Time.fixedTime || _castLive == null)
+			{
+				_castLive = Live();
+				_castFrame = Time.frameCount;
+				_castFixedTime = Time.fixedTime;
+			}
+			foreach (var (collider, bounds) in _castLive)
+			{
+				if (collider._destroyed)
+				{
+					continue;
+				}
+				if ((collider.isTrigger && query == QueryTriggerInteraction.Ignore) || (layerMask & (1 << collider._gameObject.layer)) == 0)
+				{
+					continue;
+				}
+				if (RayEnters(bounds, origin, dir, out float distance) && distance <= maxDistance)
+				{
+					var point = origin + dir * distance;
+					hits.Add(new RaycastHit { collider = collider, distance = distance, point = point, normal = -dir });
+				}
+			}
+			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+			return hits;
+		}
+
+		// Where a ray from outside the box first enters it (slab test); as in Unity, a ray that starts inside meets nothing.
+		private static bool RayEnters(Bounds b, Vector3 origin, Vector3 dir, out float distance)
+		{
+			distance = 0f;
+			if (b.Contains(origin))
+			{
+				return false;
+			}
+			float near = float.NegativeInfinity, far = float.PositiveInfinity;
+			for (int i = 0; i < 3; i++)
+			{
+				float o = origin[i], d = dir[i], min = b.min[i], max = b.max[i];
+				if (Mathf.Abs(d) < 1E-9f)
+				{
+					if (o < min || o > max)
+					{
+						return false;
+					}
+					continue;
+				}
+				float t1 = (min - o) / d, t2 = (max - o) / d;
+				near = Mathf.Max(near, Mathf.Min(t1, t2));
+				far = Mathf.Min(far, Mathf.Max(t1, t2));
+			}
+			if (near > far || near < 0f)
+			{
+				return false;
+			}
+			distance = near;
+			return true;
 		}
 
 		private static bool IsLive(Collider c) => !c._destroyed && c.enabled && c._gameObject.activeInHierarchy;

@@ -23,6 +23,7 @@ namespace DesertWars.Tests
 			ContainerHolder.Container = new Container();
 			typeof(SharedLogicCommand).GetField("_commandProcessor", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			EngineHost.QuitRequested = false;
+			Time.timeScale = 1f;
 
 			var input = Console.In;
 			var output = Console.Out;

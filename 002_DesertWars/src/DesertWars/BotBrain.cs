@@ -5,7 +5,6 @@ namespace DesertWars
     using Pathfinding;
     using System.Linq;
     using DraviBex.SharedLogic.Modules;
-    using DraviBex.Serialized;
     using DraviBex.UI;
     using DraviBex.Utils;
     using TestPlugins.DesertWars.Protobuff;
@@ -130,6 +129,10 @@ namespace DesertWars
                     break;
                 case FSMBot.FsmState.ChooseTarget:
                     GetPriorityTarget();
+                    break;
+                case FSMBot.FsmState.Patrool:
+                    // A new point each time, so a reached point does not hold the bot there.
+                    _randomPoint = BotRandomPoint.BotRandomPoints.RandomElement().transform;
                     break;
             }
         }

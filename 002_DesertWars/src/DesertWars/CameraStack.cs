@@ -8,6 +8,32 @@ namespace DesertWars
     {
         private readonly List<Camera> _cameras = new List<Camera>();
 
+        /// <summary>
+        /// The camera that draws on top: the last pushed that still exists; with none pushed, the
+        /// latest main camera (the battle's, when the menu's is kept across scenes).
+        /// </summary>
+        public Camera TopCamera
+        {
+            get
+            {
+                _cameras.RemoveAll(c => c == null);
+                if (_cameras.Count > 0)
+                {
+                    return _cameras[_cameras.Count - 1];
+                }
+                Camera main = null;
+                foreach (var go in GameObject.FindGameObjectsWithTag("MainCamera"))
+                {
+                    var camera = go.GetComponent<Camera>();
+                    if (camera != null && camera.enabled && go.activeInHierarchy)
+                    {
+                        main = camera;
+                    }
+                }
+                return main;
+            }
+        }
+
         public void Push(Camera camera)
         {
             _cameras.Remove(camera);

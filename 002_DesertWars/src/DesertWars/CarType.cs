@@ -13,9 +13,10 @@ namespace DesertWars
         Snowmobile,
         Destroyer,
         Swordfish,
-        Boombox,
         Armored,
         RollsRoyce,
-        MiniCooper
+        MiniCooper,
+        // The Golf is the boombox car: its aura is set up as Boombox and looked for as Golf.
+        Boombox = Golf
     }
 }

@@ -448,6 +448,11 @@ namespace DesertWars
             {
                 UpgradeUtils.CheckItemsForUnlock(_carsModule, _notificationsManager);
                 UpgradeUtils.CheckItemsForUnlock(_weaponsModule, _notificationsManager);
+                // The chest is got once its rewards are shown; the next step tops up the shotgun's tokens.
+                if (_gotRewards)
+                {
+                    SharedLogicCommand.TutorialModule.SetStep(TutorialStep.GoToGarage);
+                }
             }
 
             _gui.Hide(gameObject);

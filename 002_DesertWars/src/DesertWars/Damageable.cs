@@ -1,7 +1,6 @@
 using Photon;
 
 using DraviBex.Localization;
-using DraviBex.ServerShared;
 using DraviBex.SharedLogic.Modules;
 using DraviBex.SharedLogicClient;
 
@@ -37,10 +36,10 @@ namespace DesertWars {
         [SerializeField] public Rigidbody _rigidbody;
 
         [SerializeField]
-        private MonoBehaviour[] _componentsToDestroy;
+        private UnityEngine.MonoBehaviour[] _componentsToDestroy;
 
         [SerializeField]
-        private MonoBehaviour[] _componentsToDisable;
+        private UnityEngine.MonoBehaviour[] _componentsToDisable;
 
         [SerializeField]
         private ParticleSystem _deathEffect;

@@ -5,7 +5,6 @@ using System.Linq;
 using TestPlugins.DesertWars.Protobuff;
 using MessagePack;
 using DraviBex.Localization;
-using DraviBex.ServerShared;
 using DraviBex.SharedLogic;
 using DraviBex.SharedLogic.Modules;
 using DraviBex.SharedLogicClient;
@@ -98,6 +97,9 @@ namespace DesertWars
         protected override void SafeStart()
         {
             base.SafeStart();
+            // Registered when it starts too: after the tutorial mission this mode starts in a
+            // scene that was loaded without it, and the cars it spawns take it as a dependency.
+            ContainerHolder.Container.RegisterInstance(this);
             _photonServerInterface.OnServerMessage += OnServerMessage;
             
         }
@@ -168,7 +170,7 @@ namespace DesertWars
                 _startingMatchScreen.Setup(_localizationData.Get("Startingmatch"), _localizationData.Get("Getready"), MatchStartDelay, () =>
                 {
                     Debug.Log("Match is started!!!!");
-                }, responsive: true);
+                }, showStatisticsScreen: true);
                 
                 _currentState = FSMGrabPoints.FsmState.PrepareToStart;
             }
@@ -202,6 +204,8 @@ namespace DesertWars
                 if (_tutorialModule.CurrentStep == TutorialStep.WaitingBattleOpen)
                 {
                     GameStatistics.OnTutorialStatStep("Battle_Started");
+                    // The battle is open: the tutorial's battle step begins.
+                    SharedLogicCommand.TutorialModule.NextStep();
                 }
                 else
                 {
@@ -256,6 +260,11 @@ namespace DesertWars
                 _battleResultsCollector.OnBattleEnd(victory);
 
                 SharedLogicCommand.BattleResultsModule.RegisterResult(_battleResultsCollector.BattleResult, _purchaser.IsAnySubscriptionActive());
+                // The tutorial's battle is over: its chest is next.
+                if (_tutorialModule.CurrentStep == TutorialStep.PowerSlideAndBoost)
+                {
+                    SharedLogicCommand.TutorialModule.NextStep();
+                }
                 SharedLogicCommand.GameStatisticsModule.AddTravelledDistance((int) CarRestoreScript.TotalDistancePlayer);
                 SharedLogicCommand.GameStatisticsModule.AddPlayedGames();
 

@@ -2,22 +2,16 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using ClientServices.DDFacade;
-using CustomJSON;
 using DG.Tweening;
 using DraviBex.Localization;
-using DraviBex.SharedLogic.Logger;
 using DraviBex.SharedLogic.Modules;
 using DraviBex.UI;
-using Stores.DependencyInjection;
-using TestPlugins.DesertWars.ClientServices.RoomService;
 using TestPlugins.DesertWars.Protobuff;
 using TMPro;
 using UnityDI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using LogLevel = Common.Logger.LogLevel;
 
 namespace DesertWars
 {

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Text;
 using DG.Tweening;
 using DraviBex.UI;
-using Stores;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
 

@@ -5,8 +5,10 @@ using DraviBex.PremiumShop;
 using DraviBex.QualitySwitcher;
 using DraviBex.ServerClientUtils;
 using DraviBex.SharedLogic;
+using DraviBex.SharedLogic.Modules;
 using DraviBex.SharedLogicClient;
 using DraviBex.UI;
+using DraviBex.Utils;
 using MessagePack;
 using UnityDI;
 using UnityEngine;
@@ -33,6 +35,7 @@ namespace DesertWars
 		[SerializeField] private SwitchCamerasWithAnim _switchCamerasWithAnim;
 		[SerializeField] private BodyChanger _garageCar;
 		[SerializeField] private BodyChanger _currentCar;
+		[SerializeField] private CarsAbilitiesSettings _carsAbilitiesSettings;
 
 		private string ProfilePath => Path.Combine(Application.persistentDataPath, ProfileFile);
 
@@ -56,6 +59,7 @@ namespace DesertWars
 
 		public void GotoMainMenu()
 		{
+			PhotonNetwork.Disconnect();
 			SceneManager.sceneLoaded += OnMenuLoaded;
 			SceneManager.LoadScene(MenuScene);
 		}
@@ -63,7 +67,15 @@ namespace DesertWars
 		private void OnMenuLoaded(Scene scene, LoadSceneMode mode)
 		{
 			SceneManager.sceneLoaded -= OnMenuLoaded;
+			// The battle's screens went with its scene: the menu's canvas comes back.
+			ContainerHolder.Container.RegisterInstance(_gui);
+			_gui.gameObject.SetActive(true);
 			ShowMainMenu();
+			// A battle's result stays registered until its results screen is closed.
+			if (ContainerHolder.Container.Resolve<BattleResultsModule>().Results != null)
+			{
+				_gui.Show<ResultsScreen>();
+			}
 		}
 
 		private void ShowMainMenu()
@@ -99,7 +111,10 @@ namespace DesertWars
 			container.RegisterInstance(_adsManager);
 			container.RegisterInstance(_audioMixerSettingsLoader);
 			container.RegisterInstance(_switchCamerasWithAnim);
+			container.RegisterInstance(_carsAbilitiesSettings);
 			container.RegisterInstance(new CameraStack());
+			container.RegisterInstance(gameObject.AddComponent<UpdateProvider>());
+			container.RegisterInstance(new SessionStatistics());
 			container.RegisterInstance(new LevelInitializer());
 			container.RegisterInstance(new SpritesDatabase());
 			container.RegisterInstance(new QualitySettingsManager());

@@ -120,7 +120,10 @@ namespace DesertWars
         private void KillCountdown()
         {
             if (_countdownCoroutine != null)
-                StopCoroutine(_countdownCoroutine);
+            {
+                _updateProvider.StopCoroutine(_countdownCoroutine);
+                _countdownCoroutine = null;
+            }
         }
     }
 }

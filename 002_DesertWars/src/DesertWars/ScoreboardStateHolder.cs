@@ -18,6 +18,7 @@ namespace DesertWars
 
         private void Start()
         {
+            ContainerHolder.Container.BuildUp(this);
             _photonServerInterface.OnServerMessage += OnServerMessage;
         }
 

@@ -4,5 +4,6 @@ namespace DesertWars
     public static class SoundCatalog
     {
         public const string UiClick = "UiClick";
+        public const string CreditCalculation = "CreditCalculation";
     }
 }

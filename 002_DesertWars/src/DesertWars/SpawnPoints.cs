@@ -53,7 +53,8 @@ namespace DesertWars
         }
 
         /// <summary>
-        /// Acts only on messages for the local player; other players spawn their own cars.
+        /// Acts on messages for the local player and, on the master client, for bot seats; other
+        /// players spawn their own cars.
         /// </summary>
         public void OnSpawnPointChose(int playerId, byte teamByte, int spawnPointIndex)
         {
@@ -69,6 +70,11 @@ namespace DesertWars
                 // The instantiation data order (serialized car, team, spawn index, flag, name)
                 // must match what the receiving side unpacks.
                 PhotonNetwork.Instantiate("Car", Vector3.zero, Quaternion.identity, 0, new object[] { MessagePackSerializer.Serialize(_carsModule.ActiveCarClone), teamByte, spawnPointIndex, false, PhotonNetwork.playerName });
+            }
+            else if (PhotonNetwork.isMasterClient && playerId < PhotonNetwork.MAX_VIEW_IDS)
+            {
+                // A bot seat: its unit id is the view id of a scene object.
+                BotSpawner.Spawn(playerId, teamByte, spawnPointIndex);
             }
         }
     

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using UnityEngine.Assertions;
 using Pathfinding;
 using DesertWars;
 using DraviBex.SharedLogic.Modules;

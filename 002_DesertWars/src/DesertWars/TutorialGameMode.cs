@@ -1,12 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using DraviBex.SharedLogic.Modules;
-using DraviBex.SharedLogic.Response;
-using DraviBex.Utils;
 using DraviBex.UI;
 using DraviBex.Localization;
 using DraviBex.SharedLogicClient;
-using DraviBex.SharedLogicClient.SharedLogicCommand;
 using UnityDI;
 using UnityEngine;
 using UnityStandardAssets.CrossPlatformInput;
@@ -109,7 +106,7 @@ namespace DesertWars
 			view.ownerId = PhotonNetwork.player.ID;
 			view.viewID = PhotonNetwork.AllocateViewID();
 			var car = carGo.GetComponent<CarScript>();
-			car.SpawnCar(carState, Team.Blue);
+			car.SpawnCar(carState, Team.Blue, 0, false);
 			var playerVehicleController = carGo.GetComponent<VehicleController>();
 			var carRestore = carGo.GetComponent<CarRestoreScript> ();
 			carRestore.enabled = false;

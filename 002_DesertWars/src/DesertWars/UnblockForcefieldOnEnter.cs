@@ -1,11 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DraviBex.SharedLogic.Rpc;
-using DraviBex.SharedLogic.Response;
 using DraviBex.UI;
 using DraviBex.Utils;
 using DraviBex;
-using DraviBex.SharedLogicClient.SharedLogicCommand;
 
 namespace DesertWars
 {
@@ -29,7 +26,7 @@ namespace DesertWars
 			var car = root.GetComponent<CarScript> ();
 			if (car != null)
 			{
-				car.LeavedFromForceField = false;
+				car.LeavedFromForceField = true;
 				var colliders = car.GetComponentsInChildren<Collider> ();
 				foreach (var carCollider in colliders)
 				{

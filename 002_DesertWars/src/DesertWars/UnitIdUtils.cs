@@ -2,9 +2,9 @@ using UnityEngine;
 
 namespace DesertWars
 {
-	public class UnitIdUtils
+	public static class UnitIdUtils
 	{
-		public static int GetUnitId(int photonViewId)
+		public static int GetUnitId(this int photonViewId)
 		{
 			// With MAX_VIEW_IDS at 1000, view 2005 gives 2. IDs up to MAX_VIEW_IDS return
 			// unchanged.

@@ -266,6 +266,11 @@ namespace DesertWars
 
         private void Start()
         {
+            // The garage's weapons are reached: the tutorial goes on to the shotgun.
+            if (_tutorialModule.CurrentStep == TutorialStep.GoToGarage)
+            {
+                SharedLogicCommand.TutorialModule.NextStep();
+            }
             // During this tutorial step, the pointer is enabled on the shotgun item if that item
             // exists.
             if (_tutorialModule.CurrentStep == TutorialStep.TapForShotgun)
@@ -452,6 +457,12 @@ namespace DesertWars
             }
 
             _selectedItemView = itemView;
+            // The tap on the shotgun ends the tutorial and its pointer.
+            if (_tutorialModule.CurrentStep == TutorialStep.TapForShotgun && itemView.ItemId == "ShotGun")
+            {
+                itemView.GetComponent<Tutorial>().enabled = false;
+                SharedLogicCommand.TutorialModule.NextStep();
+            }
             OnWeaponChanged(_selectedItemView.ItemId);
             // Also updates target, which SetupGrid uses to scroll to this item.
             GarageCameraController.instance.SetWeaponSelectionCam(SetupCarScreen.GarageCar._weaponRight);

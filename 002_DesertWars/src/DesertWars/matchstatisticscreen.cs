@@ -4,7 +4,6 @@ using System.Linq;
 using DraviBex.SharedLogic;
 using DraviBex.Localization;
 using DraviBex.ServerClientUtils;
-using DraviBex.SharedLogic.Messages;
 using DraviBex.SharedLogic.Modules;
 using DraviBex.UI;
 using TestPlugins.DesertWars.Protobuff;
@@ -142,6 +141,7 @@ namespace DesertWars
             ScoreboardPlayerState[] players = _scoreboardStateHolder.State.Players.Where(x => isPlayerTeam
                 ? x.Team == PhotonNetwork.player.GetTeam()
                 : x.Team != PhotonNetwork.player.GetTeam()).ToArray();
+            team.Score.text = players.Sum(x => x.Items.Count).ToString();
             
             // Players beyond the row count are not shown; unused rows show the waiting state.
             for (int i = 0; i < _maxPlayersPerTeam; i++)

@@ -1,5 +1,4 @@
 using DesertWars;
-using DesertWars.DAL;
 using EVP;
 using UnityDI;
 using UnityEngine;

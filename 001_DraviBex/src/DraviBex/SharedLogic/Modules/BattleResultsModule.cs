@@ -162,7 +162,7 @@ namespace DraviBex.SharedLogic.Modules
             return battleRevenueDef;
         }
 
-        public int GetBattleRevenueIngame(bool isPremium)
+        public int GetBattleRevenueIngame(bool isPremium = false)
         {
             var rewardDef = GetBattleRewardDef();
 

@@ -11,15 +11,18 @@ using UnityEngine;
 namespace DesertWars.Assets.DesertWars.scripts.Chat
 {
     /// <summary>
-    /// A test chat client that connects under a fixed name and posts a message every six seconds.
+    /// A test chat client that connects under a fixed name to the configured chat server and posts a message every
+    /// six seconds.
     /// </summary>
     public class ChatIniter : MonoBehaviour {
 
+        [Dependency] private DesertWarsConfig _config;
         private ChatClientUnity _chat;
         ILog _log = LogManager.GetLogger(typeof(ChatIniter));
         
         void Start()
         {
+            ContainerHolder.Container.BuildUp(this);
             _chat = GetComponent<ChatClientUnity>();
 
             // Init is deferred until the client is ready, and if it is already ready it is called
@@ -33,7 +36,7 @@ namespace DesertWars.Assets.DesertWars.scripts.Chat
 
         private void OnChatInited()
         {
-            _chat.Init("Player11","localhost",8001);
+            _chat.Init("Player11",_config.ChatIp,_config.ChatPort);
             
             // The handlers are attached after Init, so anything Init raises synchronously is not
             // logged by them.
@@ -44,7 +47,7 @@ namespace DesertWars.Assets.DesertWars.scripts.Chat
             _chat.OnReceiveMessage += OnRecieveMessage;
             
             // A fresh Guid is passed on every start.
-            _chat.Connect("main",Guid.NewGuid());
+            _chat.Connect(_config.ChatChannelName,Guid.NewGuid());
             
             StartCoroutine(RepeatMessages());
         }
