@@ -7,6 +7,7 @@ using TestPlugins.DesertWars.Protobuff;
 using UnityDI;
 using UnityEngine;
 using Xunit;
+using static DesertWars.Tests.PlayerSession;
 
 namespace DesertWars.Tests
 {
@@ -14,8 +15,6 @@ namespace DesertWars.Tests
 	{
 		// The local player is actor 1: its car's view id is 1001.
 		private const int PlayerCarViewId = 1001;
-
-		private static T Module<T>() => ContainerHolder.Container.Resolve<T>();
 
 		private static CarScript PlayerCar => CarScript.PlayersList.FirstOrDefault(c => c != null && c.PhotonView.viewID == PlayerCarViewId);
 

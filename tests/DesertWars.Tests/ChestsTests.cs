@@ -9,6 +9,7 @@ using DraviBex.SharedLogicClient;
 using UnityDI;
 using UnityEngine.Advertisements;
 using Xunit;
+using static DesertWars.Tests.PlayerSession;
 
 namespace DesertWars.Tests
 {
@@ -16,11 +17,6 @@ namespace DesertWars.Tests
 	{
 		// A test's own call: a won battle is registered, as the battle's results will register it (a chest goes to a free slot).
 		private static readonly Action WinBattle = () => SharedLogicCommand.BattleResultsModule.RegisterResult(new S.BattleResult { Victory = true }, false);
-
-		// A test's own call: the server's time moves on.
-		private static Action Later(int seconds) => () => Module<SharedTime>().Offset += TimeSpan.FromSeconds(seconds);
-
-		private static T Module<T>() => ContainerHolder.Container.Resolve<T>();
 
 		private static int Number(string output, string pattern) => int.Parse(Regex.Match(output, pattern).Groups[1].Value);
 
@@ -106,7 +102,7 @@ namespace DesertWars.Tests
 			using (var player = new PlayerSession())
 			{
 				var output = player.Run(WinBattle, "wait 0.1", "screen", "tap _kingChestButton", "screen", "tap _closeButton",
-					() => { SharedLogicSettings.IsDebug = true; SharedLogicCommand.KingChestModule.DebugGetAllStars(); SharedLogicSettings.IsDebug = false; },
+					Debug(() => SharedLogicCommand.KingChestModule.DebugGetAllStars()),
 					"wait 0.1", "tap _kingChestButton", "wait 0.1", "screen");
 				var parts = output.Split("top ");
 

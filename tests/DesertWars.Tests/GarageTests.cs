@@ -4,22 +4,13 @@ using DraviBex.SharedLogicBase;
 using DraviBex.SharedLogicClient;
 using UnityDI;
 using Xunit;
+using static DesertWars.Tests.PlayerSession;
 
 namespace DesertWars.Tests
 {
 	public class GarageTests
 	{
-		// A test's own call: a shared-logic debug command.
-		private static Action Debug(Action command) => () =>
-		{
-			SharedLogicSettings.IsDebug = true;
-			command();
-			SharedLogicSettings.IsDebug = false;
-		};
-
 		private static Action Tokens(string itemId, int count) => Debug(() => SharedLogicCommand.MoneyModule.DebugAddTokens(itemId, count));
-
-		private static T Module<T>() => ContainerHolder.Container.Resolve<T>();
 
 		private const string OpenCars = "press DesertWars.MainMenuScreen.OpenGarage";
 

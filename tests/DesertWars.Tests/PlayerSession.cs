@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using DraviBex.ServerClientUtils;
+using DraviBex.SharedLogicBase;
 using DraviBex.SharedLogicClient;
 using UnityDI;
 using UnityEngine;
@@ -24,6 +26,7 @@ namespace DesertWars.Tests
 			typeof(SharedLogicCommand).GetField("_commandProcessor", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			EngineHost.QuitRequested = false;
 			Time.timeScale = 1f;
+			UnityEngine.Random.InitState(0);
 
 			var input = Console.In;
 			var output = Console.Out;
@@ -41,6 +44,19 @@ namespace DesertWars.Tests
 			}
 			return written.ToString();
 		}
+
+		public static T Module<T>() => ContainerHolder.Container.Resolve<T>();
+
+		/// <summary>A test's own call: a shared-logic debug command, run while debug commands are allowed.</summary>
+		public static Action Debug(Action command) => () =>
+		{
+			SharedLogicSettings.IsDebug = true;
+			command();
+			SharedLogicSettings.IsDebug = false;
+		};
+
+		/// <summary>A test's own call: the server's time moves on.</summary>
+		public static Action Later(int seconds) => () => Module<SharedTime>().Offset += TimeSpan.FromSeconds(seconds);
 
 		public void Dispose()
 		{

@@ -15,12 +15,7 @@ namespace DesertWars.Tests
 		private MoneyModule Money => _game.Module<MoneyModule>();
 		private ChestSlotsModule Slots => _game.Module<ChestSlotsModule>();
 
-		private static void GiveTokens(string id, int count)
-		{
-			SharedLogicSettings.IsDebug = true;
-			Cmd.MoneyModule.DebugAddTokens(id, count);
-			SharedLogicSettings.IsDebug = false;
-		}
+		private static void GiveTokens(string id, int count) => PlayerSession.Debug(() => Cmd.MoneyModule.DebugAddTokens(id, count))();
 
 		[Fact]
 		public void NewProfileStartsWithTheDefaults()

@@ -6,6 +6,7 @@ using DraviBex.SharedLogicClient;
 using UnityDI;
 using UnityEngine.Purchasing;
 using Xunit;
+using static DesertWars.Tests.PlayerSession;
 
 namespace DesertWars.Tests
 {
@@ -19,15 +20,6 @@ namespace DesertWars.Tests
 			ContainerHolder.Container.Resolve<DesertWarsConfig>().GooglePublicKey = Key;
 			Assert.NotNull(TestStore.CompletePendingPurchase(productId, signingKey));
 		};
-
-		private static Action Debug(Action command) => () =>
-		{
-			SharedLogicSettings.IsDebug = true;
-			command();
-			SharedLogicSettings.IsDebug = false;
-		};
-
-		private static T Module<T>() => ContainerHolder.Container.Resolve<T>();
 
 		[Fact]
 		public void BankListsPacksCrystalsAndLootboxesAndSwitchesTabs()

@@ -7,22 +7,18 @@ using DraviBex.SharedLogic.Modules;
 using DraviBex.SharedLogicClient;
 using UnityDI;
 using Xunit;
+using static DesertWars.Tests.PlayerSession;
 
 namespace DesertWars.Tests
 {
 	public class TutorialTests
 	{
-		private static T Module<T>() => ContainerHolder.Container.Resolve<T>();
-
 		// A test's own call: the step where the first battle leaves the tutorial, with that battle's chest in a slot.
 		private static readonly Action AfterFirstBattle = () =>
 		{
 			SharedLogicCommand.TutorialModule.SetStep(TutorialStep.GetChest);
 			SharedLogicCommand.BattleResultsModule.RegisterResult(new S.BattleResult { Victory = true }, false);
 		};
-
-		// A test's own call: the server's time moves on.
-		private static Action Later(int seconds) => () => Module<SharedTime>().Offset += TimeSpan.FromSeconds(seconds);
 
 		private static Action Record(List<TutorialStep> steps) => () => steps.Add(Module<TutorialModule>().CurrentStep);
 
