@@ -148,6 +148,8 @@ namespace DesertWars.Tests
 					bot = Bots.First(b => b.Team == Team.Beta && b.damageable.isAlive);
 					deaths = Scoreboard.GetDeaths(bot.ViewId);
 					frags = Scoreboard.GetFrags(PhotonNetwork.player.ID);
+					// The player's gun holds its fire, so that this is his only kill while the test watches.
+					CarScript.Player.weaponController.enabled = false;
 					bot.damageable.ApplyDamage(CarScript.Player.ViewId, 1000f);
 				}));
 				steps.AddRange(new object[] { "wait 1", (Action)(() => died = !bot.damageable.isAlive), "press HUD.ShowStats", "screen", "press HUD.ShowStats" });
