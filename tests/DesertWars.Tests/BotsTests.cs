@@ -115,6 +115,9 @@ namespace DesertWars.Tests
 				{
 					bot = Bots.Where(b => b.Team == Team.Beta && b.damageable.isAlive).OrderBy(b => Vector3.Distance(b.transform.position, CarScript.Player.transform.position)).First();
 					distanceAtHit = Vector3.Distance(bot.transform.position, CarScript.Player.transform.position);
+					// The player's side holds its fire, so that the bot lives through the watch.
+					foreach (var car in CarScript.PlayersList.Where(c => c.Team != Team.Beta))
+						car.weaponController.enabled = false;
 					bot.damageable.ApplyDamage(CarScript.Player.ViewId, 10f);
 				}));
 				steps.AddRange(Watch(5, () =>

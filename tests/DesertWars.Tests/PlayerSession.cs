@@ -7,6 +7,7 @@ using DraviBex.SharedLogicBase;
 using DraviBex.SharedLogicClient;
 using UnityDI;
 using UnityEngine;
+using UnityEngine.Advertisements;
 
 namespace DesertWars.Tests
 {
@@ -25,7 +26,13 @@ namespace DesertWars.Tests
 			ContainerHolder.Container = new Container();
 			typeof(SharedLogicCommand).GetField("_commandProcessor", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			EngineHost.QuitRequested = false;
+			// As a fresh start of the Player: the clock at zero, the sticks at rest, no ad ready.
 			Time.timeScale = 1f;
+			Time.TimeD = Time.UnscaledTimeD = Time.RealtimeD = Time.FixedTimeD = Time.LevelLoadTimeD = 0;
+			Time.FrameCount = 0;
+			EngineHost.SetAxis("Vertical", 0f);
+			EngineHost.SetAxis("Horizontal", 0f);
+			TestAds.Reset();
 			UnityEngine.Random.InitState(0);
 
 			var input = Console.In;
