@@ -134,7 +134,6 @@ namespace DesertWars.Tests
 			{
 				var output = player.Run(WinBattle, WinBattle, WinBattle, "tap ChestSlot2", Later(3600), "tap _openButton", Later(-3600),
 					finishedVideo, "wait 0.1", "tap _reduceTimeButton", finishedVideo, "wait 0.1", "tap _reduceTimeButton", "wait 0.1", "screen");
-				TestAds.Reset();
 
 				// Started by a clock an hour ahead, so 1h 5m are left: the first video takes 30 minutes off, the second, within 15 s, none.
 				Assert.Contains("ChestSlot2/ChestBlock/IsOpening/TimeLeft: 0h 34m 5", output);
