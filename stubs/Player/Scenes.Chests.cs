@@ -41,13 +41,15 @@ namespace UnityPlayer
 				ChestLink(rewards, "lootBoxName", ChestPart<TextMeshProUGUI>(screen, "lootBoxName"));
 				var card = SceneBuilder.Child(screen, "rewardBlock");
 				ChestLink(rewards, "rewardBlock", card);
-				foreach (var text in new[] { "rewardType", "rewardName", "moneyAmount", "nextLevel", "_amount" })
+				foreach (var text in new[] { "rewardType", "rewardName", "moneyAmount", "_amount" })
 				{
 					ChestLink(rewards, text, ChestPart<TextMeshProUGUI>(card, text));
 				}
+				// The token progress, with the level it leads to, hides for the other cards.
 				var slider = ChestPart<Slider>(card, "slider");
 				ChestLink(rewards, "slider", slider);
 				ChestLink(rewards, "tokensAmount", ChestPart<TextMeshProUGUI>(slider.gameObject, "tokensAmount"));
+				ChestLink(rewards, "nextLevel", ChestPart<TextMeshProUGUI>(slider.gameObject, "nextLevel"));
 				ChestLink(rewards, "claimButton", ChestPart<Button>(card, "claimButton"));
 				var all = SceneBuilder.Child(screen, "allRewardsBlock");
 				ChestLink(rewards, "allRewardsBlock", all);

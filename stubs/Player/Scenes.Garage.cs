@@ -8,21 +8,24 @@ namespace UnityPlayer
 {
 	internal static partial class Scenes
 	{
-		// The garage in the menu scene: the main camera, the garage camera that slides over it, the garage car and the menu's background car.
+		// The garage in the menu scene, a root of its own that goes with the scene: the main camera, the garage camera that slides
+		// over it, the garage car and the menu's background car.
 		static partial void BuildGarage(GameObject game)
 		{
 			var initializer = game.GetComponent(SceneBuilder.GameType("DesertWars.MenuInitializer"));
-			var mainCamera = SceneBuilder.Child(game, "MainCamera");
+			var garage = SceneBuilder.Root("Garage");
+			var mainCamera = SceneBuilder.Child(garage, "MainCamera");
 			mainCamera.tag = "MainCamera";
 			mainCamera.AddComponent<Camera>();
-			var garageCamera = SceneBuilder.Child(game, "GarageCamera");
+			var garageCamera = SceneBuilder.Child(garage, "GarageCamera");
 			var camera = garageCamera.AddComponent<Camera>();
 			SceneBuilder.Add(garageCamera, "DesertWars.GarageCameraController");
 			var switcher = SceneBuilder.Add(garageCamera, "DesertWars.SwitchCamerasWithAnim");
 			SetField(switcher, "_camera", camera);
 			SetField(initializer, "_switchCamerasWithAnim", switcher);
-			SetField(initializer, "_garageCar", GarageCar(game, "GarageCar"));
-			SetField(initializer, "_currentCar", GarageCar(game, "MenuBackgroundCar"));
+			SetField(initializer, "_garageCar", GarageCar(garage, "GarageCar"));
+			SetField(initializer, "_currentCar", GarageCar(garage, "MenuBackgroundCar"));
+			garage.SetActive(true);
 		}
 
 		static partial void RegisterGarage()

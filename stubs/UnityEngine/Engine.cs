@@ -21,6 +21,7 @@ namespace UnityEngine
 		private static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
 		private static readonly Assembly _engineAssembly = typeof(Engine).Assembly;
 		internal static int PrefabDepth;
+		internal static int Filling;
 		internal static int Suspend;
 		internal static string PendingScene;
 
@@ -116,6 +117,11 @@ namespace UnityEngine
 
 		internal static void Wake(Component c)
 		{
+			if (c is Animator animator)
+			{
+				// Its state time starts when it becomes active.
+				animator.Play(null);
+			}
 			if (!(c is MonoBehaviour mb) || mb._destroyed)
 			{
 				return;
@@ -170,11 +176,41 @@ namespace UnityEngine
 			}
 			if (now)
 			{
+				// As in a scene, every object that wakes holds its data before the first Awake.
+				Filling++;
+				try
+				{
+					FillPending(go);
+				}
+				finally
+				{
+					Filling--;
+				}
 				Activate(go);
 			}
 			else
 			{
 				Deactivate(go);
+			}
+		}
+
+		private static void FillPending(GameObject go)
+		{
+			if (!go.activeInHierarchy)
+			{
+				return;
+			}
+			foreach (var c in go._components.ToArray())
+			{
+				if (c._fillPending)
+				{
+					c._fillPending = false;
+					FillFields(c, go._fillDepth);
+				}
+			}
+			foreach (var child in go._transform._children.ToArray())
+			{
+				FillPending(child._gameObject);
 			}
 		}
 

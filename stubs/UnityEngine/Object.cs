@@ -227,13 +227,18 @@ namespace UnityEngine
 			if (!_isAsset && Engine.Suspend == 0)
 			{
 				// One added at run time to a live object has no scene data behind it: it starts with its defaults.
-				if (activeInHierarchy)
+				// A blank made while the fields of waking objects are filled gets its own blanks.
+				if (Engine.Filling > 0)
+				{
+					Engine.FillFields(component, _fillDepth);
+				}
+				else if (activeInHierarchy)
 				{
 					Engine.Wake(component);
 				}
 				else
 				{
-					Engine.FillFields(component, _fillDepth);
+					component._fillPending = true;
 				}
 			}
 			return component;
@@ -468,6 +473,8 @@ namespace UnityEngine
 	public class Component : Object
 	{
 		[NonSerialized] internal GameObject _gameObject;
+		// Added to an inactive scene object: its empty serialized fields are filled when the object wakes.
+		[NonSerialized] internal bool _fillPending;
 
 		public GameObject gameObject => _gameObject;
 		public Transform transform => _gameObject?._transform;

@@ -35,8 +35,7 @@ namespace DesertWars.Tests
 				var first = player.Run("tap _settingsButton", "press SettingsScreen.ShowLanguageScreen", "tap _languageItem(Clone)/Button", "screen");
 
 				Assert.Equal("ru_RU", ContainerHolder.Container.Resolve<LocalizationData>().CurrentLocale);
-				// Untranslated texts show their en_US text.
-				Assert.Contains("SettingsScreen/_googlePlayStatus: Google Play Games: off", first);
+				Assert.Contains("SettingsScreen/_googlePlayStatus: Google Play Игры: выкл.", first);
 
 				var second = player.Run("tap _settingsButton", "screen");
 

@@ -81,8 +81,8 @@ namespace DesertWars.Tests
 
 				var paid = player.Run("tap _addMoneyButton", "wait 1", "press MoneyShopItem.OnClickBuy", Pay("bank_hard_1"), "wait 1", "screen");
 
-				Assert.Contains("top PremiumShopScreen", paid);
-				Assert.Contains("screen ReceivedItemScreen", paid);
+				Assert.Contains("screen PremiumShopScreen", paid);
+				Assert.Contains("top ReceivedItemScreen", paid);
 				Assert.Contains("PlayerStatsOverlay/_realMoney: 60", paid);
 				Assert.DoesNotContain("[Exception]", paid);
 			}

@@ -18,6 +18,10 @@ namespace DesertWars
     {
         public static GameObject Spawn(int unitId, byte teamByte, int spawnPointIndex)
         {
+            // The bots and the HUD tell the sides apart by the player's team, which his car sets
+            // only at its start: the scoreboard holds it already.
+            var scoreboard = ContainerHolder.Container.Resolve<ScoreboardStateHolder>();
+            CarScript.PlayerTeam = scoreboard.State.Players.First(p => p.UnitId == PhotonNetwork.player.ID).Team;
             var definitions = ContainerHolder.Container.Resolve<Definitions>();
             var carsModule = ContainerHolder.Container.Resolve<CarsModule>();
             var carDef = definitions.CarDefs.Where(c => c.IsInGame).ToList().RandomElement();

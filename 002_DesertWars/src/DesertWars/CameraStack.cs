@@ -10,7 +10,7 @@ namespace DesertWars
 
         /// <summary>
         /// The camera that draws on top: the last pushed that still exists; with none pushed, the
-        /// latest main camera (the battle's, when the menu's is kept across scenes).
+        /// enabled main camera.
         /// </summary>
         public Camera TopCamera
         {

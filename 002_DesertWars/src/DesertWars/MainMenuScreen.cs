@@ -5,7 +5,7 @@ using UnityEngine;
 namespace DesertWars
 {
     /// <summary>The main menu: the chest slots and the buttons to the other screens and the battle.</summary>
-    public class MainMenuScreen : MonoBehaviour
+    public class MainMenuScreen : MonoBehaviour, IScreen
     {
         [Dependency] private Gui _gui;
         [Dependency] private LevelInitializer _levelInitializer;
@@ -21,6 +21,15 @@ namespace DesertWars
             for (int i = 0; i < slots.Length; i++)
             {
                 slots[i].Init(i);
+            }
+        }
+
+        /// <summary>Coming back to the menu slides the garage camera out.</summary>
+        public void OnScreenEvent(ScreenEvent evt)
+        {
+            if (evt == ScreenEvent.Enable)
+            {
+                ContainerHolder.Container.Resolve<SwitchCamerasWithAnim>().Hide();
             }
         }
 

@@ -41,15 +41,27 @@ namespace DesertWars
 
 		private void Awake()
 		{
-			if (ContainerHolder.Container.Resolve<MenuInitializer>() != null)
+			var running = ContainerHolder.Container.Resolve<MenuInitializer>();
+			if (running != null)
 			{
+				// The menu scene came back with its own cameras and cars.
+				running.SetupScene(_switchCamerasWithAnim, _garageCar, _currentCar);
 				Destroy(gameObject);
 				return;
 			}
 			DontDestroyOnLoad(gameObject);
 			BuildContainer(FindObjectOfType<DefinitionsContainer>());
-			SetupCarScreen.GarageCar = _garageCar;
-			SetupCarScreen.CurrentCar = _currentCar;
+			SetupScene(_switchCamerasWithAnim, _garageCar, _currentCar);
+		}
+
+		/// <summary>Hands the menu scene's garage to the screens and shows the driven car behind the menu.</summary>
+		private void SetupScene(SwitchCamerasWithAnim switchCamerasWithAnim, BodyChanger garageCar, BodyChanger currentCar)
+		{
+			ContainerHolder.Container.RegisterInstance(switchCamerasWithAnim);
+			SetupCarScreen.GarageCar = garageCar;
+			SetupCarScreen.CurrentCar = currentCar;
+			var definitions = ContainerHolder.Container.Resolve<Definitions>();
+			currentCar.LoadCarModel(definitions.CarDefDict[ContainerHolder.Container.Resolve<CarsModule>().ActiveCarId]);
 		}
 
 		private void Start()
@@ -110,7 +122,6 @@ namespace DesertWars
 			container.RegisterInstance(_rarity);
 			container.RegisterInstance(_adsManager);
 			container.RegisterInstance(_audioMixerSettingsLoader);
-			container.RegisterInstance(_switchCamerasWithAnim);
 			container.RegisterInstance(_carsAbilitiesSettings);
 			container.RegisterInstance(new CameraStack());
 			container.RegisterInstance(gameObject.AddComponent<UpdateProvider>());

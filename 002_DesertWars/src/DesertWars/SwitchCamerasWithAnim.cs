@@ -65,6 +65,8 @@ namespace DesertWars
 
     public void Hide()
     {
+      // The main camera shows again under the sliding camera.
+      GameObject.FindWithTag("MainCamera").GetComponent<Camera>().enabled = true;
       // The camera leaves the stack and is disabled only after the slide finishes.
       TweenCamera(0.99f).OnComplete(() =>
       {

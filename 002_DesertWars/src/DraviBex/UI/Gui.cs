@@ -50,11 +50,19 @@ namespace DraviBex.UI
 		/// <summary>Null: the canvases render in screen-space overlay.</summary>
 		public Camera UiCamera { get; set; }
 
+		/// <summary>The top of the back stack, or a screen shown over it as a dialog.</summary>
 		public Component TopScreen
 		{
 			get
 			{
 				Purge();
+				for (int i = _dialogs.Count - 1; i >= 0; i--)
+				{
+					if (LayerOf(DefaultScreenType(_dialogs[i].GetType())) == Layer.Screen)
+					{
+						return _dialogs[i];
+					}
+				}
 				return _screens.Count > 0 ? _screens[_screens.Count - 1] : null;
 			}
 		}
@@ -238,6 +246,11 @@ namespace DraviBex.UI
 
 		private Component Find(Type type)
 		{
+			// A destroyed Gui has no screens.
+			if (this == null)
+			{
+				return null;
+			}
 			if (_instances.TryGetValue(type, out var known) && known != null)
 			{
 				return known;
@@ -347,34 +360,16 @@ namespace DraviBex.UI
 		{
 			foreach (var listener in screen.GetComponents<IScreen>())
 			{
-				try
-				{
-					listener.OnScreenEvent(evt);
-				}
-				catch (Exception e)
-				{
-					Debug.LogException(e);
-				}
+				listener.OnScreenEvent(evt);
 			}
 		}
 
 		private void RaiseChange(Component from)
 		{
 			var to = Current;
-			if (from == to || OnChangeScreen == null)
+			if (from != to && OnChangeScreen != null)
 			{
-				return;
-			}
-			foreach (Action<Component, Component> handler in OnChangeScreen.GetInvocationList())
-			{
-				try
-				{
-					handler(from, to);
-				}
-				catch (Exception e)
-				{
-					Debug.LogException(e);
-				}
+				OnChangeScreen(from, to);
 			}
 		}
 

@@ -250,6 +250,8 @@ namespace DraviBex.SharedLogic.Modules
 			carState.MainWeaponId = weaponId;
 			carState.MainWeaponUpgradeId = GetWeaponUpgradeId(weaponId);
 			OnWeaponChanged.Schedule(weaponId);
+			// Stats of the driven car changed.
+			OnCarChanged.Schedule(State.ActiveCarId);
 		}
 
 		[SharedCommand]
