@@ -143,12 +143,12 @@ public class ChestSlot : MonoBehaviour
             // The tag is read before TryOpenChest, which may empty the slot.
             var ChestTag = _chestSlotsModule.GetSlotInfo(slotId).ChestTag;
             var list = SharedLogicCommand.ChestSlotsModule.TryOpenChest(slotId, _purchaser.IsAnySubscriptionActive());
-            var reward = _gui.Show<ChestPopupScreen>(GuiScreenType.Popup);
+            var reward = _gui.Show<ChestPopupScreen>(GuiScreenType.PopUp);
             reward.ShowRewards(ChestTag, list);
         }
         else if (slotInfo.HasChest) //View chest content
         {
-            var chest = _gui.Show<ChestPopupScreen>(GuiScreenType.Popup);
+            var chest = _gui.Show<ChestPopupScreen>(GuiScreenType.PopUp);
             chest.ShowChestInfo(slotId);
         }
         else

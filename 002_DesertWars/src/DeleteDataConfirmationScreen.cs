@@ -2,6 +2,7 @@ using System;
 using DesertWars;
 using DraviBex;
 using DraviBex.UI;
+using DraviBex.Utils;
 using TMPro;
 using UnityDI;
 using UnityEngine;

@@ -7,6 +7,7 @@ using DraviBex.Localization;
 using DraviBex.SharedLogic;
 using DraviBex.SharedLogic.Modules;
 using DraviBex.UI;
+using DraviBex.Utils;
 using TMPro;
 using UnityDI;
 using UnityEngine;
@@ -335,7 +336,7 @@ public class RewardsPopupScreen : MonoBehaviour
             else
             {
                 StringCache.builder.Length = 0;
-                StringCache.builder.ConcatFormat("<color=#{0}>{1}", rarityDef.GetHexColor(), _localizationData.Get(_definitions.WeaponDefDict[reward.ItemId].Name));
+                StringCache.builder.ConcatFormat("<color=#{0}>{1}", rarityDef.GetHexColor(), _localizationData.Get(reward.ItemId));
                 rewardName.SetText(StringCache.builder);
                 currentAmount = _moneyModule.Tokens(reward.ItemId);
                 beforeAmount = currentAmount - reward.Amount;

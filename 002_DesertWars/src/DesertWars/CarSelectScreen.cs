@@ -290,7 +290,7 @@ namespace DesertWars
 		{
 			// Coming back from the token shop restores the car that was selected when the shop was
 			// opened.
-			if (from != null && from.GetType() == typeof(TokenPacksScreen) && _selectedBeforeBuyTokens != null)
+			if (from != null && from.GetType() == typeof(TokenPacksScreen))
 			{
 				OnSelect(_selectedBeforeBuyTokens);
 			}

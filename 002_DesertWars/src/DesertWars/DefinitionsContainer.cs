@@ -3,8 +3,10 @@ using DraviBex.SharedLogic;
 using DraviBex.SharedLogic.Defs;
 using UnityEngine;
 using DraviBex.SharedLogic.Modules;
+using TestPlugins.DesertWars.Protobuff;
 using System.Linq;
 using UnityDI;
+using DraviBex.Utils;
 
 namespace DesertWars
 {

@@ -106,7 +106,7 @@ namespace DesertWars
             // The same token check drives both the ready-to-unlock overlay and, for owned items,
             // the upgrade sign colour.
             bool isReadyToUnlock = tokens >= nextUpgrade.TokenPrice;
-            _readyToUnlockState.gameObject.SetActive(isReadyToUnlock);
+            _readyToUnlockState.SetActive(isReadyToUnlock);
 
             _ability.Show(
                 _localization.Get("Health")
@@ -172,7 +172,7 @@ namespace DesertWars
 
             var tokens = _moneyModule.Tokens(def.Id);
             bool isReadyToUnlock = tokens >= nextUpgrade.TokenPrice;
-            _readyToUnlockState.gameObject.SetActive(isReadyToUnlock);
+            _readyToUnlockState.SetActive(isReadyToUnlock);
 
             // Damage is shown as a whole number, e.g. 12.5 rounds to 12 under Mathf.RoundToInt's
             // round-half-to-even.
@@ -209,7 +209,7 @@ namespace DesertWars
         
         void Unlock()
         {
-            _lockedState.gameObject.SetActive(false);
+            _lockedState.SetActive(false);
             _upgradeLevelIcon.gameObject.SetActive(true);
 
             _button.buttonType = FlexibleButtonType.Equip;
@@ -222,7 +222,7 @@ namespace DesertWars
 
         void Lock()
         {
-            _lockedState.gameObject.SetActive(true);
+            _lockedState.SetActive(true);
             _upgradeLevelIcon.gameObject.SetActive(false);
 
             _button.buttonType = FlexibleButtonType.Locked;

@@ -51,16 +51,16 @@ namespace DesertWars
             {
                 System.Collections.Generic.List<DraviBex.SharedLogic.Modules.ChestsRewardDef> info = SharedLogicCommand.KingChestModule.TryOpenChest();
                 ChestPopupScreen popupScreen = _gui.Show<ChestPopupScreen>();
-                popupScreen.ShowRewards(DraviBex.SharedLogic.Modules.KingChestModule.ChestTag, info);
+                popupScreen.ShowRewards("chest_crown", info);
             }
         }
 
         void UpdateKingChest()
         {
-            // MaxStars (25) fills the chest; 10 stars gives 0.4.
-            _kingChestSlider.value = ((float)_kingChestModule.Stars / (float)DraviBex.SharedLogic.Modules.KingChestModule.MaxStars);
+            // Fixed at 25 stars for a full chest; 10 stars gives 0.4.
+            _kingChestSlider.value = ((float)_kingChestModule.Stars / 25f);
             _stringBuilder.Length = 0;
-            _stringBuilder.ConcatFormat("<color=#74E3E8FF>{0}</color>/{1}", _kingChestModule.Stars, DraviBex.SharedLogic.Modules.KingChestModule.MaxStars);
+            _stringBuilder.ConcatFormat("<color=#74E3E8FF>{0}</color>/{1}", _kingChestModule.Stars, 25);
             _kingChestCounter.SetText(_stringBuilder);
             _kingChestIcon.color = _kingChestModule.CanOpen() ? _kingChestActiveColor : _kingChestInactiveColor;
         }

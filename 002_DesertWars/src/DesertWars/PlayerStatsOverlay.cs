@@ -7,6 +7,7 @@ using DraviBex.ServerClientUtils;
 using DraviBex.SharedLogic;
 using DraviBex.SharedLogic.Modules;
 using DraviBex.UI;
+using DraviBex.Utils;
 using TMPro;
 using UnityDI;
 using UnityEngine;

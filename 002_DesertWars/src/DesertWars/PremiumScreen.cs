@@ -6,6 +6,7 @@ using DraviBex.ServerClientUtils;
 using DraviBex.SharedLogic;
 using DraviBex.SharedLogic.Modules;
 using DraviBex.UI;
+using DraviBex.Utils;
 using UnityDI;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,7 @@
 using DraviBex.Localization;
 using DraviBex.SharedLogic.Modules;
 using DraviBex.UI;
+using DraviBex.Utils;
 using TMPro;
 using UnityDI;
 using UnityEngine;
@@ -35,8 +36,8 @@ namespace DesertWars
         {
             _closeOnTapAnywhere.onClick.AddListener(CloseOnTapAnywhere);
             _closeButton.onClick.AddListener(CloseOnTapAnywhere);
-            // Shows the current star count against MaxStars.
-            _progressText.text = string.Format("<color=#74E3E8FF>{0}</color>/{1}", _kingChestModule.Stars, KingChestModule.MaxStars);
+            // Shows the current star count against a fixed 25.
+            _progressText.text = string.Format("<color=#74E3E8FF>{0}</color>/{1}", _kingChestModule.Stars, 25);
         }
 
         private void OnDisable()

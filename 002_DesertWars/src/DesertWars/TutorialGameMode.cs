@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using DraviBex.SharedLogic.Modules;
+using DraviBex.Utils;
 using DraviBex.UI;
 using DraviBex.Localization;
 using DraviBex.SharedLogicClient;

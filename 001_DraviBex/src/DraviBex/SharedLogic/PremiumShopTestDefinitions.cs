@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using DraviBex.Serialization;
 using DraviBex.SharedLogic.Modules;
+using DraviBex.Utils;
 
 #if SERVER && !CLIENT
 #endif

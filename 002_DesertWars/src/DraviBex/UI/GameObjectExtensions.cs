@@ -14,6 +14,12 @@ namespace DraviBex.UI
 			}
 		}
 
+		/// <summary>SetActive on the component's object.</summary>
+		public static void SetActive(this Component component, bool value)
+		{
+			component.gameObject.SetActive(value);
+		}
+
 		/// <summary>The first descendant of that name, inactive ones included; null if none.</summary>
 		public static GameObject FindInChildren(this GameObject gameObject, string name)
 		{

@@ -47,7 +47,7 @@ namespace DesertWars.Assets.DesertWars.scripts.Chat
             _chat.OnReceiveMessage += OnRecieveMessage;
             
             // A fresh Guid is passed on every start.
-            _chat.Connect(_config.ChatChannelName,Guid.NewGuid());
+            _chat.Connect("main",Guid.NewGuid());
             
             StartCoroutine(RepeatMessages());
         }
