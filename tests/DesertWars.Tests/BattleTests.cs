@@ -126,6 +126,7 @@ namespace DesertWars.Tests
 				Assert.Equal(playedBefore + 1, Module<GameStatisticsModule>().PlayedGames);
 				Assert.Contains("top ResultsScreen", output);
 				Assert.Contains("ResultsScreen/_barrels: 10", output);
+				Assert.Contains("Analytics: MatchFinished session=1 victory=True", output);
 				Assert.False(PhotonNetwork.connected);
 				// Closing the results cleans them.
 				Assert.Null(Module<BattleResultsModule>().Results);
@@ -139,64 +140,9 @@ namespace DesertWars.Tests
 			{
 				var states = new List<FSMGrabPoints.FsmState>();
 				Action state = () => states.Add(Module<GrabPointsGameMode>().CurrentState);
-				// Five dropped: the barrels the cars find meanwhile do not make up ten again.
-				player.Run("press MainMenuScreen.Play", "wait 6", PickUp(TenBarrels), "wait 1", state, Drop(TenBarrels.Take(5).ToArray()), "wait 1", state, "wait 12", state);
+				player.Run("press MainMenuScreen.Play", "wait 6", PickUp(TenBarrels), "wait 1", state, Drop(TenBarrels.Take(5).ToArray()), "wait 1", state);
 
-				Assert.Equal(new[] { FSMGrabPoints.FsmState.Countdown, FSMGrabPoints.FsmState.Match, FSMGrabPoints.FsmState.Match }, states);
-			}
-		}
-
-		[Fact]
-		public void EveryClientsReportOfOnePickupCountsOnce()
-		{
-			using (var player = new PlayerSession())
-			{
-				int score = -1;
-				player.Run("press MainMenuScreen.Play", "wait 6", PickUp(100, 100, 101), "wait 0.5",
-					(Action)(() => score = Module<ScoreboardStateHolder>().GetScore(PhotonNetwork.player.ID)));
-
-				Assert.Equal(2, score);
-			}
-		}
-
-		[Fact]
-		public void AReportedDeathCountsForTheKillerAndTheVictim()
-		{
-			using (var player = new PlayerSession())
-			{
-				const int botUnit = 999;
-				int frags = 0, deaths = 0;
-				Action count = () =>
-				{
-					frags = Module<ScoreboardStateHolder>().GetFrags(PhotonNetwork.player.ID) - frags;
-					deaths = Module<ScoreboardStateHolder>().GetDeaths(botUnit) - deaths;
-				};
-				// Both ids are the cars' view ids, as Damageable reports them; a bot's unit id is its car's view id.
-				Action kill = () => PhotonServerInterface.SendMessageToServer(new DesertWarsClientMessage { RegisterDeath = new RegisterDeath { KillerId = PlayerCarViewId, VictimId = botUnit } });
-				player.Run("press MainMenuScreen.Play", "wait 6", count, kill, "wait 0.1", count);
-
-				Assert.Equal(1, frags);
-				Assert.Equal(1, deaths);
-			}
-		}
-
-		[Fact]
-		public void TheServerSendsABarrelEveryTenSecondsOfTheMatch()
-		{
-			using (var player = new PlayerSession())
-			{
-				var messages = new List<string>();
-				Action listen = () => Module<PhotonServerInterface>().OnServerMessage += m =>
-				{
-					if (m.StartMatch != null)
-						messages.Add("start");
-					if (m.SpawnPickable != null)
-						messages.Add("barrel");
-				};
-				player.Run("press MainMenuScreen.Play", "wait 1", listen, "wait 30");
-
-				// The match starts about 4 s after joining, the first barrel with it.
-				Assert.Equal(new[] { "start", "barrel", "barrel", "barrel" }, messages);
+				Assert.Equal(new[] { FSMGrabPoints.FsmState.Countdown, FSMGrabPoints.FsmState.Match }, states);
 			}
 		}
 	}

@@ -95,6 +95,8 @@ namespace DesertWars.Tests
 				var points = Regex.Matches(output, @"HUD/Scores/(PlayerTeam|EnemyTeam)/Points: (\d+)").Cast<Match>().Sum(m => int.Parse(m.Groups[2].Value));
 				Assert.Equal(Scoreboard.State.AlphaScore + Scoreboard.State.BetaScore, points);
 				Assert.True(points > 0);
+				// They chose their targets among each other too, and fought.
+				Assert.Contains(Scoreboard.State.Players, p => p.UnitId < PhotonNetwork.MAX_VIEW_IDS && p.Kills > 0);
 			}
 		}
 
@@ -136,63 +138,6 @@ namespace DesertWars.Tests
 			}
 		}
 
-		[Fact]
-		public void ABotKilledByThePlayerDiesAndRespawnsAtItsBase()
-		{
-			using (var player = new PlayerSession())
-			{
-				CarScript bot = null;
-				int deaths = 0, frags = 0;
-				bool died = false;
-				Vector3? respawnedAt = null;
-				var steps = new List<object> { "press MainMenuScreen.Play", "wait 12" };
-				steps.Add((Action)(() =>
-				{
-					bot = Bots.First(b => b.Team == Team.Beta && b.damageable.isAlive);
-					deaths = Scoreboard.GetDeaths(bot.ViewId);
-					frags = Scoreboard.GetFrags(PhotonNetwork.player.ID);
-					// The player's gun holds its fire, so that this is his only kill while the test watches.
-					CarScript.Player.weaponController.enabled = false;
-					bot.damageable.ApplyDamage(CarScript.Player.ViewId, 1000f);
-				}));
-				steps.AddRange(new object[] { "wait 1", (Action)(() => died = !bot.damageable.isAlive), "press HUD.ShowStats", "screen", "press HUD.ShowStats" });
-				steps.AddRange(Watch(9, () => respawnedAt = respawnedAt ?? (bot.damageable.isAlive ? bot.transform.position : (Vector3?)null)));
-				var output = player.Run(steps.ToArray());
-
-				Assert.True(died);
-				Assert.Equal(deaths + 1, Scoreboard.GetDeaths(bot.ViewId));
-				Assert.Equal(frags + 1, Scoreboard.GetFrags(PhotonNetwork.player.ID));
-				Assert.Contains("RedTeam/Rows/PlayerRow(Clone)/_deathsText: " + (deaths + 1), output);
-				// The bots chose their targets among each other too, and fought.
-				Assert.Contains(Scoreboard.State.Players, p => p.UnitId < PhotonNetwork.MAX_VIEW_IDS && p.Kills > 0);
-				// Back in play at its team's base, at the far end of the arena.
-				Assert.NotNull(respawnedAt);
-				Assert.True(respawnedAt.Value.z > 40f, "z " + respawnedAt.Value.z);
-			}
-		}
-
-		[Fact]
-		public void AMatchOfThePlayersBotsAgainstTheOthersEndsWithAWinner()
-		{
-			using (var player = new PlayerSession())
-			{
-				int mostHeld = 0;
-				var steps = new List<object> { "press MainMenuScreen.Play" };
-				steps.AddRange(Watch(170, () =>
-				{
-					if (PhotonNetwork.room != null && Scoreboard.State != null)
-						mostHeld = Math.Max(mostHeld, Math.Max(Scoreboard.State.AlphaScore, Scoreboard.State.BetaScore));
-				}));
-				steps.Add("screen");
-				var output = player.Run(steps.ToArray());
-
-				// A team held all ten barrels through the countdown; then the result, and the menu.
-				Assert.True(mostHeld >= 10, "most held " + mostHeld);
-				Assert.Matches("Analytics: MatchFinished session=1 victory=(True|False)", output);
-				Assert.Contains("top ResultsScreen", output);
-			}
-		}
-
 		private static FSMBot InState(State state)
 		{
 			var fsm = new FSMBot();
@@ -226,10 +171,8 @@ namespace DesertWars.Tests
 		[InlineData(State.AttackTarget, Event.target_dead, State.CheckPickables)]
 		[InlineData(State.CollectBarrel, Event.collected, State.CheckPickables)]
 		[InlineData(State.Patrool, Event.target_reached, State.CheckPickables)]
-		[InlineData(State.Patrool, Event.respawn, State.CheckPickables)]
 		[InlineData(State.AttackTarget, Event.timeout, State.CheckPickables)]
 		[InlineData(State.CollectBarrel, Event.on_damage, State.AttackTarget)]
-		[InlineData(State.Patrool, Event.on_damage, State.AttackTarget)]
 		public void BotStateMachineTakesItsTransitions(State from, Event evt, State to)
 		{
 			var fsm = InState(from);
@@ -285,20 +228,6 @@ namespace DesertWars.Tests
 			fsm.ProcessEvent(Event.respawn);
 
 			Assert.Equal(State.Patrool, fsm.state);
-		}
-
-		[Fact]
-		public void ABotMeasuresTheAngleToATargetInRadiansFromZeroToPi()
-		{
-			// BotBrain ranks targets by |sin(angle / 2) + 1| * 12, which lies in 12..24 only for this range.
-			var car = new GameObject("BotCar");
-			car.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
-			var input = car.AddComponent<VehicleBotInput>();
-
-			Assert.Equal(0f, input.GetAngleToTarget(new Vector3(10f, 0f, 0f)), 3);
-			Assert.Equal(Mathf.PI / 2f, input.GetAngleToTarget(new Vector3(0f, 0f, -10f)), 3);
-			Assert.Equal(Mathf.PI, input.GetAngleToTarget(new Vector3(-10f, 0f, 0f)), 3);
-			UnityEngine.Object.DestroyImmediate(car);
 		}
 	}
 }

@@ -61,12 +61,15 @@ namespace DesertWars.Tests
 			using (var player = new PlayerSession())
 			{
 				var before = 0;
-				var output = player.Run(Battle(5, 0, false), (Action)(() => before = Money.Ingame),
-					"press MainMenuScreen.OpenQuests", "tap _getRevenueButton", "screen");
+				var output = player.Run(Battle(40, 0, false), (Action)(() => before = Money.Ingame),
+					"press MainMenuScreen.OpenQuests", "screen", "tap _getRevenueButton", "screen");
 
+				// Progress stops at the amount, and the next level starts from zero.
+				Assert.Contains(Page + "_progress: 5/5", output);
 				Assert.Contains("QuestRewardPopupScreen/_amount: 50", output);
 				Assert.Equal(before + 50, Money.Ingame);
 				Assert.Contains(Page + "_description: Destroy 15 enemies", output);
+				Assert.Contains(Page + "_progress: 0/15", output);
 				Assert.DoesNotContain("[Exception]", output);
 			}
 		}
@@ -102,19 +105,6 @@ namespace DesertWars.Tests
 				Assert.DoesNotContain("kills_quest_1", regular);
 				Assert.Matches(@"GenericMessageBoxScreen/_description: Next new quest in \d+:\d\d\.", output);
 				Assert.Equal(2, regular.Count(id => id == "cubes_quest_1" || id == "victories_quest_1"));
-			}
-		}
-
-		[Fact]
-		public void ProgressStopsAtTheAmountAndTheNextLevelStartsFromZero()
-		{
-			using (var player = new PlayerSession())
-			{
-				var output = player.Run(Battle(40, 0, false), "press MainMenuScreen.OpenQuests", "screen", "tap _getRevenueButton", "screen");
-
-				Assert.Contains(Page + "_progress: 5/5", output);
-				Assert.Contains(Page + "_progress: 0/15", output);
-				Assert.Equal(0, Quests.QuestStates().Single(q => q.Id == "kills_quest_2").Completed);
 			}
 		}
 

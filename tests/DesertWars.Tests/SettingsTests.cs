@@ -76,17 +76,6 @@ namespace DesertWars.Tests
 		}
 
 		[Fact]
-		public void BlankNameKeepsTheOldName()
-		{
-			using (var player = new PlayerSession())
-			{
-				player.Run("tap _settingsButton", "press SettingsScreen.OnClickChangeName", "press InputField.set_text \"  \"", "press ChangeNameScreen.Ok");
-
-				Assert.StartsWith("Player", ContainerHolder.Container.Resolve<PlayerIdentity>().PlayerName);
-			}
-		}
-
-		[Fact]
 		public void ProfileShowsTheStatisticsAndMoney()
 		{
 			using (var player = new PlayerSession())

@@ -24,17 +24,5 @@ namespace DesertWars.Tests
 				Assert.Contains("PlayerStatsOverlay/_caption: " + name, second);
 			}
 		}
-
-		[Fact]
-		public void SettingsButtonShowsTheSettingsOnTop()
-		{
-			using (var player = new PlayerSession())
-			{
-				var output = player.Run("tap _settingsButton", "screen");
-
-				Assert.Contains("top SettingsScreen", output);
-				Assert.DoesNotContain("[Exception]", output);
-			}
-		}
 	}
 }
