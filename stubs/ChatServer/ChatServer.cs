@@ -1,6 +1,6 @@
 // Stand-in for the game's chat server: a TCP server on 127.0.0.1 only, at the port of the chat setting (DesertWarsConfig's
-// ChatIp and ChatPort, 127.0.0.1:8001 in Resources/DesertWarsConfig.json), started by the first chat connection to this
-// machine and stopped with the process. Lines of tab-separated,
+// ChatIp and ChatPort, 127.0.0.1:8001 in Resources/DesertWarsConfig.json), started by the Player's start when that is this
+// machine, and stopped with the process. Lines of tab-separated,
 // URL-escaped fields: JOIN channel guid name → JOINED channel; MSG id text → ACK id true, and MSG channel sender text to
 // every member of the sender's channel (the sender too, before its ACK); LEAVE channel → LEFT channel. It keeps no history.
 using System;

@@ -36,6 +36,10 @@ namespace UnityPlayer
 			data = Path.GetFullPath(data ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "DesertWars"));
 			Directory.CreateDirectory(data);
 			EngineHost.SetPaths(data, data, Path.Combine(AppContext.BaseDirectory, "Resources"));
+			// The servers that the game's settings point at, when they are this machine.
+			var config = System.Text.Json.JsonDocument.Parse(Resources.Load<TextAsset>("DesertWarsConfig").text).RootElement;
+			ChatServerStub.ChatServer.EnsureListening(config.GetProperty("ChatIp").GetString(), config.GetProperty("ChatPort").GetInt32());
+			RequestServerStub.RequestServer.EnsureListening(config.GetProperty("RequestServerIp").GetString(), config.GetProperty("RequestServerPort").GetInt32());
 
 			Scenes.Register();
 			EngineHost.LoadScene("Menu");

@@ -1,9 +1,11 @@
-// Stand-in for the game's request server (account requests such as DeleteUser): a TCP server on 127.0.0.1 only,
-// started by the first request that needs it and stopped with the process. One request a connection: the request
+// Stand-in for the game's request server (account requests such as DeleteUser): a TCP server on 127.0.0.1 only, at the
+// port of the request setting (Config's RequestServerIp and RequestServerPort, 127.0.0.1:8002 in
+// Resources/DesertWarsConfig.json), started by the Player's start and stopped with the process. One request a connection: the request
 // name, then the MessagePack request as a length-prefixed block; the answer is the MessagePack response, likewise.
 // It keeps no accounts, so it answers DeleteUser with success and any other request with an error.
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -16,21 +18,33 @@ namespace RequestServerStub
 		private static readonly object _lock = new object();
 		private static TcpListener _listener;
 
-		/// <summary>Where the server listens; the first call starts it.</summary>
-		public static IPEndPoint EndPoint
+		/// <summary>
+		/// Starts listening on loopback at that port, once a process, if the host is this machine. A port another process
+		/// already holds is left to it (another stand-in).
+		/// </summary>
+		public static void EnsureListening(string host, int port)
 		{
-			get
+			if (!Dns.GetHostAddresses(host).Any(IPAddress.IsLoopback))
 			{
-				lock (_lock)
+				return;
+			}
+			lock (_lock)
+			{
+				if (_listener != null)
 				{
-					if (_listener == null)
-					{
-						_listener = new TcpListener(IPAddress.Loopback, 0);
-						_listener.Start();
-						new Thread(Serve) { IsBackground = true, Name = "RequestServer" }.Start();
-					}
-					return (IPEndPoint)_listener.LocalEndpoint;
+					return;
 				}
+				var listener = new TcpListener(IPAddress.Loopback, port);
+				try
+				{
+					listener.Start();
+				}
+				catch (SocketException)
+				{
+					return;
+				}
+				_listener = listener;
+				new Thread(Serve) { IsBackground = true, Name = "RequestServer" }.Start();
 			}
 		}
 

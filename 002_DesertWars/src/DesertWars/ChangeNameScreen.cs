@@ -26,11 +26,7 @@ namespace DesertWars
 
         public void Ok()
         {
-            var newName = _name.text.Trim();
-            if (newName.Length > 0 && newName != _playerIdentity.PlayerName)
-            {
-                SharedLogicCommand.PlayerIdentity.SetPlayerName(newName);
-            }
+            SharedLogicCommand.PlayerIdentity.SetPlayerName(_name.text);
             Close();
         }
 

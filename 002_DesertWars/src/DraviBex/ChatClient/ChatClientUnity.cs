@@ -124,7 +124,6 @@ namespace DraviBex.ChatClient
 		{
 			try
 			{
-				ChatServerStub.ChatServer.EnsureListening(_host, _port);
 				client.Connect(_host, _port);
 				var stream = client.GetStream();
 				lock (_pendingSends)

@@ -7,5 +7,9 @@ namespace DraviBex.ClientConfig
 	{
 		/// <summary>The profile is kept on this device, with no game server behind it.</summary>
 		public bool UseLocalState = true;
+
+		/// <summary>The request server, which takes account requests such as DeleteUser.</summary>
+		public string RequestServerIp = "requests.game.example";
+		public int RequestServerPort = 8002;
 	}
 }

@@ -99,10 +99,6 @@ namespace DraviBex.Localization
 
 		public string Get(string key)
 		{
-			if (key == null)
-			{
-				return string.Empty;
-			}
 			if (!_texts.TryGetValue(key, out var def))
 			{
 				return key;
@@ -118,16 +114,7 @@ namespace DraviBex.Localization
 		/// <summary>Get(key) with {0}-style placeholders filled.</summary>
 		public string Format(string key, params object[] args)
 		{
-			var text = Get(key);
-			try
-			{
-				return string.Format(CultureInfo.InvariantCulture, text, args);
-			}
-			catch (FormatException)
-			{
-				Debug.LogWarning("LocalizationData: bad format for key " + key + ": " + text);
-				return text;
-			}
+			return string.Format(CultureInfo.InvariantCulture, Get(key), args);
 		}
 	}
 }

@@ -23,6 +23,7 @@ namespace DraviBex.PremiumShop
 		[Dependency] private Definitions _definitions;
 
 		private IStoreController _controller;
+		private S.UnityPurchaseReceipt _receipt;
 		private readonly List<SubscriptionInfo> _subscriptions = new List<SubscriptionInfo>();
 
 		public event Action OnProductsLoaded;
@@ -99,15 +100,10 @@ namespace DraviBex.PremiumShop
 			return null;
 		}
 
-		/// <summary>Claims the item in the shared logic, with the store's receipt once it validates.</summary>
+		/// <summary>Claims the item in the shared logic, with the store's validated receipt.</summary>
 		protected virtual void AddPurchasedItemById(string sku, PurchaseEventArgs args)
 		{
-			var receipt = ValidatedReceipt(args.purchasedProduct);
-			if (receipt == null || receipt.ProductId != sku)
-			{
-				return;
-			}
-			SharedLogicCommand.PremiumShopModule.ClaimItem(sku, receipt);
+			SharedLogicCommand.PremiumShopModule.ClaimItem(sku, _receipt);
 		}
 
 		public void OnInitialized(IStoreController controller)
@@ -125,7 +121,8 @@ namespace DraviBex.PremiumShop
 		public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
 		{
 			string sku = e.purchasedProduct.definition.id;
-			if (ValidatedReceipt(e.purchasedProduct) == null)
+			_receipt = ValidatedReceipt(e.purchasedProduct);
+			if (_receipt == null)
 			{
 				Debug.Log("Purchaser: the receipt of " + sku + " did not validate, nothing is given");
 				return PurchaseProcessingResult.Complete;

@@ -2,13 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
+using DraviBex.ClientConfig;
 using MessagePack;
+using UnityDI;
 using UnityEngine;
 
 namespace DraviBex.ServerClientUtils
 {
 	/// <summary>
-	/// Sends requests to the request server (over TCP) one at a time, in order. Each response is handed to its
+	/// Sends requests to the configured request server (over TCP) one at a time, in order. Each response is handed to its
 	/// callback on the main thread during a later frame, never inside SendRequest.
 	/// </summary>
 	public class RequestQueue
@@ -41,10 +43,11 @@ namespace DraviBex.ServerClientUtils
 				return;
 			}
 			var pending = _queue.Dequeue();
+			var config = ContainerHolder.Container.Resolve<Config>();
 			byte[] answer;
 			using (var client = new TcpClient())
 			{
-				client.Connect(RequestServerStub.RequestServer.EndPoint);
+				client.Connect(config.RequestServerIp, config.RequestServerPort);
 				var stream = client.GetStream();
 				var writer = new BinaryWriter(stream);
 				writer.Write(pending.Name);

@@ -1,7 +1,5 @@
-using System;
 using System.Globalization;
 using System.Text;
-using UnityEngine;
 
 namespace DraviBex.UI
 {
@@ -33,20 +31,9 @@ namespace DraviBex.UI
 			return AppendFormat(builder, format, arg1, arg2, arg3, arg4);
 		}
 
-		// A malformed format (e.g. a stray brace in a translation) is appended as it is.
 		private static StringBuilder AppendFormat(StringBuilder builder, string format, params object[] args)
 		{
-			int length = builder.Length;
-			try
-			{
-				return builder.AppendFormat(CultureInfo.InvariantCulture, format ?? string.Empty, args);
-			}
-			catch (FormatException e)
-			{
-				Debug.LogWarning("ConcatFormat: " + e.Message + " in \"" + format + "\"");
-				builder.Length = length;
-				return builder.Append(format);
-			}
+			return builder.AppendFormat(CultureInfo.InvariantCulture, format, args);
 		}
 	}
 }

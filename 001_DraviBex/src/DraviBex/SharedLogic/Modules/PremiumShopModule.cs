@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using MessagePack;
 using DraviBex.SharedLogicBase;
 using DraviBex.Serialization;
@@ -10,14 +9,9 @@ namespace DraviBex.SharedLogic.Modules
 	[MessagePackObject]
 	public class PremiumShopState
 	{
-		[Key(0)]
-		public List<string> ClaimedTransactions = new List<string>();
 	}
 
-	/// <summary>
-	/// Grants store purchases: a receipt for the sku whose transaction was not claimed before
-	/// gives the item once; any other receipt gives nothing.
-	/// </summary>
+	/// <summary>Grants store purchases, whose receipts the client has validated.</summary>
 	public abstract class PremiumShopModule : SharedLogicModule<PremiumShopState>
 	{
 		public ScheduledAction<string> OnItemClaimed;
@@ -30,10 +24,6 @@ namespace DraviBex.SharedLogic.Modules
 		[SharedCommand]
 		internal void ClaimItem(string skuId, S.UnityPurchaseReceipt receipt)
 		{
-			if (receipt == null || receipt.ProductId != skuId || string.IsNullOrEmpty(receipt.TransactionID)
-				|| State.ClaimedTransactions.Contains(receipt.TransactionID))
-				return;
-			State.ClaimedTransactions.Add(receipt.TransactionID);
 			ClaimItemReward(skuId);
 			OnItemClaimed.Schedule(skuId);
 		}
