@@ -2,16 +2,16 @@ using UnityEngine;
 
 namespace DesertWars
 {
-	/// <summary>Push notifications: a notification is only written as a log line.</summary>
-	public class AndroidNotifications
-	{
-		public bool NotificationsEnabled { get; set; } = true;
+    /// <summary>Push notifications: a notification is only written as a log line.</summary>
+    public class AndroidNotifications
+    {
+        public bool NotificationsEnabled { get; set; } = true;
 
-		public void SendNotification(string title, string text, int delay)
-		{
-			Debug.Log(NotificationsEnabled
-				? "Notification (in " + delay + "): " + title + " - " + text
-				: "Notifications are off, not sent: " + title);
-		}
-	}
+        public void SendNotification(string title, string text, int delay)
+        {
+            Debug.Log(NotificationsEnabled
+                ? "Notification (in " + delay + "): " + title + " - " + text
+                : "Notifications are off, not sent: " + title);
+        }
+    }
 }
