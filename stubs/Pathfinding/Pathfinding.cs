@@ -51,8 +51,6 @@ namespace Pathfinding
 			return _pending;
 		}
 
-		public bool IsDone() => _pending == null;
-
 		private void Update()
 		{
 			if (_pending == null)

@@ -155,11 +155,6 @@ public class PhotonStream
 	public bool isWriting { get; }
 	public bool isReading => !isWriting;
 
-	internal PhotonStream(bool write)
-	{
-		isWriting = write;
-	}
-
 	// As in PUN: a stream to read the values another client wrote (its ToArray).
 	public PhotonStream(bool write, object[] incomingData)
 	{

@@ -29,8 +29,6 @@ namespace UnityDI
 
 		public Container RegisterInstance<T>(T instance) => RegisterInstance(typeof(T), instance);
 
-		public bool IsRegistered(Type type) => _instances.ContainsKey(type);
-
 		public object Resolve(Type type) => _instances.TryGetValue(type, out var instance) ? instance : null;
 
 		public T Resolve<T>() => (T)Resolve(typeof(T));

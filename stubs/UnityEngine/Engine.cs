@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (the player loop): object life, messages by name, coroutines, Invoke, cloning, destroying, field filling.
+// Stand-in for the Unity engine (the player loop): object life, messages by name, coroutines, cloning, destroying, field filling.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,29 +16,12 @@ namespace UnityEngine
 
 		internal static readonly List<GameObject> Objects = new List<GameObject>();
 		internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
-		internal static readonly List<InvokeEntry> Invokes = new List<InvokeEntry>();
 		private static readonly List<(Object obj, double time)> _pendingDestroy = new List<(Object, double)>();
 		private static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
 		private static readonly Assembly _engineAssembly = typeof(Engine).Assembly;
 		internal static int PrefabDepth;
 		internal static int Suspend;
 		internal static string PendingScene;
-
-		internal sealed class InvokeEntry
-		{
-			internal readonly MonoBehaviour Owner;
-			internal readonly string Method;
-			internal double Time;
-			internal readonly float Repeat;
-
-			internal InvokeEntry(MonoBehaviour owner, string method, double time, float repeat)
-			{
-				Owner = owner;
-				Method = method;
-				Time = time;
-				Repeat = repeat;
-			}
-		}
 
 		// ---- messages by name ----
 
@@ -216,14 +199,14 @@ namespace UnityEngine
 
 		// ---- coroutines ----
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (owner._gameObject == null || !owner._gameObject.activeInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { Owner = owner, Routine = routine, MethodName = methodName };
+			var co = new Coroutine { Owner = owner, Routine = routine };
 			co.Stack.Push(routine);
 			Coroutines.Add(co);
 			Step(co);
@@ -363,7 +346,6 @@ namespace UnityEngine
 				Time.FixedTimeD = Time.TimeD;
 			}
 			RunMessage("Update");
-			RunInvokes();
 			RunCoroutines(false);
 			RunMessage("LateUpdate");
 			RunCoroutines(true);
@@ -458,7 +440,7 @@ namespace UnityEngine
 					any = true;
 					if (CallMessage(mb, "Start", null, out var result) && result is IEnumerator routine && mb._gameObject.activeInHierarchy)
 					{
-						StartCoroutine(mb, routine, "Start");
+						StartCoroutine(mb, routine);
 					}
 				}
 			}
@@ -472,34 +454,6 @@ namespace UnityEngine
 				if (mb._started && mb._enabledState && !mb._destroyed)
 				{
 					CallMessage(mb, message);
-				}
-			}
-		}
-
-		private static void RunInvokes()
-		{
-			foreach (var entry in Invokes.ToArray())
-			{
-				if (!Invokes.Contains(entry) || Time.TimeD < entry.Time - TimeEpsilon)
-				{
-					continue;
-				}
-				if (entry.Owner._destroyed)
-				{
-					Invokes.Remove(entry);
-					continue;
-				}
-				if (entry.Repeat > 0f)
-				{
-					entry.Time += entry.Repeat;
-				}
-				else
-				{
-					Invokes.Remove(entry);
-				}
-				if (!CallMessage(entry.Owner, entry.Method))
-				{
-					Debug.LogError("Trying to Invoke method: " + entry.Owner.GetType().Name + "." + entry.Method + " couldn't be called.");
 				}
 			}
 		}
@@ -579,7 +533,6 @@ namespace UnityEngine
 			if (c is MonoBehaviour mb)
 			{
 				StopCoroutines(co => co.Owner == mb);
-				Invokes.RemoveAll(i => i.Owner == mb);
 				if (mb._awoken && !mb._destroyed)
 				{
 					CallMessage(mb, "OnDestroy");

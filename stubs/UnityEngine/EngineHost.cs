@@ -71,7 +71,6 @@ namespace UnityEngine
 		public static void PressKey(string keyName, int frames = 1) => PressKey(Input.ParseKey(keyName), frames);
 
 		public static void SetAxis(string axisName, float value) => Input.SetAxis(axisName, value);
-		public static void SetMousePosition(Vector3 position) => Input.mousePosition = position;
 
 		// Scene root objects, in creation order.
 		public static List<GameObject> GetRootObjects(bool activeOnly = true)

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (scripts): MonoBehaviour, coroutines and their yield instructions, Invoke, Time.
+// Stand-in for the Unity engine (scripts): MonoBehaviour, coroutines and their yield instructions, Time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,44 +11,18 @@ namespace UnityEngine
 		[NonSerialized] internal bool _started;
 		[NonSerialized] internal bool _enabledState;
 
-		public bool useGUILayout { get; set; } = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null)
 			{
 				throw new NullReferenceException("routine is null");
 			}
-			return Engine.StartCoroutine(this, routine, null);
-		}
-
-		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			var method = Engine.FindMethod(GetType(), methodName);
-			if (method == null || !typeof(IEnumerator).IsAssignableFrom(method.ReturnType))
-			{
-				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-				return null;
-			}
-			var routine = (IEnumerator)method.Invoke(this, method.GetParameters().Length == 0 ? null : new[] { value });
-			return Engine.StartCoroutine(this, routine, methodName);
+			return Engine.StartCoroutine(this, routine);
 		}
 
 		public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(c => c == routine && c.Owner == this);
 		public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(c => c.Owner == this && c.Routine == routine);
-		public void StopCoroutine(string methodName) => Engine.StopCoroutines(c => c.Owner == this && c.MethodName == methodName);
 		public void StopAllCoroutines() => Engine.StopCoroutines(c => c.Owner == this);
-
-		public void Invoke(string methodName, float time) => Engine.Invokes.Add(new Engine.InvokeEntry(this, methodName, Time.TimeD + time, -1f));
-		public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.Invokes.Add(new Engine.InvokeEntry(this, methodName, Time.TimeD + time, repeatRate));
-		public void CancelInvoke() => Engine.Invokes.RemoveAll(i => i.Owner == this);
-		public void CancelInvoke(string methodName) => Engine.Invokes.RemoveAll(i => i.Owner == this && i.Method == methodName);
-		public bool IsInvoking() => Engine.Invokes.Exists(i => i.Owner == this);
-		public bool IsInvoking(string methodName) => Engine.Invokes.Exists(i => i.Owner == this && i.Method == methodName);
-
-		public static void print(object message) => Debug.Log(message);
 	}
 
 	public class YieldInstruction
@@ -59,7 +33,6 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour Owner;
 		internal IEnumerator Routine;
-		internal string MethodName;
 		internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
 		internal bool Done;
 		internal int WaitFrame;
@@ -86,10 +59,6 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -112,30 +81,6 @@ namespace UnityEngine
 		public override bool keepWaiting => Time.RealtimeD < _until - Engine.TimeEpsilon;
 	}
 
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		private readonly Func<bool> _predicate;
-
-		public WaitUntil(Func<bool> predicate)
-		{
-			_predicate = predicate;
-		}
-
-		public override bool keepWaiting => !_predicate();
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		private readonly Func<bool> _predicate;
-
-		public WaitWhile(Func<bool> predicate)
-		{
-			_predicate = predicate;
-		}
-
-		public override bool keepWaiting => _predicate();
-	}
-
 	// Time moves by a fixed step per frame (EngineHost.FrameStep), never by the wall clock.
 	public static class Time
 	{
@@ -156,10 +101,7 @@ namespace UnityEngine
 		public static float unscaledTime => (float)UnscaledTimeD;
 		public static float unscaledDeltaTime => UnscaledDeltaTime;
 		public static float fixedTime => (float)FixedTimeD;
-		public static float fixedUnscaledDeltaTime => _fixedDeltaTime;
 		public static float realtimeSinceStartup => (float)RealtimeD;
-		public static float timeSinceLevelLoad => (float)(TimeD - LevelLoadTimeD);
-		public static float smoothDeltaTime => DeltaTime;
 		public static int frameCount => FrameCount;
 
 		public static float timeScale

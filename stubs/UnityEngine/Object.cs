@@ -7,15 +7,7 @@ namespace UnityEngine
 {
 	public enum HideFlags
 	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
-		HideAndDontSave = 61
+		DontSave = 52
 	}
 
 	public enum SendMessageOptions
@@ -26,7 +18,6 @@ namespace UnityEngine
 
 	public enum Space
 	{
-		World = 0,
 		Self = 1
 	}
 
@@ -53,8 +44,6 @@ namespace UnityEngine
 			get => _hideFlags;
 			set => _hideFlags = value;
 		}
-
-		public int GetInstanceID() => _id;
 
 		public override string ToString() => _name + " (" + GetType().FullName + ")";
 		public override int GetHashCode() => _id;
@@ -95,17 +84,13 @@ namespace UnityEngine
 		public static Object Instantiate(Object original, Transform parent) => Engine.Clone(original, parent, false, false, default, default);
 		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Engine.Clone(original, parent, instantiateInWorldSpace, false, default, default);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, null, true, true, position, rotation);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Engine.Clone(original, parent, true, true, position, rotation);
 		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
 		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
 
 		public static void Destroy(Object obj) => Engine.Destroy(obj, 0f);
-		public static void Destroy(Object obj, float t) => Engine.Destroy(obj, t);
 		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.DestroyNow(obj);
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -156,19 +141,10 @@ namespace UnityEngine
 			}
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (var type in components)
-			{
-				AddComponent(type);
-			}
-		}
-
 		public GameObject gameObject => this;
 		public Transform transform => _transform;
 		public bool activeSelf => _activeSelf;
 		public bool activeInHierarchy => _activeSelf && !_destroyed && (_transform._parent == null || _transform._parent._gameObject.activeInHierarchy);
-		public bool isStatic { get; set; }
 
 		public string tag
 		{
@@ -298,8 +274,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public Component[] GetComponents(Type type) => Array.FindAll(GetComponents<Component>(), type.IsInstanceOfType);
-
 		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
 		public T GetComponentInChildren<T>(bool includeInactive)
@@ -318,12 +292,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
-		{
-			result.Clear();
-			Collect(result, includeInactive, false);
-		}
-
 		public T GetComponentInParent<T>()
 		{
 			for (var t = _transform; t != null; t = t._parent)
@@ -338,19 +306,6 @@ namespace UnityEngine
 				}
 			}
 			return default;
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			var list = new List<T>();
-			for (var t = _transform; t != null; t = t._parent)
-			{
-				if (includeInactive || t._gameObject.activeInHierarchy || _isAsset)
-				{
-					t._gameObject.Collect(list, true, true);
-				}
-			}
-			return list.ToArray();
 		}
 
 		internal void Collect<T>(List<T> list, bool includeInactive, bool selfOnly, bool firstOnly = false)
@@ -384,20 +339,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			if (Engine.SendMessage(this, methodName, value) == 0 && options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-			}
-		}
-
-		public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
 		public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
 
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
@@ -482,32 +423,13 @@ namespace UnityEngine
 			}
 		}
 
-		public string tag
-		{
-			get => _gameObject.tag;
-			set => _gameObject.tag = value;
-		}
-
-		public bool CompareTag(string tag) => _gameObject.CompareTag(tag);
 		public T GetComponent<T>() => _gameObject.GetComponent<T>();
-		public Component GetComponent(Type type) => _gameObject.GetComponent(type);
 		public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
-		public Component[] GetComponents(Type type) => _gameObject.GetComponents(type);
 		public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>(false);
 		public T GetComponentInChildren<T>(bool includeInactive) => _gameObject.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>() => _gameObject.GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => _gameObject.GetComponentsInChildren<T>(includeInactive);
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) => _gameObject.GetComponentsInChildren(includeInactive, result);
 		public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) => _gameObject.GetComponentsInParent<T>(includeInactive);
-		public void SendMessage(string methodName) => _gameObject.SendMessage(methodName);
-		public void SendMessage(string methodName, object value) => _gameObject.SendMessage(methodName, value);
-		public void SendMessage(string methodName, SendMessageOptions options) => _gameObject.SendMessage(methodName, options);
-		public void SendMessage(string methodName, object value, SendMessageOptions options) => _gameObject.SendMessage(methodName, value, options);
-		public void BroadcastMessage(string methodName) => _gameObject.BroadcastMessage(methodName);
-		public void BroadcastMessage(string methodName, object parameter) => _gameObject.BroadcastMessage(methodName, parameter);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => _gameObject.BroadcastMessage(methodName, options);
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => _gameObject.BroadcastMessage(methodName, parameter, options);
 	}
 
 	public class Transform : Component, IEnumerable
@@ -578,12 +500,6 @@ namespace UnityEngine
 			set => rotation = Quaternion.FromToRotation(Vector3.up, value);
 		}
 
-		public Vector3 right
-		{
-			get => rotation * Vector3.right;
-			set => rotation = Quaternion.FromToRotation(Vector3.right, value);
-		}
-
 		public Matrix4x4 localToWorldMatrix
 		{
 			get
@@ -600,7 +516,6 @@ namespace UnityEngine
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
 		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 		public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
-		public Vector3 InverseTransformVector(Vector3 v) => worldToLocalMatrix.MultiplyVector(v);
 
 		public Transform parent
 		{
@@ -688,15 +603,6 @@ namespace UnityEngine
 			return false;
 		}
 
-		public void DetachChildren()
-		{
-			foreach (var child in _children.ToArray())
-			{
-				child.SetParent(null, true);
-			}
-		}
-
-		public int GetSiblingIndex() => _parent == null ? 0 : _parent._children.IndexOf(this);
 		public void SetAsFirstSibling() => SetSiblingIndex(0);
 		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
@@ -711,10 +617,7 @@ namespace UnityEngine
 			list.Insert(Mathf.Clamp(index, 0, list.Count), this);
 		}
 
-		public void Translate(Vector3 translation) => Translate(translation, Space.Self);
-		public void Translate(Vector3 translation, Space relativeTo) => position += relativeTo == Space.World ? translation : TransformDirection(translation);
 		public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
-		public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
 
 		public void Rotate(Vector3 eulers, Space relativeTo)
 		{
@@ -729,29 +632,7 @@ namespace UnityEngine
 			}
 		}
 
-		public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
-
-		public void Rotate(Vector3 axis, float angle, Space relativeTo)
-		{
-			if (relativeTo == Space.Self)
-			{
-				_localRotation = _localRotation * Quaternion.AngleAxis(angle, axis);
-			}
-			else
-			{
-				rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-			}
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			var q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-
 		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-		public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
 
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
@@ -769,8 +650,7 @@ namespace UnityEngine
 	{
 		public enum Axis
 		{
-			Horizontal = 0,
-			Vertical = 1
+			Horizontal = 0
 		}
 
 		private Vector2 _anchorMin = new Vector2(0.5f, 0.5f);
@@ -789,12 +669,6 @@ namespace UnityEngine
 			set => _localPosition = new Vector3(value.x, value.y, _localPosition.z);
 		}
 
-		public Vector3 anchoredPosition3D
-		{
-			get => _localPosition;
-			set => _localPosition = value;
-		}
-
 		public Vector2 offsetMin
 		{
 			get => anchoredPosition - Vector2.Scale(_sizeDelta, _pivot);
@@ -803,17 +677,6 @@ namespace UnityEngine
 				var offset = value - offsetMin;
 				_sizeDelta -= offset;
 				anchoredPosition += Vector2.Scale(offset, Vector2.one - _pivot);
-			}
-		}
-
-		public Vector2 offsetMax
-		{
-			get => anchoredPosition + Vector2.Scale(_sizeDelta, Vector2.one - _pivot);
-			set
-			{
-				var offset = value - offsetMax;
-				_sizeDelta += offset;
-				anchoredPosition += Vector2.Scale(offset, _pivot);
 			}
 		}
 
@@ -834,15 +697,6 @@ namespace UnityEngine
 			var d = _sizeDelta;
 			d[i] = size - ParentSize[i] * (_anchorMax[i] - _anchorMin[i]);
 			_sizeDelta = d;
-		}
-
-		public void GetWorldCorners(Vector3[] corners)
-		{
-			var r = rect;
-			corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin));
-			corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
-			corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
-			corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
 		}
 	}
 
@@ -880,8 +734,6 @@ namespace UnityEngine
 
 	public class ScriptableObject : Object
 	{
-		public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			var so = (ScriptableObject)Activator.CreateInstance(type, true);
@@ -971,16 +823,6 @@ namespace UnityEngine
 		public RequireComponent(Type requiredComponent)
 		{
 			m_Type0 = requiredComponent;
-		}
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent)
-		{
-			m_Type1 = requiredComponent2;
-		}
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2)
-		{
-			m_Type2 = requiredComponent3;
 		}
 	}
 }

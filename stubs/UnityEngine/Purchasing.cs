@@ -16,33 +16,28 @@ namespace UnityEngine.Purchasing
 	public enum ProductType
 	{
 		Consumable,
-		NonConsumable,
 		Subscription
 	}
 
 	public enum InitializationFailureReason
 	{
-		PurchasingUnavailable,
 		NoProductsAvailable
 	}
 
 	public enum PurchaseFailureReason
 	{
-		ProductUnavailable,
-		Unknown
+		ProductUnavailable
 	}
 
 	public enum PurchaseProcessingResult
 	{
-		Complete,
-		Pending
+		Complete
 	}
 
 	public enum Result
 	{
 		True,
-		False,
-		Unsupported
+		False
 	}
 
 	public class ProductDefinition

@@ -5,11 +5,11 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, RG16 = 25 }
-	public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
+	public enum FilterMode { Point = 0, Bilinear = 1 }
+	public enum RenderTextureFormat { Default = 7, RG16 = 25 }
+	public enum MeshTopology { Triangles = 0 }
 	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-	public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
+	public enum QueryTriggerInteraction { Ignore = 1 }
 
 	public sealed class Sprite : Object
 	{
@@ -60,7 +60,6 @@ namespace UnityEngine
 
 		public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) => new RenderTexture(width, height, depthBuffer, format);
 		public static void ReleaseTemporary(RenderTexture temp) { }
-		public void Release() { }
 	}
 
 	public class Shader : Object
@@ -117,15 +116,8 @@ namespace UnityEngine
 			set => SetColor("_Color", value);
 		}
 
-		public Texture mainTexture
-		{
-			get => _values.TryGetValue("_MainTex", out var v) ? v as Texture : null;
-			set => SetTexture("_MainTex", value);
-		}
-
 		public Color GetColor(string name) => _values.TryGetValue(name, out var v) && v is Color c ? c : Color.white;
 		public void SetColor(string name, Color value) => _values[name] = value;
-		public float GetFloat(string name) => _values.TryGetValue(name, out var v) && v is float f ? f : 0f;
 		public void SetFloat(string name, float value) => _values[name] = value;
 		public void SetFloat(int nameID, float value) => _values["#" + nameID] = value;
 		public void SetTexture(string name, Texture value) => _values[name] = value;
@@ -232,22 +224,11 @@ namespace UnityEngine
 	{
 	}
 
-	public class LineRenderer : Renderer
-	{
-		private Vector3[] _positions = new Vector3[0];
-
-		public int positionCount { get => _positions.Length; set => Array.Resize(ref _positions, value); }
-		public void SetPosition(int index, Vector3 position) => _positions[index] = position;
-		public Vector3 GetPosition(int index) => _positions[index];
-	}
-
 	public class Camera : Behaviour
 	{
 		public delegate void CameraCallback(Camera cam);
 
 		public static CameraCallback onPreRender;
-		public static CameraCallback onPreCull;
-		public static CameraCallback onPostRender;
 
 		private float _aspect = -1f;
 		private Matrix4x4? _projection;
@@ -260,7 +241,6 @@ namespace UnityEngine
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
 		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 		public RenderTexture targetTexture { get; set; }
@@ -300,8 +280,6 @@ namespace UnityEngine
 			set => _aspect = value;
 		}
 
-		public void ResetAspect() => _aspect = -1f;
-
 		public Matrix4x4 projectionMatrix
 		{
 			get
@@ -319,16 +297,12 @@ namespace UnityEngine
 			set => _projection = value;
 		}
 
-		public void ResetProjectionMatrix() => _projection = null;
-
 		// Camera space looks down -z, as in Unity.
 		public Matrix4x4 worldToCameraMatrix
 		{
 			get => _worldToCamera ?? Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
 			set => _worldToCamera = value;
 		}
-
-		public void ResetWorldToCameraMatrix() => _worldToCamera = null;
 
 		public Vector3 WorldToViewportPoint(Vector3 position)
 		{
@@ -346,7 +320,6 @@ namespace UnityEngine
 		}
 
 		public void AddCommandBuffer(CameraEvent evt, CommandBuffer buffer) => _buffers.Add(buffer);
-		public void RemoveCommandBuffer(CameraEvent evt, CommandBuffer buffer) => _buffers.Remove(buffer);
 		public void RemoveAllCommandBuffers() => _buffers.Clear();
 		public void Render() { }
 	}
@@ -392,14 +365,6 @@ namespace UnityEngine
 		}
 
 		public Keyframe[] keys { get; set; }
-
-		public int length => keys.Length;
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float tangent = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
 
 		public float Evaluate(float time)
 		{
@@ -482,7 +447,6 @@ namespace UnityEngine
 		{
 			internal ParticleSystem _ps;
 
-			public bool enabled { get => _ps._emissionEnabled; set => _ps._emissionEnabled = value; }
 			public MinMaxCurve rateOverTime { get => _ps._rateOverTime; set => _ps._rateOverTime = value; }
 		}
 
@@ -504,7 +468,6 @@ namespace UnityEngine
 		internal MinMaxCurve _startSize = 1f;
 		internal MinMaxCurve _startSpeed = 5f;
 		internal MinMaxGradient _startColor = Color.white;
-		internal bool _emissionEnabled = true;
 		internal MinMaxCurve _rateOverTime = 10f;
 		internal bool _colorOverLifetimeEnabled;
 		internal MinMaxGradient _colorOverLifetime = Color.white;
@@ -579,7 +542,6 @@ namespace UnityEngine
 
 		public bool enabled { get => _enabled; set => _enabled = value; }
 		public bool isTrigger { get; set; }
-		public PhysicMaterial sharedMaterial { get; set; }
 		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 	}
 
@@ -615,8 +577,6 @@ namespace UnityEngine
 		public Vector3 velocity { get; set; }
 		public Vector3 angularVelocity { get; set; }
 		public float mass { get => _mass; set => _mass = Mathf.Max(1E-07f, value); }
-		public float drag { get; set; }
-		public float angularDrag { get; set; } = 0.05f;
 		public bool isKinematic { get; set; }
 		public bool useGravity { get; set; } = true;
 
@@ -636,8 +596,6 @@ namespace UnityEngine
 				default: return force;
 			}
 		}
-
-		public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
 
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
@@ -685,7 +643,6 @@ namespace UnityEngine
 	public static class Physics
 	{
 		public const int AllLayers = -1;
-		public const int DefaultRaycastLayers = -5;
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
 		{
@@ -713,17 +670,12 @@ namespace UnityEngine.Rendering
 {
 	public enum CameraEvent
 	{
-		BeforeDepthTexture = 0,
-		AfterDepthTexture = 1,
-		BeforeForwardOpaque = 4,
-		AfterForwardOpaque = 5
+		BeforeForwardOpaque = 4
 	}
 
 	public class CommandBuffer : IDisposable
 	{
-		public string name { get; set; }
 		public void DrawRenderer(Renderer renderer, Material material) { }
-		public void Clear() { }
 		public void Dispose() { }
 	}
 }

@@ -11,16 +11,10 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) => Write("", message);
-		public static void Log(object message, Object context) => Write("", message);
 		public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
 		public static void LogWarning(object message) => Write("[Warning] ", message);
-		public static void LogWarning(object message, Object context) => Write("[Warning] ", message);
-		public static void LogWarningFormat(string format, params object[] args) => Write("[Warning] ", string.Format(format, args));
 		public static void LogError(object message) => Write("[Error] ", message);
-		public static void LogError(object message, Object context) => Write("[Error] ", message);
-		public static void LogErrorFormat(string format, params object[] args) => Write("[Error] ", string.Format(format, args));
 		public static void LogException(Exception exception) => Write("[Exception] ", Describe(exception));
-		public static void LogException(Exception exception, Object context) => LogException(exception);
 
 		// The exception and its stack, without the reflection frames of the message call.
 		private static string Describe(Exception e)
@@ -50,10 +44,7 @@ namespace UnityEngine
 
 	public enum SystemLanguage
 	{
-		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French,
-		German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese,
-		Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified,
-		ChineseTraditional, Unknown
+		Catalan, Chinese, English, French, German, Japanese, Korean, Portuguese, Russian, Spanish, ChineseSimplified, ChineseTraditional
 	}
 
 	public static class Application
@@ -64,8 +55,6 @@ namespace UnityEngine
 		public static string persistentDataPath => PersistentDataPath;
 		public static string dataPath => DataPath;
 		public static SystemLanguage systemLanguage => EngineHost.SystemLanguage;
-		public static bool isPlaying => true;
-		public static bool isEditor => false;
 
 		public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
 
@@ -98,9 +87,6 @@ namespace UnityEngine
 
 		public int value { get => _mask; set => _mask = value; }
 
-		public static implicit operator int(LayerMask mask) => mask._mask;
-		public static implicit operator LayerMask(int intVal) => new LayerMask { _mask = intVal };
-
 		// A name the project would have defined gets the next free layer, so lookups stay consistent.
 		public static int NameToLayer(string layerName)
 		{
@@ -111,22 +97,6 @@ namespace UnityEngine
 				i = _layers.Count - 1;
 			}
 			return i;
-		}
-
-		public static string LayerToName(int layer) => layer >= 0 && layer < _layers.Count ? _layers[layer] : "";
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (var n in layerNames)
-			{
-				int l = NameToLayer(n);
-				if (l >= 0)
-				{
-					mask |= 1 << l;
-				}
-			}
-			return mask;
 		}
 	}
 
@@ -164,10 +134,8 @@ namespace UnityEngine
 		public static int GetInt(string key, int defaultValue) => Data.Ints.TryGetValue(key, out var v) ? v : defaultValue;
 		public static float GetFloat(string key) => GetFloat(key, 0f);
 		public static float GetFloat(string key, float defaultValue) => Data.Floats.TryGetValue(key, out var v) ? v : defaultValue;
-		public static string GetString(string key) => GetString(key, "");
 		public static string GetString(string key, string defaultValue) => Data.Strings.TryGetValue(key, out var v) ? v : defaultValue;
 		public static bool HasKey(string key) => Data.Ints.ContainsKey(key) || Data.Floats.ContainsKey(key) || Data.Strings.ContainsKey(key);
-		public static void DeleteKey(string key) { Remove(key); Save(); }
 
 		public static void DeleteAll()
 		{
@@ -207,8 +175,6 @@ namespace UnityEngine
 		{
 			_bytes = bytes;
 		}
-
-		public byte[] bytes => (byte[])_bytes.Clone();
 
 		public string text
 		{
@@ -321,21 +287,12 @@ namespace UnityEngine
 		private static Dictionary<string, KeyCode> _names;
 
 		public static Vector3 mousePosition { get; internal set; }
-		public static int touchCount => 0;
-		public static bool anyKey => _current.Count > 0;
-		public static bool anyKeyDown => _current.Exists(k => !_previous.Contains(k));
 
 		public static bool GetKey(KeyCode key) => _current.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => _current.Contains(key) && !_previous.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => !_current.Contains(key) && _previous.Contains(key);
-		public static bool GetKey(string name) => GetKey(ParseKey(name));
-		public static bool GetKeyDown(string name) => GetKeyDown(ParseKey(name));
-		public static bool GetKeyUp(string name) => GetKeyUp(ParseKey(name));
 		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 		public static float GetAxis(string axisName) => _axes.TryGetValue(axisName, out var v) ? v : 0f;
-		public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 
 		internal static void SetAxis(string name, float value) => _axes[name] = value;
 
@@ -392,29 +349,13 @@ namespace UnityEngine
 		{
 		}
 	}
-
-	internal static class HashSetExtensions
-	{
-		internal static bool Exists(this HashSet<KeyCode> set, Predicate<KeyCode> match)
-		{
-			foreach (var k in set)
-			{
-				if (match(k))
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-	}
 }
 
 namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode
 	{
-		Single = 0,
-		Additive = 1
+		Single = 0
 	}
 
 	public struct Scene
@@ -424,8 +365,6 @@ namespace UnityEngine.SceneManagement
 
 		public string name => _name;
 		public int buildIndex => _buildIndex;
-		public bool isLoaded => _name != null;
-		public bool IsValid() => _name != null;
 	}
 
 	public static class SceneManager
@@ -436,11 +375,9 @@ namespace UnityEngine.SceneManagement
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
 		public static Scene GetActiveScene() => _active;
-		public static int sceneCountInBuildSettings => Scenes.Count;
 
 		// As in Unity, the load happens at the end of the current frame.
 		public static void LoadScene(string sceneName) => Engine.PendingScene = sceneName;
-		public static void LoadScene(int sceneBuildIndex) => Engine.PendingScene = sceneBuildIndex >= 0 && sceneBuildIndex < Scenes.Count ? Scenes[sceneBuildIndex].name : "#" + sceneBuildIndex;
 
 		internal static void LoadNow(string sceneName)
 		{

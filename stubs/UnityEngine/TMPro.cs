@@ -14,13 +14,10 @@ namespace TMPro
 
 		public virtual string text { get => _text; set => _text = value ?? ""; }
 		public Material fontSharedMaterial { get; set; }
-		public float fontSize { get; set; } = 36f;
 
 		public void SetText(string text) => this.text = text;
 		public void SetText(StringBuilder text) => this.text = text?.ToString();
-		public void SetText(string text, float arg0) => this.text = Format(text, arg0, 0f, 0f);
 		public void SetText(string text, float arg0, float arg1) => this.text = Format(text, arg0, arg1, 0f);
-		public void SetText(string text, float arg0, float arg1, float arg2) => this.text = Format(text, arg0, arg1, arg2);
 
 		// TMP's own format: {i} or {i:d} where d is the number of decimals.
 		private static string Format(string format, float a0, float a1, float a2)
@@ -55,11 +52,6 @@ namespace TMPro
 		public delegate char OnValidateInput(string text, int charIndex, char addedChar);
 
 		[Serializable]
-		public class SubmitEvent : UnityEvent<string>
-		{
-		}
-
-		[Serializable]
 		public class OnChangeEvent : UnityEvent<string>
 		{
 		}
@@ -67,7 +59,6 @@ namespace TMPro
 		private string _text = "";
 
 		public OnValidateInput onValidateInput { get; set; }
-		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 
 		// As in Unity, a validator sees the new text one character at a time; a '\0' it returns is dropped.

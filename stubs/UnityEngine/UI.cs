@@ -16,14 +16,12 @@ namespace UnityEngine.Events
 		[NonSerialized] internal readonly List<Delegate> _calls = new List<Delegate>();
 
 		public void RemoveAllListeners() => _calls.Clear();
-		public int GetPersistentEventCount() => 0;
 	}
 
 	[Serializable]
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) => _calls.Add(call);
-		public void RemoveListener(UnityAction call) => _calls.Remove(call);
 
 		public void Invoke()
 		{
@@ -38,7 +36,6 @@ namespace UnityEngine.Events
 	public abstract class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) => _calls.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => _calls.Remove(call);
 
 		public void Invoke(T0 arg0)
 		{
@@ -76,9 +73,6 @@ namespace UnityEngine.EventSystems
 		public BaseEventData(EventSystem eventSystem)
 		{
 		}
-
-		public bool used { get; private set; }
-		public void Use() => used = true;
 	}
 
 	public class PointerEventData : BaseEventData
@@ -87,8 +81,6 @@ namespace UnityEngine.EventSystems
 		{
 		}
 
-		public Vector2 position { get; set; }
-		public int clickCount { get; set; } = 1;
 		public GameObject pointerPress { get; set; }
 	}
 
@@ -106,7 +98,6 @@ namespace UnityEngine
 		public float alpha { get => _alpha; set => _alpha = Mathf.Clamp01(value); }
 		public bool interactable { get; set; } = true;
 		public bool blocksRaycasts { get; set; } = true;
-		public bool ignoreParentGroups { get; set; }
 	}
 }
 
@@ -123,12 +114,10 @@ namespace UnityEngine.UI
 		public virtual Color color { get => _color; set => _color = value; }
 		public virtual Material defaultMaterial => _defaultMaterial ?? (_defaultMaterial = new Material((Shader)null) { name = "Default UI Material" });
 		public virtual Material material { get => _material ?? defaultMaterial; set => _material = value; }
-		public bool raycastTarget { get; set; } = true;
 	}
 
 	public abstract class MaskableGraphic : Graphic
 	{
-		public bool maskable { get; set; } = true;
 	}
 
 	public class Image : MaskableGraphic
@@ -137,9 +126,7 @@ namespace UnityEngine.UI
 		private float _fillAmount = 1f;
 
 		public Sprite sprite { get => _sprite; set => _sprite = value; }
-		public Sprite overrideSprite { get => _sprite; set => _sprite = value; }
 		public float fillAmount { get => _fillAmount; set => _fillAmount = Mathf.Clamp01(value); }
-		public bool preserveAspect { get; set; }
 	}
 
 	public class Text : MaskableGraphic
@@ -147,7 +134,6 @@ namespace UnityEngine.UI
 		private string _text = "";
 
 		public virtual string text { get => _text; set => _text = value ?? ""; }
-		public int fontSize { get; set; } = 14;
 	}
 
 	[RequireComponent(typeof(RectTransform))]
@@ -217,8 +203,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public void SetIsOnWithoutNotify(bool value) => _isOn = value;
-
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
 			if (IsActive() && IsInteractable())
@@ -240,7 +224,6 @@ namespace UnityEngine.UI
 		private float _value;
 		private SliderEvent _onValueChanged = new SliderEvent();
 
-		public SliderEvent onValueChanged { get => _onValueChanged; set => _onValueChanged = value; }
 		public bool wholeNumbers { get; set; }
 		public float minValue { get => _minValue; set { _minValue = value; Set(_value, false); } }
 		public float maxValue { get => _maxValue; set { _maxValue = value; Set(_value, false); } }
@@ -251,8 +234,6 @@ namespace UnityEngine.UI
 			get => Mathf.Approximately(_minValue, _maxValue) ? 0f : Mathf.InverseLerp(_minValue, _maxValue, _value);
 			set => this.value = Mathf.Lerp(_minValue, _maxValue, value);
 		}
-
-		public void SetValueWithoutNotify(float input) => Set(input, false);
 
 		private void Set(float input, bool notify)
 		{
@@ -277,7 +258,6 @@ namespace UnityEngine.UI
 		private float _value;
 
 		public float value { get => _value; set => _value = Mathf.Clamp01(value); }
-		public float size { get; set; } = 0.2f;
 	}
 
 	public class ScrollRect : UIBehaviour
@@ -285,10 +265,6 @@ namespace UnityEngine.UI
 		public RectTransform content { get; set; }
 		public RectTransform viewport { get; set; }
 		public Scrollbar horizontalScrollbar { get; set; }
-		public Scrollbar verticalScrollbar { get; set; }
-		public bool horizontal { get; set; } = true;
-		public bool vertical { get; set; } = true;
-		public Vector2 velocity { get; set; }
 		public float horizontalNormalizedPosition { get; set; }
 		public float verticalNormalizedPosition { get; set; }
 
@@ -301,13 +277,10 @@ namespace UnityEngine.UI
 				verticalNormalizedPosition = value.y;
 			}
 		}
-
-		public void StopMovement() => velocity = Vector2.zero;
 	}
 
 	public class Mask : UIBehaviour
 	{
-		public bool showMaskGraphic { get; set; } = true;
 	}
 
 	public class GraphicRaycaster : BaseRaycaster
@@ -318,7 +291,6 @@ namespace UnityEngine.UI
 	public abstract class LayoutGroup : UIBehaviour
 	{
 		public RectOffset padding { get; set; } = new RectOffset();
-		public virtual void CalculateLayoutInputHorizontal() { }
 		public virtual void CalculateLayoutInputVertical() { }
 	}
 
@@ -328,10 +300,6 @@ namespace UnityEngine.UI
 	}
 
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-	{
-	}
-
-	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
 	{
 	}
 
@@ -351,13 +319,7 @@ namespace UnityEngine.UI
 			{
 			}
 
-			public OptionData(string text)
-			{
-				this.text = text;
-			}
-
 			public string text { get; set; }
-			public Sprite image { get; set; }
 		}
 
 		[Serializable]
@@ -388,9 +350,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public void AddOptions(List<string> options) => options.ForEach(o => _options.Add(new OptionData(o)));
-		public void ClearOptions() => _options.Clear();
-
 		public void RefreshShownValue()
 		{
 			if (captionText != null)
@@ -403,18 +362,12 @@ namespace UnityEngine.UI
 	public class InputField : Selectable
 	{
 		[Serializable]
-		public class SubmitEvent : UnityEvent<string>
-		{
-		}
-
-		[Serializable]
 		public class OnChangeEvent : UnityEvent<string>
 		{
 		}
 
 		private string _text = "";
 
-		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 		public int characterLimit { get; set; }
 
