@@ -48,11 +48,13 @@ namespace DesertWars
 
         private string ItemName(string itemId)
         {
-            if (_definitions.CarDefDict.TryGetValue(itemId, out var carDef))
+            CarDef carDef;
+            if (_definitions.CarDefDict.TryGetValue(itemId, out carDef))
             {
                 return carDef.Name;
             }
-            return _definitions.WeaponDefDict.TryGetValue(itemId, out var weaponDef) ? weaponDef.Name : itemId;
+            WeaponDef weaponDef;
+            return _definitions.WeaponDefDict.TryGetValue(itemId, out weaponDef) ? weaponDef.Name : itemId;
         }
     }
 }

@@ -14,7 +14,10 @@ namespace DesertWars
         public void Login(bool interactive)
         {
             Debug.Log("Google Play Games: sign-in is not available, still signed out");
-            OnStateChanged?.Invoke();
+            if (OnStateChanged != null)
+            {
+                OnStateChanged();
+            }
         }
 
         public void Logout()

@@ -31,7 +31,8 @@ namespace DesertWars
 
         private void OnDestroy()
         {
-            if (_car != null && TargetMarkers.TryGetValue(_car, out var marker) && marker == this)
+            TargetMarker marker;
+            if (_car != null && TargetMarkers.TryGetValue(_car, out marker) && marker == this)
             {
                 TargetMarkers.Remove(_car);
             }

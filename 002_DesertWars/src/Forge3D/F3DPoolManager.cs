@@ -22,7 +22,8 @@ namespace Forge3D
 
         private void OnDestroy()
         {
-            if (Pools.TryGetValue(_poolName, out var pool) && pool != null && pool.gameObject == gameObject)
+            F3DPool pool;
+            if (Pools.TryGetValue(_poolName, out pool) && pool != null && pool.gameObject == gameObject)
             {
                 Pools.Remove(_poolName);
             }
@@ -37,7 +38,8 @@ namespace Forge3D
 
         public Transform Spawn(Transform prefab, Vector3 position, Quaternion rotation)
         {
-            if (!_free.TryGetValue(prefab, out var free))
+            List<Transform> free;
+            if (!_free.TryGetValue(prefab, out free))
             {
                 free = new List<Transform>();
                 _free[prefab] = free;

@@ -33,7 +33,14 @@ namespace DraviBex.SharedLogicBase
 
 		public void Unsubscribe(Action handler) => Handlers -= handler;
 
-		public void Schedule() => _caller.Add(() => Handlers?.Invoke());
+		public void Schedule()
+		{
+			_caller.Add(() =>
+			{
+				if (Handlers != null)
+					Handlers();
+			});
+		}
 	}
 
 	public class ScheduledAction<T>
@@ -47,7 +54,14 @@ namespace DraviBex.SharedLogicBase
 
 		public void Unsubscribe(Action<T> handler) => Handlers -= handler;
 
-		public void Schedule(T arg) => _caller.Add(() => Handlers?.Invoke(arg));
+		public void Schedule(T arg)
+		{
+			_caller.Add(() =>
+			{
+				if (Handlers != null)
+					Handlers(arg);
+			});
+		}
 	}
 
 	public class ScheduledAction<T1, T2>
@@ -61,6 +75,13 @@ namespace DraviBex.SharedLogicBase
 
 		public void Unsubscribe(Action<T1, T2> handler) => Handlers -= handler;
 
-		public void Schedule(T1 arg1, T2 arg2) => _caller.Add(() => Handlers?.Invoke(arg1, arg2));
+		public void Schedule(T1 arg1, T2 arg2)
+		{
+			_caller.Add(() =>
+			{
+				if (Handlers != null)
+					Handlers(arg1, arg2);
+			});
+		}
 	}
 }

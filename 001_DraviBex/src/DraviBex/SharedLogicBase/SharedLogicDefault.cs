@@ -56,12 +56,15 @@ namespace DraviBex.SharedLogicBase
 			foreach (var module in _modules)
 			{
 				_container.BuildUp(module);
-				(module as IDependent)?.OnInjected();
+				var dependent = module as IDependent;
+				if (dependent != null)
+					dependent.OnInjected();
 			}
 
 			foreach (var module in _modules.OrderBy(m => m.MakeDefaultStatePriority))
 			{
-				if (_profile.ModuleStates.TryGetValue(module.GetType().Name, out var data))
+				byte[] data;
+				if (_profile.ModuleStates.TryGetValue(module.GetType().Name, out data))
 					module.StateObject = MessagePackSerializer.Deserialize(module.StateType, data);
 				else
 					module.MakeDefaultState();

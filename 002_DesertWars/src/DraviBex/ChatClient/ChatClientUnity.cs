@@ -45,7 +45,10 @@ namespace DraviBex.ChatClient
 		private void Start()
 		{
 			Inited = true;
-			OnInit?.Invoke();
+			if (OnInit != null)
+			{
+				OnInit();
+			}
 		}
 
 		public void Init(string name, string host, int port)
@@ -77,7 +80,10 @@ namespace DraviBex.ChatClient
 			{
 				if (_writer == null || !_joined)
 				{
-					callback?.Invoke(false);
+					if (callback != null)
+					{
+						callback(false);
+					}
 					return;
 				}
 				id = ++_nextMessageId;
@@ -117,7 +123,10 @@ namespace DraviBex.ChatClient
 			{
 				Send("LEAVE", _channel);
 			}
-			_client?.Close();
+			if (_client != null)
+			{
+				_client.Close();
+			}
 		}
 
 		private void Run(TcpClient client, string channel, Guid guid)
@@ -131,7 +140,13 @@ namespace DraviBex.ChatClient
 					_writer = new StreamWriter(stream, new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
 				}
 				Await(1);
-				Post(() => OnConnected?.Invoke(), 1);
+				Post(() =>
+				{
+					if (OnConnected != null)
+					{
+						OnConnected();
+					}
+				}, 1);
 				Send("JOIN", channel, guid.ToString(), _name);
 				var reader = new StreamReader(stream, Encoding.UTF8);
 				string line;
@@ -140,7 +155,15 @@ namespace DraviBex.ChatClient
 					Receive(line.Split('\t'));
 				}
 			}
-			catch (Exception e) when (e is IOException || e is SocketException || e is ObjectDisposedException)
+			catch (IOException e)
+			{
+				_log.Warn("Chat connection to " + _host + ":" + _port + " ended: " + e.Message);
+			}
+			catch (SocketException e)
+			{
+				_log.Warn("Chat connection to " + _host + ":" + _port + " ended: " + e.Message);
+			}
+			catch (ObjectDisposedException e)
 			{
 				_log.Warn("Chat connection to " + _host + ":" + _port + " ended: " + e.Message);
 			}
@@ -150,7 +173,13 @@ namespace DraviBex.ChatClient
 				_joined = false;
 				foreach (var callback in _pendingSends.Values)
 				{
-					Post(() => callback?.Invoke(false));
+					Post(() =>
+					{
+						if (callback != null)
+						{
+							callback(false);
+						}
+					});
 				}
 				_pendingSends.Clear();
 			}
@@ -158,7 +187,13 @@ namespace DraviBex.ChatClient
 			{
 				_awaitedAnswers = 0;
 			}
-			Post(() => OnDisconnected?.Invoke());
+			Post(() =>
+			{
+				if (OnDisconnected != null)
+				{
+					OnDisconnected();
+				}
+			});
 		}
 
 		private void Receive(string[] fields)
@@ -174,20 +209,38 @@ namespace DraviBex.ChatClient
 					{
 						_joined = true;
 					}
-					Post(() => OnJoinChannel?.Invoke(fields[1]), 1);
+					Post(() =>
+					{
+						if (OnJoinChannel != null)
+						{
+							OnJoinChannel(fields[1]);
+						}
+					}, 1);
 					break;
 				case "LEFT":
 					lock (_pendingSends)
 					{
 						_joined = false;
 					}
-					Post(() => OnLeaveChannel?.Invoke(fields[1]));
+					Post(() =>
+					{
+						if (OnLeaveChannel != null)
+						{
+							OnLeaveChannel(fields[1]);
+						}
+					});
 					break;
 				case "ACK":
 					Complete(int.Parse(fields[1]), fields[2] == "true");
 					break;
 				case "MSG":
-					Post(() => OnReceiveMessage?.Invoke(fields[2], fields[3]));
+					Post(() =>
+					{
+						if (OnReceiveMessage != null)
+						{
+							OnReceiveMessage(fields[2], fields[3]);
+						}
+					});
 					break;
 				default:
 					_log.Warn("Unknown chat line " + fields[0]);
@@ -206,7 +259,13 @@ namespace DraviBex.ChatClient
 				}
 				_pendingSends.Remove(id);
 			}
-			Post(() => callback?.Invoke(ok), 1);
+			Post(() =>
+			{
+				if (callback != null)
+				{
+					callback(ok);
+				}
+			}, 1);
 		}
 
 		private bool Send(string command, params string[] fields)
@@ -227,7 +286,11 @@ namespace DraviBex.ChatClient
 					_writer.WriteLine(line.ToString());
 					return true;
 				}
-				catch (Exception e) when (e is IOException || e is ObjectDisposedException)
+				catch (IOException)
+				{
+					return false;
+				}
+				catch (ObjectDisposedException)
 				{
 					return false;
 				}

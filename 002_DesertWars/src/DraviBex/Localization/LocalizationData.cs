@@ -67,7 +67,8 @@ namespace DraviBex.Localization
 					return;
 				}
 				_currentLocale = locale;
-				_currentField = _localeFields.TryGetValue(locale, out var localeField) ? localeField : _defaultField;
+				FieldInfo localeField;
+				_currentField = _localeFields.TryGetValue(locale, out localeField) ? localeField : _defaultField;
 				if (OnChangeLocale != null)
 				{
 					OnChangeLocale();
@@ -99,7 +100,8 @@ namespace DraviBex.Localization
 
 		public string Get(string key)
 		{
-			if (!_texts.TryGetValue(key, out var def))
+			LocalizationDef def;
+			if (!_texts.TryGetValue(key, out def))
 			{
 				return key;
 			}

@@ -69,7 +69,7 @@ namespace DraviBex.PremiumShop
 		/// <summary>"amount currency", the amount scaled by multiplier; "- -" while the price is unknown.</summary>
 		public string GetPriceString(string id, decimal multiplier = 1)
 		{
-			var product = _controller?.products.WithID(id);
+			var product = _controller != null ? _controller.products.WithID(id) : null;
 			if (product == null || product.metadata == null)
 			{
 				return UnknownPrice;
@@ -110,7 +110,10 @@ namespace DraviBex.PremiumShop
 		{
 			_controller = controller;
 			UpdateSubscriptions();
-			OnProductsLoaded?.Invoke();
+			if (OnProductsLoaded != null)
+			{
+				OnProductsLoaded();
+			}
 		}
 
 		public void OnInitializeFailed(InitializationFailureReason error)
@@ -134,7 +137,7 @@ namespace DraviBex.PremiumShop
 
 		public void OnPurchaseFailed(Product product, PurchaseFailureReason reason)
 		{
-			Debug.Log("Purchaser: purchase of " + product?.definition.id + " failed: " + reason);
+			Debug.Log("Purchaser: purchase of " + (product != null ? product.definition.id : null) + " failed: " + reason);
 		}
 
 		private void UpdateSubscriptions()

@@ -62,7 +62,10 @@ namespace DraviBex.ServerClientUtils
 			{
 				Debug.Log("RequestQueue: " + pending.Name + " failed: " + response.Error);
 			}
-			pending.OnResponse?.Invoke(response.Success, response);
+			if (pending.OnResponse != null)
+			{
+				pending.OnResponse(response.Success, response);
+			}
 		}
 
 		private class PendingRequest
@@ -79,7 +82,10 @@ namespace DraviBex.ServerClientUtils
 
 		private void Update()
 		{
-			Queue?.SendNext();
+			if (Queue != null)
+			{
+				Queue.SendNext();
+			}
 		}
 	}
 }

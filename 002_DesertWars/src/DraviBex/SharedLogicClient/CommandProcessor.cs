@@ -28,8 +28,14 @@ namespace DraviBex.SharedLogicClient
 		{
 			var container = MessagePackSerializer.Deserialize<S.CommandContainer>(data);
 			var result = _sharedLogic.ProcessCommand<T>(container, _sharedTime.Now);
-			OnProfileChanged?.Invoke(_sharedLogic.Profile);
-			onResult?.Invoke(result);
+			if (OnProfileChanged != null)
+			{
+				OnProfileChanged(_sharedLogic.Profile);
+			}
+			if (onResult != null)
+			{
+				onResult(result);
+			}
 			return result;
 		}
 

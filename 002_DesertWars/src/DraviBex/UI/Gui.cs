@@ -251,7 +251,8 @@ namespace DraviBex.UI
 			{
 				return null;
 			}
-			if (_instances.TryGetValue(type, out var known) && known != null)
+			Component known;
+			if (_instances.TryGetValue(type, out known) && known != null)
 			{
 				return known;
 			}

@@ -17,7 +17,8 @@ namespace DraviBex.UI
 			{
 				return null;
 			}
-			if (!_sprites.TryGetValue(name, out var sprite) || sprite == null)
+			Sprite sprite;
+			if (!_sprites.TryGetValue(name, out sprite) || sprite == null)
 			{
 				sprite = new Sprite { name = name };
 				_sprites[name] = sprite;

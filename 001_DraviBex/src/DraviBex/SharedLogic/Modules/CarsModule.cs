@@ -98,7 +98,8 @@ namespace DraviBex.SharedLogic.Modules
 					MainWeaponUpgradeId = GetWeaponUpgradeId(carDef.DefaultMainWeapon)
 				});
 			}
-			State.ActiveCarId = State.Cars.FirstOrDefault()?.CarId;
+			var firstCar = State.Cars.FirstOrDefault();
+			State.ActiveCarId = firstCar != null ? firstCar.CarId : null;
 		}
 
 		public String ActiveCarId => State.ActiveCarId;
@@ -120,7 +121,11 @@ namespace DraviBex.SharedLogic.Modules
 
 		CarState GetCarState(String carId) => State.Cars.FirstOrDefault(c => c.CarId == carId);
 
-		String GetWeaponUpgradeId(String weaponId) => _weaponsModule.GetUpgrade(weaponId)?.Id;
+		String GetWeaponUpgradeId(String weaponId)
+		{
+			var upgrade = _weaponsModule.GetUpgrade(weaponId);
+			return upgrade != null ? upgrade.Id : null;
+		}
 
 		public Boolean IsCarUnlocked(String carId) => GetCarState(carId) != null;
 
@@ -129,8 +134,13 @@ namespace DraviBex.SharedLogic.Modules
 		/// <summary>
 		/// A locked car shows its default main weapon.
 		/// </summary>
-		public String GetMainWeaponIdbyCarId(String carId) =>
-			GetCarState(carId)?.MainWeaponId ?? _carDefsDict[carId].DefaultMainWeapon;
+		public String GetMainWeaponIdbyCarId(String carId)
+		{
+			var carState = GetCarState(carId);
+			if (carState != null && carState.MainWeaponId != null)
+				return carState.MainWeaponId;
+			return _carDefsDict[carId].DefaultMainWeapon;
+		}
 
 		internal void TryToInstallUpgrade(String carId, String upgradeId)
 		{
@@ -158,17 +168,19 @@ namespace DraviBex.SharedLogic.Modules
 			// Level 0 means locked cars in the game of this rarity, most owned tokens first.
 			if (upgradeLevel == 0)
 			{
-				return _carDefs.Where(c => c.IsInGame && c.Rarity == rarity && !IsCarUnlocked(c.Id))
+				var lockedCar = _carDefs.Where(c => c.IsInGame && c.Rarity == rarity && !IsCarUnlocked(c.Id))
 					.OrderByDescending(c => _moneyModule.Tokens(c.Id))
-					.FirstOrDefault()?.Id;
+					.FirstOrDefault();
+				return lockedCar != null ? lockedCar.Id : null;
 			}
 
 			// Otherwise cars at this exact level, fewest tokens still missing for the next level
 			// first.
-			return State.Cars.Where(c =>
+			var unlockedCar = State.Cars.Where(c =>
 					_carDefsDict[c.CarId].Rarity == rarity && _carUpgradeDefsDict[c.UpgradeId].Level == upgradeLevel)
 				.OrderBy(c => GetNextOrLastUpgrade(c.CarId).TokenPrice - _moneyModule.Tokens(c.CarId))
-				.FirstOrDefault()?.CarId;
+				.FirstOrDefault();
+			return unlockedCar != null ? unlockedCar.CarId : null;
 		}
 
 		/// <summary>
@@ -191,7 +203,7 @@ namespace DraviBex.SharedLogic.Modules
 		public CarUpgradeDef GetUpgrade(String carId)
 		{
 			var state = GetCarState(carId);
-			return state?.UpgradeId == null ? null : _carUpgradeDefsDict[state.UpgradeId];
+			return state == null || state.UpgradeId == null ? null : _carUpgradeDefsDict[state.UpgradeId];
 		}
 
 		// The next upgrade, or the installed one at the highest level

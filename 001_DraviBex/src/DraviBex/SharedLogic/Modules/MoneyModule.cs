@@ -135,7 +135,10 @@ namespace DraviBex.SharedLogic.Modules
 			else
 			{
 				moneyModule.OnOutOfMoney.Schedule(type, count);
-				onFailedToBuy?.Schedule();
+				if (onFailedToBuy != null)
+				{
+					onFailedToBuy.Schedule();
+				}
 			}
 
 			return buyAccepted;

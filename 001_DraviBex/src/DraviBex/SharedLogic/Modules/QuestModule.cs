@@ -84,7 +84,8 @@ namespace DraviBex.SharedLogic.Modules
 		{
 			foreach (var quest in State.Quests)
 			{
-				if (!_questDefsDictionary.TryGetValue(quest.Id, out var questDef))
+				QuestDef questDef;
+				if (!_questDefsDictionary.TryGetValue(quest.Id, out questDef))
 					OnQuestError.Schedule("Quest def not found: " + quest.Id);
 				else if (_chestsRewardDefs.All(r => r.Id != questDef.RevenueId))
 					OnQuestError.Schedule("Revenue " + questDef.RevenueId + " not found for quest " + quest.Id);
