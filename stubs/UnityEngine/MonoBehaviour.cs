@@ -88,7 +88,6 @@ namespace UnityEngine
 		internal static double UnscaledTimeD;
 		internal static double RealtimeD;
 		internal static double FixedTimeD;
-		internal static double LevelLoadTimeD;
 		internal static float DeltaTime;
 		internal static float UnscaledDeltaTime;
 		internal static int FrameCount;

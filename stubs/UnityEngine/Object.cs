@@ -189,12 +189,10 @@ namespace UnityEngine
 			}
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (var type in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+				var type = req.m_Type0;
+				if (type != null && !type.IsAbstract && GetComponent(type) == null)
 				{
-					if (type != null && !type.IsAbstract && GetComponent(type) == null)
-					{
-						AddComponent(type);
-					}
+					AddComponent(type);
 				}
 			}
 			var component = (Component)Activator.CreateInstance(componentType, true);
@@ -824,8 +822,6 @@ namespace UnityEngine
 	public sealed class RequireComponent : Attribute
 	{
 		public Type m_Type0;
-		public Type m_Type1;
-		public Type m_Type2;
 
 		public RequireComponent(Type requiredComponent)
 		{

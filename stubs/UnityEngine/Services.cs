@@ -286,7 +286,7 @@ namespace UnityEngine
 		private static HashSet<KeyCode> _previous = new HashSet<KeyCode>();
 		private static Dictionary<string, KeyCode> _names;
 
-		public static Vector3 mousePosition { get; internal set; }
+		public static Vector3 mousePosition { get; }
 
 		public static bool GetKey(KeyCode key) => _current.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => _current.Contains(key) && !_previous.Contains(key);
@@ -395,7 +395,6 @@ namespace UnityEngine.SceneManagement
 				}
 			}
 			_active = new Scene { _name = sceneName, _buildIndex = index };
-			Time.LevelLoadTimeD = Time.TimeD;
 			Scenes[index].build?.Invoke();
 			sceneLoaded?.Invoke(_active, LoadSceneMode.Single);
 		}

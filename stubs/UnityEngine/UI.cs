@@ -214,20 +214,14 @@ namespace UnityEngine.UI
 
 	public class Slider : Selectable
 	{
-		[Serializable]
-		public class SliderEvent : UnityEvent<float>
-		{
-		}
-
 		private float _minValue;
 		private float _maxValue = 1f;
 		private float _value;
-		private SliderEvent _onValueChanged = new SliderEvent();
 
 		public bool wholeNumbers { get; set; }
-		public float minValue { get => _minValue; set { _minValue = value; Set(_value, false); } }
-		public float maxValue { get => _maxValue; set { _maxValue = value; Set(_value, false); } }
-		public float value { get => _value; set => Set(value, true); }
+		public float minValue { get => _minValue; set { _minValue = value; Set(_value); } }
+		public float maxValue { get => _maxValue; set { _maxValue = value; Set(_value); } }
+		public float value { get => _value; set => Set(value); }
 
 		public float normalizedValue
 		{
@@ -235,21 +229,10 @@ namespace UnityEngine.UI
 			set => this.value = Mathf.Lerp(_minValue, _maxValue, value);
 		}
 
-		private void Set(float input, bool notify)
+		private void Set(float input)
 		{
 			float v = Mathf.Clamp(input, Mathf.Min(_minValue, _maxValue), Mathf.Max(_minValue, _maxValue));
-			if (wholeNumbers)
-			{
-				v = Mathf.Round(v);
-			}
-			if (v != _value)
-			{
-				_value = v;
-				if (notify)
-				{
-					_onValueChanged.Invoke(v);
-				}
-			}
+			_value = wholeNumbers ? Mathf.Round(v) : v;
 		}
 	}
 

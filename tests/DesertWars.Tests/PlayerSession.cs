@@ -28,7 +28,7 @@ namespace DesertWars.Tests
 			EngineHost.QuitRequested = false;
 			// As a fresh start of the Player: the clock at zero, the sticks at rest, no ad ready.
 			Time.timeScale = 1f;
-			Time.TimeD = Time.UnscaledTimeD = Time.RealtimeD = Time.FixedTimeD = Time.LevelLoadTimeD = 0;
+			Time.TimeD = Time.UnscaledTimeD = Time.RealtimeD = Time.FixedTimeD = 0;
 			Time.FrameCount = 0;
 			EngineHost.SetAxis("Vertical", 0f);
 			EngineHost.SetAxis("Horizontal", 0f);
