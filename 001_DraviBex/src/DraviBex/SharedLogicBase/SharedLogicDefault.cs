@@ -11,7 +11,6 @@ namespace DraviBex.SharedLogicBase.Sources
 {
 	public interface IGameDefinitions
 	{
-		void OnAfterDeserialize();
 	}
 }
 

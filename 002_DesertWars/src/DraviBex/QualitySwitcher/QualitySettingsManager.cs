@@ -6,8 +6,6 @@ namespace DraviBex.QualitySwitcher
 	public static class QualityLevel
 	{
 		public const int VeryLow = 0;
-		public const int Low = 1;
-		public const int Medium = 2;
 		public const int High = 3;
 	}
 

@@ -1,10 +1,7 @@
-using DraviBex.SharedLogic.Modules;
-
 namespace DraviBex.UI.Loot
 {
-	/// <summary>What a game supplies to the loot UI: the look of each chest reward.</summary>
+	/// <summary>What a game supplies to the loot UI.</summary>
 	public interface IChestsConcreteGameInterface
 	{
-		ChestsRewardVisualData GetRewardVisualData(ChestsRewardDef chestsRewardDef);
 	}
 }
