@@ -33,28 +33,42 @@ namespace ChatServerStub
 		/// </summary>
 		public static void EnsureListening(string host, int port)
 		{
-			if (!Dns.GetHostAddresses(host).Any(IPAddress.IsLoopback))
-			{
-				return;
-			}
 			lock (_lock)
 			{
 				if (_listeners.ContainsKey(port))
 				{
 					return;
 				}
-				var listener = new TcpListener(IPAddress.Loopback, port);
-				try
-				{
-					listener.Start();
-				}
-				catch (SocketException)
+				var listener = ListenOnLoopback(host, port);
+				if (listener == null)
 				{
 					return;
 				}
 				_listeners[port] = listener;
 				new Thread(() => Accept(listener)) { IsBackground = true, Name = "ChatServer" }.Start();
 			}
+		}
+
+		/// <summary>
+		/// A listener started on loopback at that port; null if the host is not this machine or another process holds the
+		/// port. The request server's stand-in listens the same way.
+		/// </summary>
+		internal static TcpListener ListenOnLoopback(string host, int port)
+		{
+			if (!Dns.GetHostAddresses(host).Any(IPAddress.IsLoopback))
+			{
+				return null;
+			}
+			var listener = new TcpListener(IPAddress.Loopback, port);
+			try
+			{
+				listener.Start();
+			}
+			catch (SocketException)
+			{
+				return null;
+			}
+			return listener;
 		}
 
 		private static void Accept(TcpListener listener)

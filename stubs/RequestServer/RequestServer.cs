@@ -5,8 +5,6 @@
 // It keeps no accounts, so it answers DeleteUser with success and any other request with an error.
 using System;
 using System.IO;
-using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using MessagePack;
@@ -24,27 +22,17 @@ namespace RequestServerStub
 		/// </summary>
 		public static void EnsureListening(string host, int port)
 		{
-			if (!Dns.GetHostAddresses(host).Any(IPAddress.IsLoopback))
-			{
-				return;
-			}
 			lock (_lock)
 			{
 				if (_listener != null)
 				{
 					return;
 				}
-				var listener = new TcpListener(IPAddress.Loopback, port);
-				try
+				_listener = ChatServerStub.ChatServer.ListenOnLoopback(host, port);
+				if (_listener != null)
 				{
-					listener.Start();
+					new Thread(Serve) { IsBackground = true, Name = "RequestServer" }.Start();
 				}
-				catch (SocketException)
-				{
-					return;
-				}
-				_listener = listener;
-				new Thread(Serve) { IsBackground = true, Name = "RequestServer" }.Start();
 			}
 		}
 

@@ -155,16 +155,12 @@ namespace DraviBex.ChatClient
 					Receive(line.Split('\t'));
 				}
 			}
-			catch (IOException e)
+			catch (Exception e)
 			{
-				_log.Warn("Chat connection to " + _host + ":" + _port + " ended: " + e.Message);
-			}
-			catch (SocketException e)
-			{
-				_log.Warn("Chat connection to " + _host + ":" + _port + " ended: " + e.Message);
-			}
-			catch (ObjectDisposedException e)
-			{
+				if (!(e is IOException || e is SocketException || e is ObjectDisposedException))
+				{
+					throw;
+				}
 				_log.Warn("Chat connection to " + _host + ":" + _port + " ended: " + e.Message);
 			}
 			lock (_pendingSends)
