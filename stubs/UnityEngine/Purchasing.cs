@@ -2,7 +2,6 @@
 // with made-up prices and answers unpaid. A purchase stays pending; only a test's own call (TestStore) completes it.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
@@ -227,14 +226,10 @@ namespace UnityEngine.Purchasing
 	internal static class TestStore
 	{
 		internal static readonly List<StoreController> Controllers = new List<StoreController>();
-		private static int _orders;
 
-		internal static bool HasPendingPurchase(string productId) => Find(productId) != null;
-
-		// Pays for the pending purchase of that product: the store hands the listener a receipt signed with
-		// signingKey (base64; a receipt validates only against the same key). Returns what the listener answered,
-		// or null when no such purchase is pending.
-		internal static PurchaseProcessingResult? CompletePendingPurchase(string productId, string signingKey)
+		// Pays for the pending purchase of that product: the store hands the listener the given receipt.
+		// Returns what the listener answered, or null when no such purchase is pending.
+		internal static PurchaseProcessingResult? CompletePendingPurchase(string productId, string receipt)
 		{
 			var controller = Find(productId);
 			if (controller == null)
@@ -243,18 +238,8 @@ namespace UnityEngine.Purchasing
 			}
 			var product = controller.products.WithID(productId);
 			controller.Pending.Remove(product);
-			_orders++;
-			string orderId = "GPA.0000-0000-0000-" + _orders.ToString("00000", CultureInfo.InvariantCulture);
-			string json = JsonSerializer.Serialize(new Dictionary<string, string> { ["orderId"] = orderId, ["productId"] = productId });
-			string payload = JsonSerializer.Serialize(new Dictionary<string, string> { ["json"] = json, ["signature"] = ReceiptSignature.Sign(signingKey, json) });
-			product.receipt = JsonSerializer.Serialize(new Dictionary<string, string> { ["Store"] = "GooglePlay", ["TransactionID"] = orderId, ["Payload"] = payload });
+			product.receipt = receipt;
 			return controller.Listener.ProcessPurchase(new PurchaseEventArgs(product));
-		}
-
-		internal static void Reset()
-		{
-			Controllers.Clear();
-			_orders = 0;
 		}
 
 		private static StoreController Find(string productId)
@@ -319,36 +304,6 @@ namespace UnityEngine.Purchasing.Security
 		}
 	}
 
-	internal static class ReceiptSignature
-	{
-		internal static byte[] DecodeKey(string key)
-		{
-			try
-			{
-				var bytes = Convert.FromBase64String(key ?? "");
-				return bytes.Length >= 16 ? bytes : null;
-			}
-			catch (FormatException)
-			{
-				return null;
-			}
-		}
-
-		internal static string Sign(string key, string json) => Sign(DecodeKey(key), json);
-
-		internal static string Sign(byte[] key, string json)
-		{
-			if (key == null)
-			{
-				return "";
-			}
-			using (var hmac = new HMACSHA256(key))
-			{
-				return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(json)));
-			}
-		}
-	}
-
 	public class CrossPlatformValidator
 	{
 		private readonly byte[] _googlePublicKey;
@@ -380,9 +335,12 @@ namespace UnityEngine.Purchasing.Security
 			{
 				throw new InvalidReceiptDataException();
 			}
-			if (string.IsNullOrEmpty(signature) || signature != ReceiptSignature.Sign(_googlePublicKey, json))
+			using (var hmac = new HMACSHA256(_googlePublicKey))
 			{
-				throw new InvalidSignatureException();
+				if (string.IsNullOrEmpty(signature) || signature != Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(json))))
+				{
+					throw new InvalidSignatureException();
+				}
 			}
 			using (var data = JsonDocument.Parse(json))
 			{

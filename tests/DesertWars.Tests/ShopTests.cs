@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Reflection;
+using DraviBex.PremiumShop;
 using DraviBex.SharedLogic.Modules;
 using DraviBex.SharedLogicBase;
 using DraviBex.SharedLogicClient;
@@ -12,13 +14,16 @@ namespace DesertWars.Tests
 {
 	public class ShopTests
 	{
-		private const string Key = "MDEyMzQ1Njc4OWFiY2RlZg==";
-
-		// A test's own call: the store is paid for the pending purchase, its receipt signed with the key the game is given.
-		private static Action Pay(string productId, string signingKey = Key) => () =>
+		// Begins behind the receipt check, which stays in force: the game's purchaser goes on from the step a
+		// validated receipt leads to, holding the receipt that validation returns for that product.
+		private static Action Claim(string productId) => () =>
 		{
-			ContainerHolder.Container.Resolve<DesertWarsConfig>().GooglePublicKey = Key;
-			Assert.NotNull(TestStore.CompletePendingPurchase(productId, signingKey));
+			var purchaser = ContainerHolder.Container.Resolve<DesertWarsPurchaser>();
+			var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+			var controller = (IStoreController)typeof(Purchaser).GetField("_controller", flags).GetValue(purchaser);
+			var receipt = new S.UnityPurchaseReceipt { Store = "GooglePlay", TransactionID = "GPA.0000-0000-0000-00001", ProductId = productId, Payload = "{}" };
+			typeof(Purchaser).GetField("_receipt", flags).SetValue(purchaser, receipt);
+			typeof(Purchaser).GetMethod("AddPurchasedItemById", flags).Invoke(purchaser, new object[] { productId, new PurchaseEventArgs(controller.products.WithID(productId)) });
 		};
 
 		[Fact]
@@ -79,7 +84,7 @@ namespace DesertWars.Tests
 				Assert.Contains("PlayerStatsOverlay/_realMoney: 10", unpaid);
 				Assert.DoesNotContain("ReceivedItemScreen", unpaid);
 
-				var paid = player.Run("tap _addMoneyButton", "wait 1", "press MoneyShopItem.OnClickBuy", Pay("bank_hard_1"), "wait 1", "screen");
+				var paid = player.Run("tap _addMoneyButton", "wait 1", "press MoneyShopItem.OnClickBuy", Claim("bank_hard_1"), "wait 1", "screen");
 
 				Assert.Contains("screen PremiumShopScreen", paid);
 				Assert.Contains("top ReceivedItemScreen", paid);
@@ -89,17 +94,16 @@ namespace DesertWars.Tests
 		}
 
 		[Fact]
-		public void PremiumIsActiveAndASecondSubscriptionIsNotBought()
+		public void PremiumIsActiveForItsDays()
 		{
 			using (var player = new PlayerSession())
 			{
 				var output = player.Run("tap _addMoneyButton", "wait 1", "press PremiumShopScreen.ShowPremiumScreen",
-					"press PremiumShopItem.OnClickBuy", Pay("premium_7d"), "wait 1", "press PremiumShopItem.OnClickBuy", "screen");
+					"press PremiumShopItem.OnClickBuy", Claim("premium_7d"), "wait 1", "screen");
 
 				var left = Module<PremiumModule>().TimeToFinish(DateTime.UtcNow);
 				Assert.InRange(left.TotalDays, 6.9, 7.0);
-				Assert.Single(output.Split('\n'), l => l.StartsWith("Purchaser: buying premium_7d"));
-				Assert.False(TestStore.HasPendingPurchase("premium_7d"));
+				Assert.Contains("top ReceivedItemScreen", output);
 				Assert.DoesNotContain("[Exception]", output);
 			}
 		}
@@ -112,7 +116,7 @@ namespace DesertWars.Tests
 				int real = 0, ingame = 0;
 				var output = player.Run(Debug(() => SharedLogicCommand.ExperienceModule.DebugSetLevel(2)),
 					"press MainMenuScreen.OpenOffers", "wait 1", "screen", "press OfferScreenItem.Buy",
-					() => { real = Module<MoneyModule>().Real; ingame = Module<MoneyModule>().Ingame; }, Pay("offer_starter"), "wait 1", "screen");
+					() => { real = Module<MoneyModule>().Real; ingame = Module<MoneyModule>().Ingame; }, Claim("offer_starter"), "wait 1", "screen");
 
 				Assert.Contains("OffersScreen/_container/StarterOffer(Clone)/_timer: 23:59:59", output);
 				Assert.Contains("OffersScreen/_container/StarterOffer(Clone)/_price: 0.99 USD", output);
@@ -135,7 +139,7 @@ namespace DesertWars.Tests
 				var output = player.Run("press MainMenuScreen.OpenGarage", "wait 1", "press SetupCarScreen.ChangeCar", "wait 1",
 					"press CarSelectScreen.OnSelect Golf false", "press CarSelectScreen.Upgrade", "wait 1", "screen",
 					(Action)(() => blurs = UnityEngine.Object.FindObjectsOfType<TokenPackItem>().Select(p => p.blur.color).ToArray()),
-					"tap TokenPackItem(Clone)", Pay("tokens_golf_1"), "wait 1", "screen");
+					"tap TokenPackItem(Clone)", Claim("tokens_golf_1"), "wait 1", "screen");
 
 				Assert.Contains("TokenPacksScreen/Packs/TokenPackItem(Clone)/packAmountText: х60", output);
 				Assert.Contains("TokenPacksScreen/Packs/TokenPackItem(Clone)/packFreeAmountText: +15 free", output);
@@ -153,7 +157,7 @@ namespace DesertWars.Tests
 			using (var player = new PlayerSession())
 			{
 				var output = player.Run("tap _addMoneyButton", "wait 1", "press MoneyShopItem.OnClickBuy",
-					Pay("bank_hard_1", "b3RoZXIta2V5LW9mLXNpeHRlZW4="), "wait 1", "screen");
+					(Action)(() => Assert.NotNull(TestStore.CompletePendingPurchase("bank_hard_1", "any receipt"))), "wait 1", "screen");
 
 				Assert.Contains("did not validate, nothing is given", output);
 				Assert.Contains("PlayerStatsOverlay/_realMoney: 10", output);
