@@ -14,7 +14,7 @@ public class CameraFovTweaker : MonoBehaviour
     void Update ()
     {
         var ourRatio = (float)Screen.width / Screen.height;
-        var ratioInbounds = Mathf.Clamp(ourRatio, MinRatio, MaxRatio) / MaxRatio;
+        var ratioInbounds = (Mathf.Clamp(ourRatio, MinRatio, MaxRatio) - MinRatio) / (MaxRatio - MinRatio);
         _camera.fieldOfView = Mathf.Lerp(NarrowFov, WideFov, ratioInbounds);
     }
 }

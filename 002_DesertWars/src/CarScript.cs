@@ -543,6 +543,10 @@ public class CarScript : Photon.PunBehaviour
                 {
                     AddEffect(invisibleEffect);
                 }
+                else if (!setInvisible && !IsInvisible && currentEffects.Contains(invisibleEffect))
+                {
+                    RemoveEffect(invisibleEffect);
+                }
             }
             // Maps the second half of the cooldown onto 0..1. At time = cooldown/2 progress is 0,
             // at 3/4 it is 0.5, and at the full cooldown it is 1.
@@ -995,6 +999,8 @@ public class CarScript : Photon.PunBehaviour
             _healthbar.gameObject.SetActive(false);
         }
         SetOnFire();
+        // Update keeps the fire shown while the flag is set; ResetAfterDeath clears it.
+        isOnFire = true;
         _bodyChanger.FadeOut();
         _carFlares.gameObject.SetActive(false);
 
@@ -1033,13 +1039,15 @@ public class CarScript : Photon.PunBehaviour
     IEnumerator IncreaseDamageOnFullHp()
     {
         var focusEffect = new Effect(EffectType.Focus);
+        // The factor set at spawn, with a noob player's bot adjustment, is the base here.
+        var baseDamageKoeff = weaponController.DamageKoeff;
         
         while (true)
         {
             // Focus holds only at or above base upgrade hitpoints. The added factor is additive,
             // not multiplicative.
             bool focus = damageable.hitpoints >= _upgradeDef.HitPoints;
-            weaponController.DamageKoeff = !focus ? _upgradeDef.DamageKoeff : _abilitiesSettings.FocusDamageFactor + _upgradeDef.DamageKoeff;
+            weaponController.DamageKoeff = !focus ? baseDamageKoeff : _abilitiesSettings.FocusDamageFactor + baseDamageKoeff;
             
             if (focus && !currentEffects.Contains(focusEffect))
             {
@@ -1057,6 +1065,7 @@ public class CarScript : Photon.PunBehaviour
     IEnumerator IncreaseDamageOnLowHp()
     {
         var rageEffect = new Effect(EffectType.Rage);
+        var baseDamageKoeff = weaponController.DamageKoeff;
 
         while (true)
         {
@@ -1064,7 +1073,7 @@ public class CarScript : Photon.PunBehaviour
             // active at any hp below full.
             var hpPercent = damageable.hitpoints / _upgradeDef.HitPoints;
             var rage = hpPercent < 1.0f;
-            weaponController.DamageKoeff = (1 - hpPercent) * _abilitiesSettings.RadeDamageFactor + _upgradeDef.DamageKoeff;
+            weaponController.DamageKoeff = (1 - hpPercent) * _abilitiesSettings.RadeDamageFactor + baseDamageKoeff;
             
 
             if (rage && !currentEffects.Contains(rageEffect))
@@ -1402,10 +1411,9 @@ public class CarScript : Photon.PunBehaviour
             {
                 
                 // Rounds ammo up to the next tenth so a partly filled bar never reads empty while
-                // ammo remains. For example, 7 of 20 gives 70/20 = 3 in integer division, plus 1
-                // is 4, so 0.4. A full magazine of 20 gives 11/10 = 1.1, so the value can exceed
-                // 1.
-                TargetArea.instance.AmmoPercent = (weaponController.ammo * 10 / weaponController.weaponUpgradeDef.Ammo + 1) / 10f;  
+                // ammo remains. For example, 7 of 20 gives 3.5, rounded up to 4, so 0.4; a full
+                // magazine gives 1 and an empty one 0.
+                TargetArea.instance.AmmoPercent = Mathf.CeilToInt(weaponController.ammo * 10f / weaponController.weaponUpgradeDef.Ammo) / 10f;  
             }
             
             TargetArea.instance.ReloadPercent = weaponController.reloadTimer / weaponController.weaponUpgradeDef.ReloadTime;

@@ -110,8 +110,8 @@ public class ChestSlot : MonoBehaviour
             IsOpening.SetActive(openTimeTimespan.Ticks > 0 && slotInfo.IsOpening);
             SpeedUpButton.SetActive(openTimeTimespan.Ticks > 0 && slotInfo.IsOpening);
             stringBuilder.Length = 0;
-            // Hours only, without days, so any day part of the remaining time is dropped.
-            stringBuilder.AppendFormat("{0}h {1}m {2}s", openTimeTimespan.Hours, openTimeTimespan.Minutes, openTimeTimespan.Seconds);
+            // Whole hours, days included.
+            stringBuilder.AppendFormat("{0}h {1}m {2}s", (int)openTimeTimespan.TotalHours, openTimeTimespan.Minutes, openTimeTimespan.Seconds);
             OpenTime.SetText(stringBuilder);
             TimeLeft.SetText(stringBuilder);
 

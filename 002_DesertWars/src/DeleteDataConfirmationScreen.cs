@@ -28,6 +28,8 @@ public class DeleteDataConfirmationScreen : MonoBehaviour
         // Runs for each typed character before it is inserted, so the check adds addedChar to the
         // current text.
         input.onValidateInput += Validate;
+        // Deleting or editing text types no character, so the whole text is checked again on each change.
+        input.onValueChanged.AddListener(text => confirm.interactable = text.ToLower() == "confirm");
         confirm.onClick.AddListener(() =>
         {
             OnConfirm.Invoke();

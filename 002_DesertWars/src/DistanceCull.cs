@@ -22,7 +22,7 @@ public class DistanceCull : MonoBehaviour
         while (true)
         {
             yield return new WaitForSeconds(Random.Range(0.1f, 0.2f));
-            _renderer.enabled = Vector3.SqrMagnitude(Camera.main.transform.position - this.transform.position) < _distToCull;
+            _renderer.enabled = Vector3.SqrMagnitude(Camera.main.transform.position - this.transform.position) < _distToCull * _distToCull;
         }   
     }
 }

@@ -57,6 +57,7 @@ public class FlaresRenderer : MonoBehaviour
     if (!_flareIntensityMaterial.SetPass(0))
     {
       Graphics.Blit(src, dest);
+      RenderTexture.ReleaseTemporary(flareSource);
       return;
     }
 

@@ -97,7 +97,7 @@ public class NetworkRigidbody : Photon.MonoBehaviour {
 			state.velocity = velocity;
 			state.rot = rot;
 			state.angularVelocity = angular_velocity;
-			state.steerAngle = CarSteeringAngle;
+			state.steerAngle = carSteerAngle;
 
 			m_BufferedState[0] = state;
 
@@ -159,8 +159,9 @@ public class NetworkRigidbody : Photon.MonoBehaviour {
 			float extrapolationLenghtError = (float)(NetworkTime - m_BufferedState[0].timestamp);
 			Vector3 extrapolatedPos = m_BufferedState[0].pos + m_BufferedState[0].velocity * extrapolationLenghtError;
 			float angle = m_BufferedState[0].angularVelocity.magnitude;
-			Vector3 angleAxis = m_BufferedState[0].angularVelocity / angle;
-			Quaternion extrapolatedRot = m_BufferedState[0].rot * Quaternion.AngleAxis(angle * extrapolationLenghtError, angleAxis);
+			Vector3 angleAxis = m_BufferedState[0].angularVelocity.normalized;
+			// Angular velocity is in radians per second; AngleAxis takes degrees.
+			Quaternion extrapolatedRot = m_BufferedState[0].rot * Quaternion.AngleAxis(angle * Mathf.Rad2Deg * extrapolationLenghtError, angleAxis);
 
 			transform.position = Vector3.Lerp(transform.position, extrapolatedPos, interpolationConstant);
 			transform.rotation = Quaternion.Slerp(transform.rotation, extrapolatedRot, interpolationConstant);

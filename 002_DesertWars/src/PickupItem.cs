@@ -280,8 +280,8 @@ public class PickupItem : Photon.MonoBehaviour, IPunObservable {
             float zImpulse = 0f;
 
             if (randomizeDirection){
-                xImpulse = random * Mathf.Cos(angle);
-                zImpulse = random * Mathf.Sin(angle);
+                xImpulse = random * Mathf.Cos(angle * Mathf.Deg2Rad);
+                zImpulse = random * Mathf.Sin(angle * Mathf.Deg2Rad);
             }
 
             // Height varies by ±10%, e.g. 900 to 1100.

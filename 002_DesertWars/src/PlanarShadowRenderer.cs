@@ -128,7 +128,7 @@ public class PlanarShadowRenderer : MonoBehaviour
     // Until the first shadow render, shaders sample white and get a zero matrix.
     Shader.SetGlobalTexture("_PlanarShadowTexture", Texture2D.whiteTexture);
     Shader.SetGlobalTexture("_PlanarShadowNoise", Texture2D.whiteTexture);
-    Shader.SetGlobalMatrix("_PlanarShadowVPMatrix", Matrix4x4.Scale(Vector3.zero));
+    Shader.SetGlobalMatrix("_PlanarShadowMatrix_VP", Matrix4x4.Scale(Vector3.zero));
     Shader.EnableKeyword("ENABLE_PLANAR_SHADOWS");
     Camera.onPreRender += OnCameraPreRender;
   }
@@ -145,7 +145,7 @@ public class PlanarShadowRenderer : MonoBehaviour
     DestroyImmediate(_shadowTexture);
     Shader.SetGlobalTexture("_PlanarShadowTexture", Texture2D.whiteTexture);
     Shader.SetGlobalTexture("_PlanarShadowNoise", Texture2D.whiteTexture);
-    Shader.SetGlobalMatrix("_PlanarShadowVPMatrix", Matrix4x4.Scale(Vector3.zero));
+    Shader.SetGlobalMatrix("_PlanarShadowMatrix_VP", Matrix4x4.Scale(Vector3.zero));
     Shader.DisableKeyword("ENABLE_PLANAR_SHADOWS");
     Camera.onPreRender -= OnCameraPreRender;
   }
@@ -193,6 +193,7 @@ public class PlanarShadowRenderer : MonoBehaviour
       _shadowTexture.filterMode = FilterMode.Point;
       _camera.backgroundColor = _farClipPlaneDepth;
       _camera.targetTexture = _shadowTexture;
+      Shader.SetGlobalTexture("_PlanarShadowTexture", _shadowTexture);
     }
 
     // The command buffer is rebuilt only when casters are added or removed.
@@ -208,7 +209,6 @@ public class PlanarShadowRenderer : MonoBehaviour
 
       _commandBuffer = GenerateCommandBuffer();
       _camera.AddCommandBuffer(CameraEvent.BeforeForwardOpaque, _commandBuffer);
-      Shader.SetGlobalTexture("_PlanarShadowTexture", _shadowTexture);
     }
 
     // The light camera must sit at the main camera before the fit, since the bounds are measured

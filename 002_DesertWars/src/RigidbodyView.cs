@@ -65,8 +65,9 @@ public class RigidbodyView : Photon.MonoBehaviour
                 _rigidbody.rotation = networkRotation;
             }
 
-            // Rotation is extrapolated by angular velocity times lag, applied to the Euler angles.
-            networkRotation.eulerAngles += _rigidbody.angularVelocity * lag;
+            // Rotation is extrapolated by angular velocity (radians per second) times lag, applied
+            // to the Euler angles in degrees.
+            networkRotation.eulerAngles += _rigidbody.angularVelocity * Mathf.Rad2Deg * lag;
         }
     }
     

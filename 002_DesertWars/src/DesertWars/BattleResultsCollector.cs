@@ -23,13 +23,11 @@ namespace DesertWars
             get { return this._result; }
         }
 
-        /// <summary>
-        /// Only the result object is replaced. The two damage accumulators keep their totals from
-        /// earlier battles.
-        /// </summary>
         public void OnNewBattleStarted()
         {
             this._result = new S.BattleResult();
+            _damageAccumulator = 0;
+            _damageReceivedAccumulator = 0;
         }
 
         public void OnKill()

@@ -150,6 +150,11 @@ namespace DesertWars
                     {
                         _fsm.ProcessEvent(FSMBot.FsmEvent.target_dead);
                     }
+                    // A target attacked for longer than the limit is given up, and a new one is chosen.
+                    else if (Time.time - _attackTargetTimestamp > _maxAttackTargetDuration)
+                    {
+                        _fsm.ProcessEvent(FSMBot.FsmEvent.timeout);
+                    }
 
                     if (_targetCar != null)
                         _targetDummy.transform.position = _targetCar.transform.position;

@@ -52,10 +52,10 @@ namespace DesertWars
 
     private void FixedUpdate()
     {
-      // Change in world-space z velocity per physics step, e.g. 10 to 10.4 m/s over 0.02 s gives
-      // 20, which times 0.5 clamps to Acc 1.
-      _acceleration = Mathf.Abs(_currentSpeed - _rigidbody.velocity.z) / Time.deltaTime;
-      _currentSpeed = _rigidbody.velocity.z;
+      // Change in speed per physics step, e.g. 10 to 10.4 m/s over 0.02 s gives 20, which times
+      // 0.5 clamps to Acc 1.
+      _acceleration = Mathf.Abs(_currentSpeed - _rigidbody.velocity.magnitude) / Time.deltaTime;
+      _currentSpeed = _rigidbody.velocity.magnitude;
     }
 
     private void Update()

@@ -378,7 +378,7 @@ namespace DesertWars {
                 if (hitpoints < maxHitpoints) {
                     float newHitpoints = Mathf.Clamp (hitpoints + healValue, healValue, _upgradeDef.HitPoints);
 
-                    var a = hitpoints - newHitpoints;
+                    var a = newHitpoints - hitpoints;
                     hitpoints = newHitpoints;
 
                     OnHeal.Invoke (healerViewId, a);
@@ -400,7 +400,7 @@ namespace DesertWars {
                 if (hitpoints < maxHitpoints) {
                     float newHitpoints = Mathf.Clamp (hitpoints + healValue, healValue, _upgradeDef.HitPoints);
 
-                    var a = hitpoints - newHitpoints;
+                    var a = newHitpoints - hitpoints;
                     hitpoints = newHitpoints;
 
                     OnHeal.Invoke (healerViewId, a);

@@ -48,7 +48,7 @@ namespace DesertWars
             {
                 _fill.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 0);
 
-                float x = (_cornerWidth / 100) * width;
+                float x = width / _cornerWidth;
                 _corner.fillAmount = x;
             }
             else

@@ -84,10 +84,9 @@ namespace DesertWars
                     // The rocket leaves its launcher once the slow start phase ends.
                     if (transform.parent !=null)
                         transform.parent = null;
-                    // Speed never drops, because lastSpeed is the lower clamp. The division binds
-                    // first: with both times at 1.5 the ramp is clamp(time - 1, 0, 1). At time 2
-                    // that gives 2 + 1 * 1 * 5 = 7.
-                    lastSpeed = Mathf.Clamp(StartSpeed + Mathf.Clamp(time - StartSpeedTime / AccelerationToMaxTime, 0, 1) * SpeedToTarget * angleIncreasekoeff, lastSpeed, float.MaxValue);
+                    // Speed never drops, because lastSpeed is the lower clamp. The ramp runs from 0
+                    // at StartSpeedTime to 1 after AccelerationToMaxTime more seconds.
+                    lastSpeed = Mathf.Clamp(StartSpeed + Mathf.Clamp((time - StartSpeedTime) / AccelerationToMaxTime, 0, 1) * SpeedToTarget * angleIncreasekoeff, lastSpeed, float.MaxValue);
                 }
                 time += Time.deltaTime;
 

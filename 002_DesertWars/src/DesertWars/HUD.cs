@@ -380,6 +380,7 @@ public class HUD : MonoBehaviour
 		{
 			yield return null;
 			
+			if (index >= ids.Count) yield break;
 			state = _scoreboardStateHolder.State.Players.FirstOrDefault(p => p.UnitId == ids[index]);
 			if (state == null) yield break;
 			carScript = CarScript.GetByUnitId(state.UnitId);
@@ -543,32 +544,32 @@ public class HUD : MonoBehaviour
 
     public void SetMaxAmmo(int ammo)
     {
-        for (int i = 0; i < _bars.Length; i++)
+        for (int i = 0; i < _ammoBars.Length; i++)
             _ammoBars[i].SetActive(i < ammo);
     }
 
     public void SetStatusText(string text)
     {
-	    ChangeWithTween(_statusLineTween, _statusLine, text);
+	    ChangeWithTween(ref _statusLineTween, _statusLine, text);
     }
 
     public void SetBigText(string text, float delay = 0)
     {
-        ChangeWithTween(_bigTextTween, _bigText, text);
+        ChangeWithTween(ref _bigTextTween, _bigText, text, delay);
     }
 
     public void SetCountdownTick(string text)
     {
-        ChangeWithTween(_countdownTextTween, _countdownText, text);
+        ChangeWithTween(ref _countdownTextTween, _countdownText, text);
     }
 
     public void SetCountdownTick(string text, bool isMyTeam)
     {
 	    _countdownText.fontSharedMaterial = isMyTeam ? _myTeamMaterial : _enemyTeamMaterial;
-	    ChangeWithTween(_countdownTextTween, _countdownText, text);
+	    ChangeWithTween(ref _countdownTextTween, _countdownText, text);
     }
 
-    void ChangeWithTween(Sequence sequence, TextMeshProUGUI label, string text, float delay = 0)
+    void ChangeWithTween(ref Sequence sequence, TextMeshProUGUI label, string text, float delay = 0)
     {
         // Setting the same text again neither updates the label nor replays the pulse.
         if (label.text != text)

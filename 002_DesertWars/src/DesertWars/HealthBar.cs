@@ -189,13 +189,13 @@ namespace DesertWars
                 }
             }
 
-            // When every pooled number is visible, a fresh one is made; it is never added to the
-            // shared pool, so after it hides it is not reused.
+            // When every pooled number is visible, a fresh one is made and added to the pool.
             if (textGo == null) //Pool is empty, allocate new object
             {
                 textGo = Instantiate(_floatingCombatTextPrefab,
                     _floatingCombatTextPrefab.transform.parent,
                     false);
+                numbersPool.Add(textGo);
             }
 
             textGo.SetActive(true);

@@ -133,13 +133,8 @@ namespace DesertWars
             // Locked button they chose.
             Equipped = _carsModule.ActiveCarId == ItemId;
 
-            // With no upgrade running, the blink flag is left as it was, not cleared; Awake is
-            // what turns it off first.
             var upgrade = _upgradesModule.CurrentUpgrade;
-            if (upgrade != null)
-            {
-                SetUpgradeInProgress(upgrade.Value.Def.ItemId == ItemId);
-            }
+            SetUpgradeInProgress(upgrade != null && upgrade.Value.Def.ItemId == ItemId);
         }
 
         public virtual void Setup(WeaponDef def)
@@ -199,10 +194,7 @@ namespace DesertWars
             Equipped = _carsModule.IsWeaponEquippedOnCurrentCar(ItemId);
 
             var upgrade = _upgradesModule.CurrentUpgrade;
-            if (upgrade != null)
-            {
-                SetUpgradeInProgress(upgrade.Value.Def.ItemId == def.Id);
-            }
+            SetUpgradeInProgress(upgrade != null && upgrade.Value.Def.ItemId == def.Id);
         }
 
 

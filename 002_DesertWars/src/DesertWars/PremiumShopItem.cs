@@ -33,6 +33,11 @@ namespace DesertWars
 
         protected override void UpdateView()
         {
+            if (_def == null)
+            {
+                return;
+            }
+
             StringCache.builder.Length = 0;
             StringCache.builder.Append("+3 ");
             // The extra free days label is always "+3", whatever the pack.

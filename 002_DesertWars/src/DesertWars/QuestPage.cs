@@ -124,6 +124,12 @@ namespace DesertWars
 
             for (int i = 0; i < quests.Length; i++)
             {
+                if (!_questDefsDictionary.ContainsKey(quests[i].Id))
+                {
+                    Debug.LogError("Not found quest def: " + quests[i].Id);
+                    continue;
+                }
+
                 //Создавать только если квест относится к выбранному классу
                 var questClass = _questDefsDictionary[quests[i].Id].QuestClass;
                 if (_questClass != questClass)
@@ -141,11 +147,6 @@ namespace DesertWars
                 }
 
                 var item = Instantiate(_questPrefab, _questContainer, false); 
-
-                if (!_questDefsDictionary.ContainsKey(quests[i].Id))
-                {
-                    Debug.LogError("Not found quest def: " + quests[i].Id);
-                }
 
                 item.Init(questDef);
                 createdQuestCounter++;

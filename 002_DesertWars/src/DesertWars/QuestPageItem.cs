@@ -165,8 +165,8 @@ namespace DesertWars
 
             //Квесты
             UpdateProgress();
-            // Init reads RevenueReady, which dereferences QuestState; UpdateProgress leaves it
-            // null when the module has no state for this quest.
+            // UpdateProgress leaves QuestState null when the module has no state for this quest;
+            // such a quest reads as neither ready nor used.
             if (_hasRevenueMark != null)
             {
                 _hasRevenueMark.gameObject.SetActive(RevenueReady && !RevenueUsed);
@@ -387,10 +387,10 @@ namespace DesertWars
         }
 
         //Revenue готов
-        public bool RevenueReady => QuestState.Completed >= QuestDef.Amount;
+        public bool RevenueReady => QuestState != null && QuestState.Completed >= QuestDef.Amount;
 
         //Revenue использован
-        public bool RevenueUsed => QuestState.RevenueUsed;
+        public bool RevenueUsed => QuestState != null && QuestState.RevenueUsed;
 
         [ContextMenu("DebugIncrease")]
         public void DebugIncrease()

@@ -59,11 +59,10 @@ namespace DesertWars
 
         private void OnDisable()
         {
-            // RemoveAllListeners also drops the click-sound listeners added in Awake, so sounds
-            // stop after the first hide.
-            _closeOnTapAnywhere.onClick.RemoveAllListeners();
-            _closeButton.onClick.RemoveAllListeners();
-            _button.onClick.RemoveAllListeners();
+            // Only the close handlers go; the click-sound listeners added in Awake stay.
+            _closeOnTapAnywhere.onClick.RemoveListener(CloseOnTapAnywhere);
+            _closeButton.onClick.RemoveListener(CloseOnTapAnywhere);
+            _button.onClick.RemoveListener(CloseOnTapAnywhere);
         }
 
         public void SetRewards(string rewardType, int amount)

@@ -106,12 +106,12 @@ namespace DesertWars
             // Clears the stored handle state before the callback, which may call Setup again and
             // start a new countdown.
             KillCountdown();
-            _onComplete();
             _showStatisticsScreen = false;
             if (_hud != null)
             {
                 _hud.Respawning = false;
             }
+            _onComplete();
         }
 
         /// <summary>

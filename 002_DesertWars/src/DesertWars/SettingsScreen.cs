@@ -132,6 +132,8 @@ namespace DesertWars
 			_googlePlayLoginIntegration.OnStateChanged += UpdateGooglePlayState;
 			UpdateGooglePlayState();
 
+			_notifications.isOn = _androidNotifications.NotificationsEnabled;
+
 			#region Input
 			// Input scheme is stored as 0 for buttons and 1 for joystick; any other value leaves
 			// both toggles off.

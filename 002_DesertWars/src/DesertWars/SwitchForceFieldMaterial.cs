@@ -29,11 +29,11 @@ namespace DesertWars
             // local player if their team changes after start.
             while (true)
             {
-                yield return new WaitForSeconds(1f);
                 var myTeam = PhotonNetwork.player.GetTeam();
                 var currMat = myTeam != this._team ? this._enemyMaterial : this._allyMaterial;
                 this._renderer.material = currMat;
                 _forcefieldMobile.mat = currMat;
+                yield return new WaitForSeconds(1f);
             }
         }
 

@@ -54,6 +54,8 @@ namespace DesertWars
         /// </summary>
         public bool TargetLocked { get { return lockValue == 1; } }
         private float lockLossTime = 0.4f;
+        // The dispatcher updates a bot's selector once a round, so the lock moves by the time since the last update.
+        private float _lastUpdateTime;
 
         [Header("Bot stuff")]
         public Vector2 viewAngles;
@@ -201,6 +203,8 @@ namespace DesertWars
 
         public void UpdateTargets()
         {
+            var deltaTime = Time.time - _lastUpdateTime;
+            _lastUpdateTime = Time.time;
             if (Owner == null || !Owner.damageable.isAlive)
                 return;
 
@@ -257,7 +261,7 @@ namespace DesertWars
                     lockAmountTrend = false;
                 }
 
-                if (Owner == CarScript.Player)
+                if (Owner == CarScript.Player && targetCar.damageable.isAlive && TargetMarker.TargetMarkers.ContainsKey(targetCar))
                 {
                     TargetMarker.TargetMarkers[targetCar].SetVisible(true);
                     if (Owner.weaponController.weaponDef.CrosshairType == DesertWars.CrosshairType.LockOn)
@@ -275,10 +279,10 @@ namespace DesertWars
                 if (targetCar == targetableCars[0])
                 {
                     if (lockAmountTrend)
-                        lockValue = Mathf.Clamp01(lockValue + Time.deltaTime / Owner.weaponController.weaponDef.LockTime);
+                        lockValue = Mathf.Clamp01(lockValue + deltaTime / Owner.weaponController.weaponDef.LockTime);
                     else
                     {
-                        lockValue = Mathf.Clamp01(lockValue - Time.deltaTime / lockLossTime);
+                        lockValue = Mathf.Clamp01(lockValue - deltaTime / lockLossTime);
                         if(targetCar != null && lockValue == 0)
                         {
                             targetCar = null;

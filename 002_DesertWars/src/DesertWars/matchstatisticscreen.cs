@@ -159,11 +159,11 @@ namespace DesertWars
 
         private void HideAll()
         {
-            // Only rows both teams have are reset, and the red rows get the player colour here.
+            // Only rows both teams have are reset, and the green rows get the player colour here.
             for (int i = 0; i < _redTeam.Members.Count && i < _greenTeam.Members.Count; i++)
             {
-                _redTeam.Members[i].Waiting(true);
-                _greenTeam.Members[i].Waiting(false);
+                _redTeam.Members[i].Waiting(false);
+                _greenTeam.Members[i].Waiting(true);
             }
         }
 

@@ -76,7 +76,7 @@ namespace DraviBex.SharedLogic.Modules
                 _kingChestModule.AddStar();
                 _experienceModule.IncrementVictories();
                 _tutorialModule.SetFirstBattleFinished();
-                var ingame = GetBattleRevenueIngame(isPremium);
+                var ingame = GetBattleRevenueIngame();
                 _moneyModule.AddIngame(ingame);
 
                 if (isPremium)

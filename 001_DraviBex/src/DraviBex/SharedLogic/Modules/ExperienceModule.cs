@@ -163,7 +163,7 @@ namespace DraviBex.SharedLogic.Modules
 			}
 		}
 
-		public float LevelUpProgress { get { return (Exp - CurrentLevelExp) / (float)(NextLevelExp - CurrentLevelExp); } }
+		public float LevelUpProgress { get { return NextLevelExp == CurrentLevelExp ? 1f : (Exp - CurrentLevelExp) / (float)(NextLevelExp - CurrentLevelExp); } }
 
 		public int MatchesWon { get { return State.MatchesWon; } }
 
@@ -171,7 +171,8 @@ namespace DraviBex.SharedLogic.Modules
 
 		public float LevelUpProgressWithPrize(int prizeExpAmount)
 		{
-			return (Exp + prizeExpAmount - CurrentLevelExp) / (float)(NextLevelExp - CurrentLevelExp);
+			// At the last level both thresholds are the same and the bar stays full.
+			return NextLevelExp == CurrentLevelExp ? 1f : (Exp + prizeExpAmount - CurrentLevelExp) / (float)(NextLevelExp - CurrentLevelExp);
 		}
 
 		public override string ToString()
@@ -219,7 +220,7 @@ namespace DraviBex.SharedLogic.Modules
 
 			if (level < Level)
 			{
-				State.Experience = _experienceDefs[level].Experience;
+				State.Experience = _experienceDefs[level - 1].Experience;
 			}
 			else
 			{

@@ -278,8 +278,6 @@ namespace DraviBex.SharedLogic.Modules
 					OnRealChanged.Schedule();
 					break;
 			}
-
-			OnRealChanged.Schedule();
 		}
 
 		[SharedCommand]
