@@ -204,6 +204,39 @@ namespace DesertWars.Tests
 		}
 
 		[Fact]
+		public void AnEnemyBotLocksOnThePlayerInItsWeaponsLockTime()
+		{
+			CarScript bot = null;
+			float started = -1f, locked = -1f;
+			var steps = new List<object>
+			{
+				HoldBots(() => bot = Enemies[0], 15f),
+				(Action)(() =>
+				{
+					// The bot faces the player, whose gun holds its fire.
+					bot.transform.rotation = Me.transform.rotation * Quaternion.Euler(0f, 180f, 0f);
+					Me.weaponController.enabled = false;
+				})
+			};
+			for (int i = 0; i < 60; i++)
+			{
+				steps.Add("wait 0.05");
+				steps.Add((Action)(() =>
+				{
+					var selector = bot.GetComponentInChildren<TargetSelector>();
+					if (started < 0f && selector.targetCar == Me)
+						started = Time.time;
+					if (locked < 0f && selector.TargetLocked)
+						locked = Time.time;
+				}));
+			}
+			Play(true, steps.ToArray());
+
+			Assert.True(started >= 0f && locked >= 0f, "target from " + started + ", locked at " + locked);
+			Assert.InRange(locked - started, 0.4f, 0.65f);
+		}
+
+		[Fact]
 		public void AKillIsCountedAndBothDeadCarsRespawnAfterTheirCountdown()
 		{
 			CarScript target = null;
@@ -237,6 +270,8 @@ namespace DesertWars.Tests
 				{
 					Assert.False(Me.damageable.isAlive);
 					Assert.Equal(deaths + 1, Resolve<GameStatisticsModule>().TotalDeaths);
+					// The wreck burns until its reset.
+					Assert.True(((GameObject)typeof(CarScript).GetField("fire", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Me)).activeInHierarchy);
 				}),
 				"wait 5",
 				// Six seconds after its death the player's car is still waiting.

@@ -159,14 +159,14 @@ namespace DesertWars.Tests
 					{
 						owner = Body("Owner", PhotonNetwork.player.ID, new Vector3(3f, 0f, 0f));
 						remote = Body("Remote", PhotonNetwork.player.ID + 1, Vector3.zero);
-						Stream(owner, remote);
+						Stream(owner.OnPhotonSerializeView, remote.OnPhotonSerializeView);
 					}),
 					"wait 1",
 					(Action)(() =>
 					{
 						eased = remote.transform.position;
 						owner.transform.position = new Vector3(30f, 0f, 0f);
-						Stream(owner, remote);
+						Stream(owner.OnPhotonSerializeView, remote.OnPhotonSerializeView);
 						snapped = remote.transform.position;
 					}));
 
@@ -174,6 +174,55 @@ namespace DesertWars.Tests
 				Assert.InRange(eased.x, 0.9f, 1.1f);
 				Assert.Equal(new Vector3(30f, 0f, 0f), snapped);
 			}
+		}
+
+		[Fact]
+		public void RemoteCarTurnsOnWithItsLastStreamedSpin()
+		{
+			using (var player = new PlayerSession())
+			{
+				NetworkRigidbody turning = null, still = null;
+				player.Run("press MainMenuScreen.Play", "wait 2",
+					(Action)(() =>
+					{
+						var owner = Car("Owner", PhotonNetwork.player.ID);
+						turning = Car("Turning", PhotonNetwork.player.ID + 1);
+						still = Car("Still", PhotonNetwork.player.ID + 1);
+						Stream(owner.OnPhotonSerializeView, still.OnPhotonSerializeView);
+						owner.rigidbody.angularVelocity = new Vector3(0f, 1f, 0f);
+						Stream(owner.OnPhotonSerializeView, turning.OnPhotonSerializeView);
+					}),
+					"wait 1");
+
+				// One radian a second is some 57 degrees in the second since the state came; the car follows it closely.
+				Assert.InRange(turning.transform.eulerAngles.y, 30f, 57.3f);
+				Assert.Equal(0f, Quaternion.Angle(Quaternion.identity, still.transform.rotation), 3);
+			}
+		}
+
+		[Fact]
+		public void PropsWithinTheCullDistanceAreDrawn()
+		{
+			using (var player = new PlayerSession())
+			{
+				DistanceCull[] culls = null;
+				player.Run("press MainMenuScreen.Play", "wait 5", (Action)(() => culls = UnityEngine.Object.FindObjectsOfType<DistanceCull>()));
+
+				Assert.NotEmpty(culls);
+				Assert.All(culls, c => Assert.InRange(Vector3.Distance(Camera.main.transform.position, c.transform.position), 60f, 3000f));
+				Assert.All(culls, c => Assert.True(c.GetComponent<MeshRenderer>().enabled));
+			}
+		}
+
+		private static NetworkRigidbody Car(string name, int ownerId)
+		{
+			var go = new GameObject(name);
+			var view = go.AddComponent<PhotonView>();
+			view.ownerId = ownerId;
+			var car = go.AddComponent<NetworkRigidbody>();
+			car._photonView = view;
+			car.rigidbody = go.AddComponent<Rigidbody>();
+			return car;
 		}
 
 		private static Camera GarageCamera()
@@ -197,12 +246,12 @@ namespace DesertWars.Tests
 		}
 
 		// What the owner writes, read by the remote copy at once.
-		private static void Stream(RigidbodyView owner, RigidbodyView remote)
+		private static void Stream(Action<PhotonStream, PhotonMessageInfo> write, Action<PhotonStream, PhotonMessageInfo> read)
 		{
 			var info = new PhotonMessageInfo(PhotonNetwork.player, PhotonNetwork.time);
 			var written = new PhotonStream(true, null);
-			owner.OnPhotonSerializeView(written, info);
-			remote.OnPhotonSerializeView(new PhotonStream(false, written.ToArray()), info);
+			write(written, info);
+			read(new PhotonStream(false, written.ToArray()), info);
 		}
 	}
 }

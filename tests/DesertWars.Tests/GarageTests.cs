@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Reflection;
 using DraviBex.SharedLogic.Modules;
 using DraviBex.SharedLogicBase;
 using DraviBex.SharedLogicClient;
@@ -93,6 +95,24 @@ namespace DesertWars.Tests
 				Assert.Null(Module<UpgradesModule>().CurrentUpgrade);
 				Assert.Contains("CarSelectScreen/_level: 3", output);
 				Assert.DoesNotContain("[Exception]", output);
+			}
+		}
+
+		[Fact]
+		public void AnUpgradeInstalledWhileTheListIsClosedLeavesNoTileBlinking()
+		{
+			using (var player = new PlayerSession())
+			{
+				var blinking = new string[0];
+				Func<string[]> blinks = () => UnityEngine.Object.FindObjectsOfType<ItemView>().Where(v => ((UnityEngine.Behaviour)typeof(ItemView)
+					.GetField("_upgradeInProgress", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(v)).enabled).Select(v => v.ItemId).ToArray();
+				player.Run(Tokens("Sedan", 10), OpenCars, "press SetupCarScreen.ChangeCar", "press CarSelectScreen.Upgrade",
+					"press UpgradeScreen.StartUpgrade", "press UpgradeScreen.SpeedUpUpgrade", (Action)(() => blinking = blinks()), "tap _backButton",
+					(Action)(() => SharedLogicCommand.UpgradesModule.UseReadyUpgrade()), "press SetupCarScreen.ChangeCar");
+
+				Assert.Equal(new[] { "Sedan" }, blinking);
+				Assert.Equal("Sedan_2", Module<CarsModule>().GetUpgrade("Sedan").Id);
+				Assert.Empty(blinks());
 			}
 		}
 

@@ -115,8 +115,10 @@ namespace DesertWars.Tests
 					"tap _notifications", "press SettingsScreen.ToggleNotifications", "press SettingsScreen.SendTestNotification",
 					"press SettingsScreen.OnClickGooglePlay", "screen");
 
+				// The toggle opens on the notifications' state, so the first tap turns them off.
+				Assert.True(output.IndexOf("Notifications are off, not sent: Title") < output.IndexOf("Notification (in 7000): Title - Description"));
 				Assert.Contains("Notification (in 7000): Title - Description", output);
-				Assert.Contains("Notifications are off, not sent: Title", output);
+				Assert.Contains("SettingsScreen/_notifications: on", output);
 				Assert.Contains("SettingsScreen/_googlePlayStatus: Google Play Games: off", output);
 				Assert.Contains("SettingsScreen/_googlePlayButtonLabel: Sign in", output);
 			}
@@ -156,9 +158,11 @@ namespace DesertWars.Tests
 			{
 				var output = player.Run("tap _settingsButton", "press SettingsScreen.SetJoystick true",
 					new Action(() => { ContainerHolder.Container.Resolve<Config>().UseLocalState = false; }),
-					"press SettingsScreen.DeleteData", "press TMP_InputField.set_text confirmed", "tap confirm", "wait 0.5", "screen");
+					"press SettingsScreen.DeleteData", "press TMP_InputField.set_text confirmed", "tap confirm",
+					"press TMP_InputField.set_text Confirm", "press TMP_InputField.set_text \"\"", "tap confirm", "wait 0.5", "screen");
 
-				Assert.Contains("error: tap: no active interactable button confirm", output);
+				// Refused for the longer word and again once the word is erased.
+				Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(output, "error: tap: no active interactable button confirm").Count);
 				Assert.DoesNotContain("Please restart the game.", output);
 				Assert.Equal(1, PlayerPrefs.GetInt("Input"));
 			}

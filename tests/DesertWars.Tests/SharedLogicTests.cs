@@ -26,5 +26,16 @@ namespace DesertWars.Tests
 			Assert.True(Slots.IsOpeningChest(0));
 			Assert.Equal(1, _game.Module<KingChestModule>().Stars);
 		}
+
+		[Fact]
+		public void AtTheLastLevelTheLevelBarIsFull()
+		{
+			var profile = new S.UserProfile();
+			profile.ModuleStates["ExperienceModule"] = MessagePack.MessagePackSerializer.Serialize(new ExperienceModuleState { Experience = 1000 });
+			var experience = new TestProfile(profile).Module<ExperienceModule>();
+
+			Assert.Equal(5, experience.Level);
+			Assert.Equal(1f, experience.LevelUpProgress);
+		}
 	}
 }

@@ -94,17 +94,34 @@ namespace DesertWars.Tests
 		}
 
 		[Fact]
-		public void PremiumIsActiveForItsDays()
+		public void PremiumIsActiveForItsDaysAndAWinPaysDoubleCredits()
 		{
 			using (var player = new PlayerSession())
 			{
+				var ingame = 0;
 				var output = player.Run("tap _addMoneyButton", "wait 1", "press PremiumShopScreen.ShowPremiumScreen",
-					"press PremiumShopItem.OnClickBuy", Claim("premium_7d"), "wait 1", "screen");
+					"press PremiumShopItem.OnClickBuy", Claim("premium_7d"), "wait 1", "screen",
+					(Action)(() => ingame = Module<MoneyModule>().Ingame),
+					(Action)(() => SharedLogicCommand.BattleResultsModule.RegisterResult(new S.BattleResult { Victory = true }, true)));
 
 				var left = Module<PremiumModule>().TimeToFinish(DateTime.UtcNow);
 				Assert.InRange(left.TotalDays, 6.9, 7.0);
 				Assert.Contains("top ReceivedItemScreen", output);
 				Assert.DoesNotContain("[Exception]", output);
+				Assert.Equal(ingame + 2 * Module<BattleResultsModule>().GetBattleRevenueIngame(), Module<MoneyModule>().Ingame);
+			}
+		}
+
+		[Fact]
+		public void TheBanksCardsFollowALanguageChange()
+		{
+			using (var player = new PlayerSession())
+			{
+				var output = player.Run("tap _addMoneyButton", "wait 1", "tap _backButton", "tap _settingsButton",
+					"press SettingsScreen.ShowLanguageScreen", "tap _languageItem(Clone)/Button", "tap _backButton", "tap _addMoneyButton", "wait 1", "screen");
+
+				Assert.DoesNotContain("[Exception]", output);
+				Assert.Contains("_premiumItemPrefab(Clone)/Name: 7 дней", output);
 			}
 		}
 

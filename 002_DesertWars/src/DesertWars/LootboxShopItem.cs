@@ -56,10 +56,15 @@ namespace DesertWars
         }
 
         /// <summary>
-        /// _def must be set before any locale change, because this method does not check for null.
+        /// An item with no def yet, such as the scene template, has nothing to show.
         /// </summary>
         private void UpdateView()
         {
+            if (_def == null)
+            {
+                return;
+            }
+
             Name.text = _loc.Get(_def.Name);
             // Description key is the chest name key with "_description" added.
             Description.text = _loc.Get(_def.Name + "_description");

@@ -45,6 +45,11 @@ namespace DesertWars
 
         protected override void UpdateView()
         {
+            if (_def == null)
+            {
+                return;
+            }
+
             // Reuses the shared builder instead of making a new string; resetting Length clears
             // the earlier text.
             StringCache.builder.Length = 0;
