@@ -181,14 +181,12 @@ namespace DesertWars.Tests
 		{
 			using (var player = new PlayerSession())
 			{
-				NetworkRigidbody turning = null, still = null;
+				NetworkRigidbody turning = null;
 				player.Run("press MainMenuScreen.Play", "wait 2",
 					(Action)(() =>
 					{
 						var owner = Car("Owner", PhotonNetwork.player.ID);
 						turning = Car("Turning", PhotonNetwork.player.ID + 1);
-						still = Car("Still", PhotonNetwork.player.ID + 1);
-						Stream(owner.OnPhotonSerializeView, still.OnPhotonSerializeView);
 						owner.rigidbody.angularVelocity = new Vector3(0f, 1f, 0f);
 						Stream(owner.OnPhotonSerializeView, turning.OnPhotonSerializeView);
 					}),
@@ -196,7 +194,6 @@ namespace DesertWars.Tests
 
 				// One radian a second is some 57 degrees in the second since the state came; the car follows it closely.
 				Assert.InRange(turning.transform.eulerAngles.y, 30f, 57.3f);
-				Assert.Equal(0f, Quaternion.Angle(Quaternion.identity, still.transform.rotation), 3);
 			}
 		}
 

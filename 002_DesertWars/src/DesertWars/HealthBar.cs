@@ -189,11 +189,12 @@ namespace DesertWars
                 }
             }
 
-            // When every pooled number is visible, a fresh one is made and added to the pool.
+            // When every pooled number is visible, a fresh one is made beside the pooled ones and
+            // added to the pool.
             if (textGo == null) //Pool is empty, allocate new object
             {
                 textGo = Instantiate(_floatingCombatTextPrefab,
-                    _floatingCombatTextPrefab.transform.parent,
+                    transform.parent,
                     false);
                 numbersPool.Add(textGo);
             }
