@@ -117,6 +117,7 @@ namespace DesertWars.Tests
 
 				// The toggle opens on the notifications' state, so the first tap turns them off.
 				Assert.True(output.IndexOf("Notifications are off, not sent: Title") < output.IndexOf("Notification (in 7000): Title - Description"));
+				Assert.Contains("Notifications are off, not sent: Title", output);
 				Assert.Contains("Notification (in 7000): Title - Description", output);
 				Assert.Contains("SettingsScreen/_notifications: on", output);
 				Assert.Contains("SettingsScreen/_googlePlayStatus: Google Play Games: off", output);
