@@ -295,11 +295,10 @@ namespace DesertWars
 			}
 				
 			stringBuilder.Length = 0;
-			// Hours are shown only when at least one whole hour is left; TimeSpan.Hours drops
-			// whole days.
-			if (timeLeft.Hours > 0)
+			// Hours, days included, are shown only when at least one whole hour is left.
+			if ((int)timeLeft.TotalHours > 0)
 			{	
-				stringBuilder.ConcatFormat(timeFormatNoTextHours, timeLeft.Hours, timeLeft.Minutes, timeLeft.Seconds);
+				stringBuilder.ConcatFormat(timeFormatNoTextHours, (int)timeLeft.TotalHours, timeLeft.Minutes, timeLeft.Seconds);
 			}
 			else
 			{
@@ -333,9 +332,9 @@ namespace DesertWars
 			if (_premiumTimeLeft.Ticks > 0)
 			{
 				stringBuilder.Length = 0;
-				if (_premiumTimeLeft.Hours > 0)
+				if ((int)_premiumTimeLeft.TotalHours > 0)
 				{
-					stringBuilder.ConcatFormat(timeFormatHoursNewline, _localizationData.Get("buy_premium_name"), _premiumTimeLeft.Hours, _premiumTimeLeft.Minutes, _premiumTimeLeft.Seconds);
+					stringBuilder.ConcatFormat(timeFormatHoursNewline, _localizationData.Get("buy_premium_name"), (int)_premiumTimeLeft.TotalHours, _premiumTimeLeft.Minutes, _premiumTimeLeft.Seconds);
 				}
 				else
 				{
@@ -345,9 +344,9 @@ namespace DesertWars
 			}
 
 			stringBuilder.Length = 0;
-			if (timeLeft.Hours > 0)
+			if ((int)timeLeft.TotalHours > 0)
 			{
-				stringBuilder.ConcatFormat(timeFormatHours, _localizationData.Get("open"), timeLeft.Hours, timeLeft.Minutes, timeLeft.Seconds);
+				stringBuilder.ConcatFormat(timeFormatHours, _localizationData.Get("open"), (int)timeLeft.TotalHours, timeLeft.Minutes, timeLeft.Seconds);
 			}
 			else
 			{
