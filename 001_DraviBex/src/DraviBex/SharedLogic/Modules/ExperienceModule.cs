@@ -163,7 +163,7 @@ namespace DraviBex.SharedLogic.Modules
 			}
 		}
 
-		public float LevelUpProgress { get { return NextLevelExp == CurrentLevelExp ? 1f : (Exp - CurrentLevelExp) / (float)(NextLevelExp - CurrentLevelExp); } }
+		public float LevelUpProgress { get { return LevelUpProgressWithPrize(0); } }
 
 		public int MatchesWon { get { return State.MatchesWon; } }
 
