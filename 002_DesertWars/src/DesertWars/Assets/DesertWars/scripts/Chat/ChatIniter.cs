@@ -42,9 +42,9 @@ namespace DesertWars.Assets.DesertWars.scripts.Chat
             // logged by them.
             _chat.OnConnected += () => { Debug.LogFormat("ChatClient: Connected"); };
             _chat.OnDisconnected += () => { Debug.LogFormat("ChatClient: Disconnected"); };
-            _chat.OnJoinChannel += s => { Debug.LogFormat("ChatClient: Joined channel {0}",s); };
-            _chat.OnLeaveChannel += s => { Debug.LogFormat("ChatClient: Left channel {0}",s); };
-            _chat.OnReceiveMessage += OnRecieveMessage;
+            _chat.OnJoinChannel += channel => { Debug.LogFormat("ChatClient: Joined channel {0}",channel); };
+            _chat.OnLeaveChannel += channel => { Debug.LogFormat("ChatClient: Left channel {0}",channel); };
+            _chat.OnReceiveMessage += OnReceiveMessage;
             
             // A fresh Guid is passed on every start.
             _chat.Connect("main",Guid.NewGuid());
@@ -62,14 +62,14 @@ namespace DesertWars.Assets.DesertWars.scripts.Chat
             {
                 yield return new WaitForSeconds(6);
                 var msg = Time.time + "P1";
-                _chat.SendChatMessage(msg,new System.Action<bool>(x =>Debug.Log($"result fro sending {msg} is {x}")));    
+                _chat.SendChatMessage(msg,sent =>Debug.Log($"result fro sending {msg} is {sent}"));    
             }
             
         }
 
-        private void OnRecieveMessage(string arg1, string arg2)
+        private void OnReceiveMessage(string sender, string message)
         {
-            Debug.Log("Atata " + arg1 + " mes " + arg2);
+            Debug.Log("Atata " + sender + " mes " + message);
         }
 
       
