@@ -137,10 +137,10 @@ namespace EVP
 
             if (Mathf.Abs(target.speed) < 10)
             {
-                Vector3 dir = transform.localEulerAngles;
+                Vector3 localAngles = transform.localEulerAngles;
                 // Pitch taken from the local Euler angle. A nose-up climb of 20 degrees reads as
                 // 340, giving slope 0.34, so driving uphill multiplies drive force by 1.34.
-                float slope = -Mathf.Sin(dir.x * Mathf.Deg2Rad);
+                float slope = -Mathf.Sin(localAngles.x * Mathf.Deg2Rad);
                 // Boost only when the drive direction matches the slope direction. Mathf.Sign
                 // returns 1 for zero, so zero throttle counts as forward.
                 if (Mathf.Sign(slope) == Mathf.Sign(throttle))
