@@ -47,10 +47,10 @@ namespace Forge3D
 
                     // The combiner includes the root transform only when the prefab root has its
                     // own MeshRenderer.
-                    var addMeshFilter = currentWeaponInstance.GetComponent<MeshRenderer>() != null;
+                    var rootHasMeshRenderer = currentWeaponInstance.GetComponent<MeshRenderer>() != null;
                     LordaraMeshCombiner combiner = currentWeaponInstance.AddComponent<LordaraMeshCombiner>();
                     combiner.UseOnlyMeshesWithSameMaterial = true;
-                    combiner.IncludeThisTransformToCombine = addMeshFilter;
+                    combiner.IncludeThisTransformToCombine = rootHasMeshRenderer;
                     hitChance = currentWeaponInstance.GetComponent<HitChance>();
 
                     // Children named "yaw" and "pitch" must exist, because First throws otherwise.
