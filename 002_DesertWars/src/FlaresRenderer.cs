@@ -104,7 +104,7 @@ public class FlaresRenderer : MonoBehaviour
   {
     List<FlareProxy> instances = FlareProxy.Instances;
     Quaternion rotation = transform.rotation;
-    Vector3 vector3 = -transform.forward;
+    Vector3 backward = -transform.forward;
     if (FlareProxy.InstanceListTimestamp != _instanceListTimestamp)
     {
       _mesh.Clear();
@@ -119,35 +119,35 @@ public class FlaresRenderer : MonoBehaviour
     _vertices.Clear();
     _colors.Clear();
     Vector3[] vertices = _flareMesh.vertices;
-    for (int index1 = 0; index1 < instances.Count; ++index1)
+    for (int instanceIndex = 0; instanceIndex < instances.Count; ++instanceIndex)
     {
       // How much the proxy faces back toward this camera, clamped to 0..1; the square root softens
       // the falloff, e.g. 0.25 becomes 0.5.
-      float num = Mathf.Clamp01(Vector3.Dot(vector3, instances[index1].transform.forward));
-      num = Mathf.Sqrt(num);
-      for (int index2 = 0; index2 < vertices.Length; ++index2)
+      float facing = Mathf.Clamp01(Vector3.Dot(backward, instances[instanceIndex].transform.forward));
+      facing = Mathf.Sqrt(facing);
+      for (int vertexIndex = 0; vertexIndex < vertices.Length; ++vertexIndex)
       {
-        _colors.Add(instances[index1].GetColor() * num);
+        _colors.Add(instances[instanceIndex].GetColor() * facing);
       }
 
       // A flare facing away keeps its vertex slots, collapsed to the origin, so the index offsets
       // of later flares stay valid.
-      if ((double) num == 0.0)
+      if (facing == 0f)
       {
-        for (int index2 = 0; index2 < vertices.Length; ++index2)
+        for (int vertexIndex = 0; vertexIndex < vertices.Length; ++vertexIndex)
         {
           _vertices.Add(Vector3.zero);
         }
       }
       else
       {
-        Transform transform = instances[index1].transform;
+        Transform proxyTransform = instances[instanceIndex].transform;
         // This camera's rotation makes every flare face the camera, at the proxy's position and
         // scale.
-        Matrix4x4 matrix4x4 = Matrix4x4.TRS(transform.position, rotation, transform.localScale);
-        for (int index2 = 0; index2 < vertices.Length; ++index2)
+        Matrix4x4 flareMatrix = Matrix4x4.TRS(proxyTransform.position, rotation, proxyTransform.localScale);
+        for (int vertexIndex = 0; vertexIndex < vertices.Length; ++vertexIndex)
         {
-          _vertices.Add(matrix4x4.MultiplyPoint3x4(vertices[index2]));
+          _vertices.Add(flareMatrix.MultiplyPoint3x4(vertices[vertexIndex]));
         }
       }
     }
@@ -160,29 +160,29 @@ public class FlaresRenderer : MonoBehaviour
       _triangles.Clear();
       _instanceListTimestamp = FlareProxy.InstanceListTimestamp;
       _flareMesh.GetIndices(_indices, 0);
-      int count1 = _indices.Count;
+      int indexCount = _indices.Count;
       _flareMesh.GetTriangles(_triangles, 0);
-      int count2 = _triangles.Count;
+      int triangleIndexCount = _triangles.Count;
       List<Vector2> uvs = new List<Vector2>();
       _flareMesh.GetUVs(0, uvs);
-      // Instance 0 reuses the source lists; each further instance appends a copy offset by index *
-      // vertexCount, e.g. a 4-vertex quad puts instance 2 at vertices 8..11.
-      for (int index = 1; index < instances.Count; ++index)
+      // Instance 0 reuses the source lists; each further instance appends a copy offset by
+      // instanceIndex * vertexCount, e.g. a 4-vertex quad puts instance 2 at vertices 8..11.
+      for (int instanceIndex = 1; instanceIndex < instances.Count; ++instanceIndex)
       {
-        int num = index * _flareMesh.vertexCount;
-        for (int index1 = 0; index1 < count1; ++index1)
+        int vertexOffset = instanceIndex * _flareMesh.vertexCount;
+        for (int i = 0; i < indexCount; ++i)
         {
-          _indices.Add(_indices[index1] + num);
+          _indices.Add(_indices[i] + vertexOffset);
         }
 
-        for (int index1 = 0; index1 < count2; ++index1)
+        for (int i = 0; i < triangleIndexCount; ++i)
         {
-          _triangles.Add(_triangles[index1] + num);
+          _triangles.Add(_triangles[i] + vertexOffset);
         }
 
-        for (int index1 = 0; index1 < _flareMesh.vertexCount; ++index1)
+        for (int i = 0; i < _flareMesh.vertexCount; ++i)
         {
-          uvs.Add(uvs[index1]);
+          uvs.Add(uvs[i]);
         }
       }
 
