@@ -264,16 +264,16 @@ public class CarScript : Photon.PunBehaviour
         weaponController.OwnerCar = this;
 
         // An empty upgrade ID falls back to the weapon's first upgrade.
-        var weaponUpgradDef = string.IsNullOrEmpty(carState.MainWeaponUpgradeId) ?
+        var weaponUpgradeDef = string.IsNullOrEmpty(carState.MainWeaponUpgradeId) ?
             _weaponsModule.GetFirstUpgrade(carState.MainWeaponId) : _definitions.WeaponUpgradeDefDict[carState.MainWeaponUpgradeId];
-        if (weaponUpgradDef.ItemId != weaponDef.Id)
+        if (weaponUpgradeDef.ItemId != weaponDef.Id)
         {
-            Debug.LogError("WeaponUpgradeDef and WeaponDef arent't compatible! " + weaponUpgradDef.ItemId + " " + weaponDef.Id);
+            Debug.LogError("WeaponUpgradeDef and WeaponDef arent't compatible! " + weaponUpgradeDef.ItemId + " " + weaponDef.Id);
         }
-        weaponController.weaponUpgradeDef = weaponUpgradDef;
-        weaponController.ammo = weaponUpgradDef.Ammo;
+        weaponController.weaponUpgradeDef = weaponUpgradeDef;
+        weaponController.ammo = weaponUpgradeDef.Ammo;
         
-        _weaponF3DPlayerTurretController2.weapon = weaponUpgradDef;
+        _weaponF3DPlayerTurretController2.weapon = weaponUpgradeDef;
 
         // The missing key is only logged. The indexer on the next line still throws for it.
         if (!_definitions.CarUpgradeDefDict.ContainsKey(carState.UpgradeId))
@@ -390,8 +390,7 @@ public class CarScript : Photon.PunBehaviour
 
     public Effect GetEffect(EffectType effectType)
     {
-        Effect effect = currentEffects.FirstOrDefault(e => e.type == effectType);
-        return effect;
+        return currentEffects.FirstOrDefault(e => e.type == effectType);
     }
 
     public Effect AddEffect(EffectType effectType)
@@ -577,11 +576,11 @@ public class CarScript : Photon.PunBehaviour
                     _carFlares.gameObject.SetActive(false);
                     _healthbar.gameObject.SetActive(false);
 
-                    var cs = GetComponentInChildren<PlanarShadowCaster>(true);
+                    var shadowCaster = GetComponentInChildren<PlanarShadowCaster>(true);
                     // The shadow caster's prior state is remembered so becoming visible restores
                     // it instead of forcing it on.
-                    wasShadowCasterEnabled = cs.enabled;
-                    cs.enabled = false;
+                    wasShadowCasterEnabled = shadowCaster.enabled;
+                    shadowCaster.enabled = false;
                 }
 
 
@@ -609,8 +608,8 @@ public class CarScript : Photon.PunBehaviour
                     _disabledRenderers.Clear();
                     _carFlares.gameObject.SetActive(true);
                     _healthbar.gameObject.SetActive(true);
-                    var cs = GetComponentInChildren<PlanarShadowCaster>(true);
-                    cs.enabled = this.wasShadowCasterEnabled;
+                    var shadowCaster = GetComponentInChildren<PlanarShadowCaster>(true);
+                    shadowCaster.enabled = this.wasShadowCasterEnabled;
                 }
                 _isInvisible = false;
             }
@@ -624,7 +623,7 @@ public class CarScript : Photon.PunBehaviour
         var slowEffect = new Effect(EffectType.Slow);
         while (true)
         {
-            var isBoomobxClose = false;
+            var isBoomboxClose = false;
             for (int i = 0; i < PlayersList.Count; ++i)
             {
                 var car = PlayersList[i];
@@ -633,7 +632,7 @@ public class CarScript : Photon.PunBehaviour
                 {
                     if (Vector3.Distance(transform.position, car.transform.position) < _abilitiesSettings.BoomBoxRadius)
                     {
-                        isBoomobxClose = true;
+                        isBoomboxClose = true;
                         // When already above the current forward cap, full brake is applied to
                         // bring the speed down.
                         if (_vehicleController.speed > _vehicleController.maxSpeedForward)
@@ -646,13 +645,13 @@ public class CarScript : Photon.PunBehaviour
             }
             // The caps are written only on state transitions, so the upgrade speeds are restored
             // exactly once on leaving.
-            if (isBoomobxClose && !currentEffects.Contains(slowEffect))
+            if (isBoomboxClose && !currentEffects.Contains(slowEffect))
             {
                 _vehicleController.maxSpeedForward = _abilitiesSettings.BommBoxMaxSpeed;
                 _vehicleController.maxSpeedReverse = _abilitiesSettings.BommBoxMaxSpeed;
                 AddEffect(slowEffect);
             }
-            else if (!isBoomobxClose && currentEffects.Contains(slowEffect))
+            else if (!isBoomboxClose && currentEffects.Contains(slowEffect))
             {
                 _vehicleController.maxSpeedForward = _upgradeDef.MaxSpeedForward;
                 _vehicleController.maxSpeedReverse = _upgradeDef.MaxSpeedReverse;
@@ -665,20 +664,20 @@ public class CarScript : Photon.PunBehaviour
 
     private void UpdateHealthBar()
     {
-        float health, barier;
+        float health, barrier;
         // The barrier stacks on top of hitpoints. When the total exceeds max, both bars are scaled
         // against the total instead.
         float totalHealth = damageable.hitpoints + damageable.barierPoints;
         if (totalHealth > damageable.maxHitpoints)
         {
-            barier = 1;
+            barrier = 1;
             health = damageable.hitpoints / totalHealth;
         }
         else
         {
             // Example: 50 hp, 20 barrier, 100 max. Barrier = 0.7 and health comes from
             // damageable.Health.
-            barier = totalHealth / damageable.maxHitpoints;
+            barrier = totalHealth / damageable.maxHitpoints;
             health = damageable.Health;
         }
 
@@ -686,7 +685,7 @@ public class CarScript : Photon.PunBehaviour
         // hitpoints in it.
         if (damageable.barierPoints == 0f)
         {
-            barier = 0;
+            barrier = 0;
         }
 
         // The max shown on the HUD grows with the current barrier.
@@ -703,10 +702,10 @@ public class CarScript : Photon.PunBehaviour
                 _lastRelativeHealthValue = health;
             }
         
-            if (!Mathf.Approximately(_lastBarrierValue, barier))
+            if (!Mathf.Approximately(_lastBarrierValue, barrier))
             {       
-                _hud.Barrier = barier;
-                _lastBarrierValue = barier;
+                _hud.Barrier = barrier;
+                _lastBarrierValue = barrier;
             }
 
             if (_lastMaxHealth != newMaxHealth)
@@ -729,10 +728,10 @@ public class CarScript : Photon.PunBehaviour
                 _lastRelativeHealthValue = health;
             }
         
-            if (!Mathf.Approximately(_lastBarrierValue, barier))
+            if (!Mathf.Approximately(_lastBarrierValue, barrier))
             {       
-                _healthbar.Barrier = barier;
-                _lastBarrierValue = barier;
+                _healthbar.Barrier = barrier;
+                _lastBarrierValue = barrier;
             }
 
             if (_lastMaxHealth != newMaxHealth)
@@ -755,7 +754,7 @@ public class CarScript : Photon.PunBehaviour
 
             if (_healthbar && _healthbar.gameObject.activeInHierarchy)
             {
-                _healthbar.ShowHit(((int) Mathf.RoundToInt(damageAmount)).ToStringFast());
+                _healthbar.ShowHit(Mathf.RoundToInt(damageAmount).ToStringFast());
             }
         }
     }
@@ -1137,14 +1136,14 @@ public class CarScript : Photon.PunBehaviour
 
     private void ScoreboardStateHolderOnOnUpdateState()
     {
-        var svc = _scoreboardStateHolder.State.Players.FirstOrDefault(x => x.UnitId == UnitIdUtils.GetUnitId(PhotonView.viewID));
-        if (svc != null)
+        var scoreboardPlayer = _scoreboardStateHolder.State.Players.FirstOrDefault(x => x.UnitId == UnitIdUtils.GetUnitId(PhotonView.viewID));
+        if (scoreboardPlayer != null)
         {
             // The score is the number of items the player holds on the scoreboard.
-            this.CurrScore = svc.Items.Count;
+            this.CurrScore = scoreboardPlayer.Items.Count;
             if (_healthbar != null)
             {
-                _healthbar.Score = svc.Items.Count;
+                _healthbar.Score = scoreboardPlayer.Items.Count;
             }
         }
     }
@@ -1261,7 +1260,7 @@ public class CarScript : Photon.PunBehaviour
         return null;
     }
 
-    public static CarScript GetByUnitId(int viewId)
+    public static CarScript GetByUnitId(int unitId)
     {
         for (var i = 0; i < PlayersList.Count; ++i)
         {
@@ -1272,12 +1271,12 @@ public class CarScript : Photon.PunBehaviour
             // means different things for each.
             if (car.IsBot)
             {
-                if (car.ViewId == viewId)
+                if (car.ViewId == unitId)
                 {
                     return car;
                 }
             }
-            else if (car.photonView.OwnerActorNr == viewId)
+            else if (car.photonView.OwnerActorNr == unitId)
             {
                 return car;
             }
