@@ -83,7 +83,7 @@ public class RewardsPopupScreen : MonoBehaviour
     private int currentAmount = 15;
 
     private ChestDef _def;
-    private float smallRewardsSpeedFacor = 1;
+    private float smallRewardsSpeedFactor = 1;
     
     List<ChestRewardItem> _smallRewardItems = new List<ChestRewardItem>();
     
@@ -100,7 +100,7 @@ public class RewardsPopupScreen : MonoBehaviour
         {
             // Shortens the 0.4 s delay between grid items to 0.08 s; reset to 1 on the next
             // ShowRewards run.
-            smallRewardsSpeedFacor = 5;
+            smallRewardsSpeedFactor = 5;
         });
     }
     
@@ -128,7 +128,7 @@ public class RewardsPopupScreen : MonoBehaviour
         yield return null;
         lootBoxName.text = _localizationData.Get(_def.Name);
         currentRewardIndex = 0;
-        smallRewardsSpeedFacor = 1;
+        smallRewardsSpeedFactor = 1;
         SetupReward(_rewards[0]);
         animator.Play("reward_anim", 0, 0);
     }
@@ -203,7 +203,7 @@ public class RewardsPopupScreen : MonoBehaviour
             while (timer > 0)
             {
                 yield return null;
-                timer -= Time.deltaTime * smallRewardsSpeedFacor;
+                timer -= Time.deltaTime * smallRewardsSpeedFactor;
             }   
         }
 
@@ -276,7 +276,7 @@ public class RewardsPopupScreen : MonoBehaviour
             var isCar = item != null;
             if (!isCar)
             {
-                item = _definitions.WeaponDefs.FirstOrDefault(w => w.Id == reward.ItemId) as BaseItem;
+                item = _definitions.WeaponDefs.FirstOrDefault(w => w.Id == reward.ItemId);
 
                 var weaponIcon = _spritesDatabase.GetSprite(item.Icon);
                 _weaponTokenIcon.gameObject.SetActive(true);
@@ -312,9 +312,9 @@ public class RewardsPopupScreen : MonoBehaviour
             }
 
             LootboxContentDescription rarityDef = _rarity.GetRarity(rarity);
-            var hexColor = rarityDef.Color;
-            hexColor *= 0.75f;
-            hexColor.a = 1;
+            var typeColor = rarityDef.Color;
+            typeColor *= 0.75f;
+            typeColor.a = 1;
             
             if (_definitions.CarDefDict.ContainsKey(reward.ItemId))
             {
@@ -324,7 +324,7 @@ public class RewardsPopupScreen : MonoBehaviour
                 currentAmount = _moneyModule.Tokens(reward.ItemId);
                 beforeAmount = currentAmount - reward.Amount;
                 StringCache.builder.Length = 0;
-                StringCache.builder.ConcatFormat("<color=#{0}>{1}", ColorUnitls.ColorToHex(hexColor), _localizationData.Get(rarityDef.Car));
+                StringCache.builder.ConcatFormat("<color=#{0}>{1}", ColorUnitls.ColorToHex(typeColor), _localizationData.Get(rarityDef.Car));
                 rewardType.SetText(StringCache.builder);
                 var nextCarUpgrade = _carsModule.GetNextOrLastUpgrade(reward.ItemId);
                 tokensNeeded = nextCarUpgrade.TokenPrice;
@@ -341,7 +341,7 @@ public class RewardsPopupScreen : MonoBehaviour
                 currentAmount = _moneyModule.Tokens(reward.ItemId);
                 beforeAmount = currentAmount - reward.Amount;
                 StringCache.builder.Length = 0;
-                StringCache.builder.ConcatFormat("<color=#{0}>{1}", ColorUnitls.ColorToHex(hexColor), _localizationData.Get(rarityDef.Weapon));
+                StringCache.builder.ConcatFormat("<color=#{0}>{1}", ColorUnitls.ColorToHex(typeColor), _localizationData.Get(rarityDef.Weapon));
                 rewardType.SetText(StringCache.builder);
                 var nextWeaponUpgrade = _weaponsModule.GetNextOrLastUpgrade(reward.ItemId);
                 tokensNeeded = nextWeaponUpgrade.TokenPrice;
