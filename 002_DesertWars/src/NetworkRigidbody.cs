@@ -156,12 +156,12 @@ public class NetworkRigidbody : Photon.MonoBehaviour {
 		}else{
 			// Used when the newest state is older than the target time: predicts forward from it
 			// using its velocity.
-			float extrapolationLenghtError = (float)(NetworkTime - m_BufferedState[0].timestamp);
-			Vector3 extrapolatedPos = m_BufferedState[0].pos + m_BufferedState[0].velocity * extrapolationLenghtError;
-			float angle = m_BufferedState[0].angularVelocity.magnitude;
+			float extrapolationTime = (float)(NetworkTime - m_BufferedState[0].timestamp);
+			Vector3 extrapolatedPos = m_BufferedState[0].pos + m_BufferedState[0].velocity * extrapolationTime;
+			float angularSpeed = m_BufferedState[0].angularVelocity.magnitude;
 			Vector3 angleAxis = m_BufferedState[0].angularVelocity.normalized;
 			// Angular velocity is in radians per second; AngleAxis takes degrees.
-			Quaternion extrapolatedRot = m_BufferedState[0].rot * Quaternion.AngleAxis(angle * Mathf.Rad2Deg * extrapolationLenghtError, angleAxis);
+			Quaternion extrapolatedRot = m_BufferedState[0].rot * Quaternion.AngleAxis(angularSpeed * Mathf.Rad2Deg * extrapolationTime, angleAxis);
 
 			transform.position = Vector3.Lerp(transform.position, extrapolatedPos, interpolationConstant);
 			transform.rotation = Quaternion.Slerp(transform.rotation, extrapolatedRot, interpolationConstant);
