@@ -44,7 +44,7 @@ public class RigidbodyView : Photon.MonoBehaviour
             var velocity = _rigidbody.velocity;
             // Distance the body should have moved during the lag, e.g. 20 m/s over 0.1 s gives 2
             // m.
-            Vector3 currentVelocity = velocity * lag;
+            Vector3 lagDisplacement = velocity * lag;
 
             var distance = (_rigidbody.position - networkPosition).magnitude;
             // Beyond 6 units the body snaps to the received pose instead of easing toward it.
@@ -56,7 +56,7 @@ public class RigidbodyView : Photon.MonoBehaviour
 
             // Extrapolation is applied after the snap check, so a snap lands on the received
             // position, not the predicted one.
-            networkPosition += currentVelocity;
+            networkPosition += lagDisplacement;
 
             var rotationDifference = Quaternion.Angle(_rigidbody.rotation, networkRotation);
             if (rotationDifference > 15)
