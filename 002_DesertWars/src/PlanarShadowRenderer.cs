@@ -69,8 +69,7 @@ public class PlanarShadowRenderer : MonoBehaviour
     private Matrix4x4 CalculateFrustumMatrix()
     {
       Matrix4x4 lightViewMatrix = LightCamera.worldToCameraMatrix;
-      Matrix4x4 frustumMatrix = lightViewMatrix * CalculateViewProjectInverse();
-      return frustumMatrix;
+      return lightViewMatrix * CalculateViewProjectInverse();
     }
 
     private Bounds CalculateFrustumBounds(IEnumerable<Vector3> frustumPoints)
