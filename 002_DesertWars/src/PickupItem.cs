@@ -275,13 +275,13 @@ public class PickupItem : Photon.MonoBehaviour, IPunObservable {
             }
 
             int angle = Random.Range(0, 360);
-            float random = Random.Range(sideImpulse / 2.0f, sideImpulse);
+            float randomSideImpulse = Random.Range(sideImpulse / 2.0f, sideImpulse);
             float xImpulse = 0f;
             float zImpulse = 0f;
 
             if (randomizeDirection){
-                xImpulse = random * Mathf.Cos(angle * Mathf.Deg2Rad);
-                zImpulse = random * Mathf.Sin(angle * Mathf.Deg2Rad);
+                xImpulse = randomSideImpulse * Mathf.Cos(angle * Mathf.Deg2Rad);
+                zImpulse = randomSideImpulse * Mathf.Sin(angle * Mathf.Deg2Rad);
             }
 
             // Height varies by ±10%, e.g. 900 to 1100.
