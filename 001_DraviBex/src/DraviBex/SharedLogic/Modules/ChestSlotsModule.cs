@@ -153,7 +153,7 @@ namespace DraviBex.SharedLogic.Modules
 			}
 
 			State.ChestsSlotsInfo[slotIndex].OpenEndTimeStamp -= _reducingByAdTicks;
-			State.LatTimeAdWatched = CommandTimestamp.Ticks;
+			State.LastTimeAdWatched = CommandTimestamp.Ticks;
 			OnSlotsChanged.Schedule();
 		}
 
@@ -213,7 +213,7 @@ namespace DraviBex.SharedLogic.Modules
 
 		private TimeSpan GetAdCoolDownRemaining(DateTime now)
 		{
-			return TimeSpan.FromTicks(State.LatTimeAdWatched + _adCoolDown - now.Ticks);
+			return TimeSpan.FromTicks(State.LastTimeAdWatched + _adCoolDown - now.Ticks);
 		}
 
 		public bool AdReduceAvailable(DateTime now)

@@ -7,7 +7,7 @@ namespace DraviBex.SharedLogic.Modules
     {
 		[Key(0)] public int CurrentChestOrderIndex;
 		[Key(1)] public int CurrentLapInChestMap;
-		[Key(2)] public long LatTimeAdWatched;
+		[Key(2)] public long LastTimeAdWatched;
         [Key(3)] public ChestSlotInfo[] ChestsSlotsInfo;
     }
 }

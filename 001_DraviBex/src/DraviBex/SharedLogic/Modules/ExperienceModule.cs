@@ -114,12 +114,12 @@ namespace DraviBex.SharedLogic.Modules
 		{
 			State.MatchesWon += 1;
 			// A win resets the streak that lowers Tier.
-			State.LooseStreak = 0;
+			State.LoseStreak = 0;
 		}
 
 		internal void IncrementLosses()
 		{
-			State.LooseStreak += 1;
+			State.LoseStreak += 1;
 		}
 
 		public int Level { get { return GetLevelByExp(Exp); } }
@@ -157,7 +157,7 @@ namespace DraviBex.SharedLogic.Modules
 
 				// Every three consecutive losses drop one tier, floored at 0; tier 3 with a streak
 				// of 7 gives 1.
-				result -= State.LooseStreak/3;
+				result -= State.LoseStreak/3;
 				
 				return result < 0 ? 0 : result;
 			}

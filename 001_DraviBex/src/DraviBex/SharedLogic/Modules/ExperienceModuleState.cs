@@ -17,7 +17,7 @@ namespace DraviBex.SharedLogic.Modules
         public int MatchesWon;
 
         [Key(2)]
-        public int LooseStreak;
+        public int LoseStreak;
 
 	}
 }

@@ -26,14 +26,14 @@ namespace DraviBex.SharedLogic.Modules
         internal void SetPlayerName(string name)
         {
             State.PlayerName = name;
-            State.IsNameOverridenByPlayer = true;
+            State.IsNameOverriddenByPlayer = true;
             OnPlayerNameChanged.Schedule(name);
         }
 
         [SharedCommand]
         internal void SetSocialNetworkName(string name)
         {
-            if (State.IsNameOverridenByPlayer)
+            if (State.IsNameOverriddenByPlayer)
                 return;
 
             State.PlayerName = name;
@@ -53,7 +53,7 @@ namespace DraviBex.SharedLogic.Modules
         public string PlayerName;
 
         [MessagePack.Key(1)]
-        public bool IsNameOverridenByPlayer;
+        public bool IsNameOverriddenByPlayer;
     }
 }
 
