@@ -63,116 +63,116 @@ namespace DraviBex.SharedLogic
             BattleRevenueDefDict.Clear();
             for (int i = 0; i < BattleRevenueDefs.Count; i++)
             {
-                var obj = BattleRevenueDefs[i];
-                BattleRevenueDefDict.Add(obj.Id, obj);
+                var def = BattleRevenueDefs[i];
+                BattleRevenueDefDict.Add(def.Id, def);
             }
             CarDefDict.Clear();
             for (int i = 0; i < CarDefs.Count; i++)
             {
-                var obj = CarDefs[i];
-                CarDefDict.Add(obj.Id, obj);
+                var def = CarDefs[i];
+                CarDefDict.Add(def.Id, def);
             }
             CarUpgradeDefDict.Clear();
             for (int i = 0; i < CarUpgradeDefs.Count; i++)
             {
-                var obj = CarUpgradeDefs[i];
-                CarUpgradeDefDict.Add(obj.Id, obj);
+                var def = CarUpgradeDefs[i];
+                CarUpgradeDefDict.Add(def.Id, def);
             }
             ChestsRewardDefDict.Clear();
             for (int i = 0; i < ChestsRewardDefs.Count; i++)
             {
-                var obj = ChestsRewardDefs[i];
-                ChestsRewardDefDict.Add(obj.Id, obj);
+                var def = ChestsRewardDefs[i];
+                ChestsRewardDefDict.Add(def.Id, def);
             }
             ChestDefDict.Clear();
             for (int i = 0; i < ChestDefs.Count; i++)
             {
-                var obj = ChestDefs[i];
-                ChestDefDict.Add(obj.Id, obj);
+                var def = ChestDefs[i];
+                ChestDefDict.Add(def.Id, def);
             }
             ChestOrderDefDict.Clear();
             for (int i = 0; i < ChestOrderDefs.Count; i++)
             {
-                var obj = ChestOrderDefs[i];
-                ChestOrderDefDict.Add(obj.Id, obj);
+                var def = ChestOrderDefs[i];
+                ChestOrderDefDict.Add(def.Id, def);
             }
             KingChestOrderDefDict.Clear();
             for (int i = 0; i < KingChestOrderDefs.Count; i++)
             {
-                var obj = KingChestOrderDefs[i];
-                KingChestOrderDefDict.Add(obj.Id, obj);
+                var def = KingChestOrderDefs[i];
+                KingChestOrderDefDict.Add(def.Id, def);
             }
             RevenueDefDict.Clear();
             for (int i = 0; i < RevenueDefs.Count; i++)
             {
-                var obj = RevenueDefs[i];
-                RevenueDefDict.Add(obj.Id, obj);
+                var def = RevenueDefs[i];
+                RevenueDefDict.Add(def.Id, def);
             }
             BankCardsDefDict.Clear();
             for (int i = 0; i < BankCardsDefs.Count; i++)
             {
-                var obj = BankCardsDefs[i];
-                BankCardsDefDict.Add(obj.Id, obj);
+                var def = BankCardsDefs[i];
+                BankCardsDefDict.Add(def.Id, def);
             }
             PremiumPackDefDict.Clear();
             for (int i = 0; i < PremiumPackDefs.Count; i++)
             {
-                var obj = PremiumPackDefs[i];
-                PremiumPackDefDict.Add(obj.Id, obj);
+                var def = PremiumPackDefs[i];
+                PremiumPackDefDict.Add(def.Id, def);
             }
             LockerDefDict.Clear();
             for (int i = 0; i < LockerDefs.Count; i++)
             {
-                var obj = LockerDefs[i];
-                LockerDefDict.Add(obj.Id, obj);
+                var def = LockerDefs[i];
+                LockerDefDict.Add(def.Id, def);
             }
             ExperienceDefDict.Clear();
             for (int i = 0; i < ExperienceDefs.Count; i++)
             {
-                var obj = ExperienceDefs[i];
-                ExperienceDefDict.Add(obj.Id, obj);
+                var def = ExperienceDefs[i];
+                ExperienceDefDict.Add(def.Id, def);
             }
             OfferDefDict.Clear();
             for (int i = 0; i < OfferDefs.Count; i++)
             {
-                var obj = OfferDefs[i];
-                OfferDefDict.Add(obj.Id, obj);
+                var def = OfferDefs[i];
+                OfferDefDict.Add(def.Id, def);
             }
             LeaderboardLeagueDict.Clear();
             for (int i = 0; i < LeaderboardLeagues.Count; i++)
             {
-                var obj = LeaderboardLeagues[i];
-                LeaderboardLeagueDict.Add(obj.Id, obj);
+                var def = LeaderboardLeagues[i];
+                LeaderboardLeagueDict.Add(def.Id, def);
             }
             PremiumShopItemDefDict.Clear();
             for (int i = 0; i < PremiumShopItemDefs.Count; i++)
             {
-                var obj = PremiumShopItemDefs[i];
-                PremiumShopItemDefDict.Add(obj.Id, obj);
+                var def = PremiumShopItemDefs[i];
+                PremiumShopItemDefDict.Add(def.Id, def);
             }
             PropertyDefDict.Clear();
             for (int i = 0; i < PropertyDefs.Count; i++)
             {
-                var obj = PropertyDefs[i];
-                PropertyDefDict.Add(obj.Id, obj);
+                var def = PropertyDefs[i];
+                PropertyDefDict.Add(def.Id, def);
             }
             QuestDefDict.Clear();
             for (int i = 0; i < QuestDefs.Count; i++)
             {
-                var obj = QuestDefs[i];
-                QuestDefDict.Add(obj.Id, obj);
+                var def = QuestDefs[i];
+                QuestDefDict.Add(def.Id, def);
             }
             WeaponDefDict.Clear();
             for (int i = 0; i < WeaponDefs.Count; i++)
             {
-                var obj = WeaponDefs[i];
-                WeaponDefDict.Add(obj.Id, obj);
+                var def = WeaponDefs[i];
+                WeaponDefDict.Add(def.Id, def);
             }
             WeaponUpgradeDefDict.Clear();
             for (int i = 0; i < WeaponUpgradeDefs.Count; i++)
             {
-                var obj = WeaponUpgradeDefs[i];
-                WeaponUpgradeDefDict.Add(obj.Id, obj);
+                var def = WeaponUpgradeDefs[i];
+                WeaponUpgradeDefDict.Add(def.Id, def);
             }
         }
     }

@@ -21,8 +21,8 @@ namespace DraviBex.SharedLogic
             PremiumShopDefDict.Clear();
             for (int i = 0; PremiumShopDefs != null && i < PremiumShopDefs.Count; i++)
             {
-                var obj = PremiumShopDefs[i];
-                PremiumShopDefDict.Add(obj.Id, obj);
+                var def = PremiumShopDefs[i];
+                PremiumShopDefDict.Add(def.Id, def);
             }
         }
     }
