@@ -49,10 +49,10 @@ namespace DraviBex.SharedLogic.Modules {
 					for (int i = 0; i < _weaponDefs.Count; i++)
 					{
 						if (_weaponDefs[i].Rarity != rewardDef.Rarity) continue;
-						var e = _weaponsModule.TotalTokens(_weaponDefs[i].Id);
-						if (e < minWeaponTokens)
+						var totalTokens = _weaponsModule.TotalTokens(_weaponDefs[i].Id);
+						if (totalTokens < minWeaponTokens)
 						{
-							minWeaponTokens = e;
+							minWeaponTokens = totalTokens;
 							mintoken_weapon_id = _weaponDefs[i].Id;
 						}
 					}
@@ -66,10 +66,10 @@ namespace DraviBex.SharedLogic.Modules {
 					for (int i = 0; i < _weaponDefs.Count; i++)
 					{
 						if (_weaponDefs[i].Rarity != rewardDef.Rarity) continue;
-						var e = _weaponsModule.TotalTokens(_weaponDefs[i].Id);
-						if (e > maxWeaponTokens)
+						var totalTokens = _weaponsModule.TotalTokens(_weaponDefs[i].Id);
+						if (totalTokens > maxWeaponTokens)
 						{
-							maxWeaponTokens = e;
+							maxWeaponTokens = totalTokens;
 							maxtoken_weapon_id = _weaponDefs[i].Id;
 						}
 					}
@@ -95,10 +95,10 @@ namespace DraviBex.SharedLogic.Modules {
 					for (int i = 0; i < _carDefs.Count; i++)
 					{
 						if (_carDefs[i].Rarity != rewardDef.Rarity || _carDefs[i].IsInGame == false) continue;
-						var e = _carsModule.TotalTokens(_carDefs[i].Id);
-						if (e < minCarTokens)
+						var totalTokens = _carsModule.TotalTokens(_carDefs[i].Id);
+						if (totalTokens < minCarTokens)
 						{
-							minCarTokens = e;
+							minCarTokens = totalTokens;
 							mintoken_car_id = _carDefs[i].Id;
 						}
 					}
@@ -112,10 +112,10 @@ namespace DraviBex.SharedLogic.Modules {
 					for (int i = 0; i < _carDefs.Count; i++)
 					{
 						if (_carDefs[i].Rarity != rewardDef.Rarity || _carDefs[i].IsInGame == false) continue;
-						var e = _carsModule.TotalTokens(_carDefs[i].Id);
-						if (e > maxCarTokens)
+						var totalTokens = _carsModule.TotalTokens(_carDefs[i].Id);
+						if (totalTokens > maxCarTokens)
 						{
-							maxCarTokens = e;
+							maxCarTokens = totalTokens;
 							maxtoken_car_id = _carDefs[i].Id;
 						}
 					}
@@ -193,18 +193,18 @@ namespace DraviBex.SharedLogic.Modules {
 
 				State.PoolWeightMods[poolId][rewardId] = 0;
 
-				var givedReward = GiveRewardToPlayer(reward);
+				var givenReward = GiveRewardToPlayer(reward);
 
-				if (givedReward != null)
+				if (givenReward != null)
 				{
-					var r_repeated = rewards.FirstOrDefault(r => r.ItemId == givedReward.ItemId);
+					var r_repeated = rewards.FirstOrDefault(r => r.ItemId == givenReward.ItemId);
 					if (r_repeated != null)
 					{
-						r_repeated.Amount += givedReward.Amount;
+						r_repeated.Amount += givenReward.Amount;
 					}
 					else
 					{
-						rewards.Add(givedReward);
+						rewards.Add(givenReward);
 					}
 				}
 			}
@@ -243,7 +243,7 @@ namespace DraviBex.SharedLogic.Modules {
 			}
 
 			var reward = _rewardDefs.First(r => r.Id == rewardId);
-			var rewardDef = GiveRewardToPlayer(reward);
+			GiveRewardToPlayer(reward);
 		}
 	}
 }
