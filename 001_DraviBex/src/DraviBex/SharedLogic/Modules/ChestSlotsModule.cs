@@ -229,9 +229,9 @@ namespace DraviBex.SharedLogic.Modules
 			}
 
 			bool isOpening = State.ChestsSlotsInfo[slotIndex].IsOpening;
-			var chestInfo =
+			var chestDef =
 				_chestDefs.Single(c => c.Tag == State.ChestsSlotsInfo[slotIndex].ChestTag);
-			int sec = (int)chestInfo.OpenTimeSeconds;
+			int sec = chestDef.OpenTimeSeconds;
 
 			if (!isOpening)
 			{
@@ -241,14 +241,14 @@ namespace DraviBex.SharedLogic.Modules
 				return TimeSpan.FromSeconds(sec);
 			}
 
-			var calcedTime = new DateTime(State.ChestsSlotsInfo[slotIndex].OpenEndTimeStamp) - now;
+			var remainingTime = new DateTime(State.ChestsSlotsInfo[slotIndex].OpenEndTimeStamp) - now;
 
 			if (isPremium)
 			{
-				calcedTime -= TimeSpan.FromSeconds(sec * (1f - PremiumModule.ChestOpenTimeFactor));
+				remainingTime -= TimeSpan.FromSeconds(sec * (1f - PremiumModule.ChestOpenTimeFactor));
 			}
 
-			return calcedTime;
+			return remainingTime;
 		}
 
 		public bool SlotIsEmpty(int slotIndex)
