@@ -143,8 +143,8 @@ namespace DraviBex.SharedLogic.Modules
 				var weaponRarity = _carsModule.CurrentMainWeapon.Rarity;
 				// E.g. car upgrade 2 + rarity 1 + weapon upgrade 1 + rarity 2 = 6; the first bound
 				// not below 6 is 8, giving tier 3.
-				var level = (float)_carsModule.CurrentCarUpgrade.Level + GetRarityCoeff(carRarity) + 
-				            (float)_carsModule.CurrentWeaponUpgrade.Level + GetRarityCoeff(weaponRarity);
+				var level = _carsModule.CurrentCarUpgrade.Level + GetRarityCoeff(carRarity) + 
+				            _carsModule.CurrentWeaponUpgrade.Level + GetRarityCoeff(weaponRarity);
 				var result = 0;
 				for (var i = 0; i < TierLevels.Length; ++i)
 				{
