@@ -87,7 +87,7 @@ namespace DraviBex.SharedLogic.Modules
 		        {
                     // Per gained level: one hard currency, one tutorial_quest_4 step, and every
                     // locker whose Level equals that exact level.
-                    _moneyModule.AddReal(1);
+                    _moneyModule.AddReal(LevelUpRevenueSetting);
                     _questModule.IncrementQuestById("tutorial_quest_4", 1);
 
                     foreach (var lockerDef in _lockerDefs)
