@@ -10,7 +10,7 @@ namespace DraviBex.SharedLogic.Modules
 {
     public class BattleResultsModule : SharedLogicModule<BattleResultsModuleState>
     {
-        [GooglePageRef("BattleRevenues")] [Dependency] private List<BattleRevenueDef> _battleRevenueDefsDict;
+        [GooglePageRef("BattleRevenues")] [Dependency] private List<BattleRevenueDef> _battleRevenueDefs;
 
         [Dependency] private MoneyModule _moneyModule;
 
@@ -148,10 +148,10 @@ namespace DraviBex.SharedLogic.Modules
         BattleRevenueDef GetBattleRewardDef()
         {
             var playerLevel = _experienceModule.Level;
-            var battleRevenueDef = _battleRevenueDefsDict[_battleRevenueDefsDict.Count -1];
-            for (int i = 0; i < _battleRevenueDefsDict.Count; i++)
+            var battleRevenueDef = _battleRevenueDefs[_battleRevenueDefs.Count -1];
+            for (int i = 0; i < _battleRevenueDefs.Count; i++)
             {
-                BattleRevenueDef def = _battleRevenueDefsDict[i];
+                BattleRevenueDef def = _battleRevenueDefs[i];
                 if (def.PlayerLevel == playerLevel)
                 {
                     battleRevenueDef = def;
@@ -179,9 +179,7 @@ namespace DraviBex.SharedLogic.Modules
         {
             var rewardDef = GetBattleRewardDef();
 
-            var real = rewardDef.VictoryReal;
-
-            return real;
+            return rewardDef.VictoryReal;
         }
 
         [SharedCommand]
