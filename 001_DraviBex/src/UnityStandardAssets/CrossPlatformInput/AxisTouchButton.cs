@@ -134,8 +134,8 @@ namespace UnityStandardAssets.CrossPlatformInput
             bool buttonIsInteractable = _button == null || _button.interactable;
             // True when the parent group blocks input and inheritance is on. It then releases a
             // touch press, but a held key stays pressed.
-            bool parentIsInteractable = _parentCanvasGroup != null && !_parentCanvasGroup.interactable && _inheritDisableFromParent;
-            if (!buttonIsInteractable || parentIsInteractable)
+            bool blockedByParent = _parentCanvasGroup != null && !_parentCanvasGroup.interactable && _inheritDisableFromParent;
+            if (!buttonIsInteractable || blockedByParent)
             {
                 if (_pressedTouch)
                     OnRelease.Invoke();
