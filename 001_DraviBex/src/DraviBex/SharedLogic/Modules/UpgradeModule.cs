@@ -117,7 +117,7 @@ namespace DraviBex.SharedLogic.Modules
 			// Cleared after install, so the slot is free for a new purchase once this command
 			// completes.
 			ModuleState.CurrentUpgrade = null;
-			OnFinishUpdate(upgrade);
+			OnFinishUpgrade(upgrade);
 			_experienceModule.AddExperience(upgrade.Def.ExpGain);
 			if (upgrade.Def.UpgradeType == UpgradeType.Car)
 			{
@@ -146,7 +146,7 @@ namespace DraviBex.SharedLogic.Modules
 				}
 		}
 
-		private void OnFinishUpdate(UpgradeInfo info)
+		private void OnFinishUpgrade(UpgradeInfo info)
 		{
 			OnUpgradeFinished.Schedule(info);
 		}
