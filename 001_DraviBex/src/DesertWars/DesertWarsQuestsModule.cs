@@ -13,14 +13,14 @@ namespace DesertWars
 		/// <summary>
 		/// A quest whose RevenueId matches no chest def throws rather than skipping the reward.
 		/// </summary>
-		protected override void GiveRevenue(S.QuestState questDef, bool doubleRevenue, DateTime dateTime)
+		protected override void GiveRevenue(S.QuestState questState, bool doubleRevenue, DateTime dateTime)
 		{
-			var revenueTag = _questDefsDictionary[questDef.Id].RevenueId;
+			var revenueTag = _questDefsDictionary[questState.Id].RevenueId;
 			var chestDef = _chestsRewardDefs.FirstOrDefault(q => q.Id == revenueTag);
 			if (chestDef == null)
 			{
-				throw new Exception("Can't find revenue with id " + _questDefsDictionary[questDef.Id].RevenueId +
-				                    " specified in quest def with id " + questDef.Id);
+				throw new Exception("Can't find revenue with id " + _questDefsDictionary[questState.Id].RevenueId +
+				                    " specified in quest def with id " + questState.Id);
 			}
 
 			AddRevenue(chestDef, doubleRevenue);
