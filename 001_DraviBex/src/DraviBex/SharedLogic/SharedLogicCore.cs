@@ -12,8 +12,8 @@ namespace DraviBex.SharedLogic
     /// </summary>
     public class SharedLogicCore : SharedLogicDefault<Definitions> {
 
-        public SharedLogicCore(S.UserProfile state, Definitions defs)
-            : base(state, defs) {
+        public SharedLogicCore(S.UserProfile profile, Definitions defs)
+            : base(profile, defs) {
 
         }
 
