@@ -87,7 +87,7 @@ namespace DraviBex.SharedLogic.Modules
 		        {
                     // Per gained level: one hard currency, one tutorial_quest_4 step, and every
                     // locker whose Level equals that exact level.
-                    _moneyModule.AddReal(1);
+                    _moneyModule.AddReal(LevelUpRevenueSetting);
                     _questModule.IncrementQuestById("tutorial_quest_4", 1);
 
                     foreach (var lockerDef in _lockerDefs)
@@ -114,12 +114,12 @@ namespace DraviBex.SharedLogic.Modules
 		{
 			State.MatchesWon += 1;
 			// A win resets the streak that lowers Tier.
-			State.LooseStreak = 0;
+			State.LoseStreak = 0;
 		}
 
 		internal void IncrementLosses()
 		{
-			State.LooseStreak += 1;
+			State.LoseStreak += 1;
 		}
 
 		public int Level { get { return GetLevelByExp(Exp); } }
@@ -143,8 +143,8 @@ namespace DraviBex.SharedLogic.Modules
 				var weaponRarity = _carsModule.CurrentMainWeapon.Rarity;
 				// E.g. car upgrade 2 + rarity 1 + weapon upgrade 1 + rarity 2 = 6; the first bound
 				// not below 6 is 8, giving tier 3.
-				var level = (float)_carsModule.CurrentCarUpgrade.Level + GetRarityCoeff(carRarity) + 
-				            (float)_carsModule.CurrentWeaponUpgrade.Level + GetRarityCoeff(weaponRarity);
+				var level = _carsModule.CurrentCarUpgrade.Level + GetRarityCoeff(carRarity) + 
+				            _carsModule.CurrentWeaponUpgrade.Level + GetRarityCoeff(weaponRarity);
 				var result = 0;
 				for (var i = 0; i < TierLevels.Length; ++i)
 				{
@@ -157,7 +157,7 @@ namespace DraviBex.SharedLogic.Modules
 
 				// Every three consecutive losses drop one tier, floored at 0; tier 3 with a streak
 				// of 7 gives 1.
-				result -= State.LooseStreak/3;
+				result -= State.LoseStreak/3;
 				
 				return result < 0 ? 0 : result;
 			}
