@@ -1,6 +1,7 @@
 using System.Text;
 using DraviBex.SharedLogicClient;
 using DraviBex.SharedLogic;
+using DraviBex.SharedLogic.Modules;
 using DraviBex.UI;
 using TMPro;
 using UnityDI;
@@ -49,18 +50,18 @@ namespace DesertWars
             }
             else
             {
-                System.Collections.Generic.List<DraviBex.SharedLogic.Modules.ChestsRewardDef> info = SharedLogicCommand.KingChestModule.TryOpenChest();
+                System.Collections.Generic.List<DraviBex.SharedLogic.Modules.ChestsRewardDef> rewards = SharedLogicCommand.KingChestModule.TryOpenChest();
                 ChestPopupScreen popupScreen = _gui.Show<ChestPopupScreen>();
-                popupScreen.ShowRewards("chest_crown", info);
+                popupScreen.ShowRewards(KingChestModule.ChestTag, rewards);
             }
         }
 
         void UpdateKingChest()
         {
-            // Fixed at 25 stars for a full chest; 10 stars gives 0.4.
-            _kingChestSlider.value = ((float)_kingChestModule.Stars / 25f);
+            // A full chest takes MaxStars (25) stars; 10 stars gives 0.4.
+            _kingChestSlider.value = ((float)_kingChestModule.Stars / KingChestModule.MaxStars);
             _stringBuilder.Length = 0;
-            _stringBuilder.ConcatFormat("<color=#74E3E8FF>{0}</color>/{1}", _kingChestModule.Stars, 25);
+            _stringBuilder.ConcatFormat("<color=#74E3E8FF>{0}</color>/{1}", _kingChestModule.Stars, KingChestModule.MaxStars);
             _kingChestCounter.SetText(_stringBuilder);
             _kingChestIcon.color = _kingChestModule.CanOpen() ? _kingChestActiveColor : _kingChestInactiveColor;
         }
