@@ -40,16 +40,14 @@ namespace DesertWars
             // 200.
             width = _parentFill.rect.width * value / maxValue;
 
-            float _cornerWidth = _corner.rectTransform.rect.width;
-            int offset = Mathf.RoundToInt(_fill.offsetMin.x);
+            float cornerWidth = _corner.rectTransform.rect.width;
             // Until the fill is wider than the corner image, only the corner is filled and the bar
             // stays at zero width.
-            if (width <= _cornerWidth)
+            if (width <= cornerWidth)
             {
                 _fill.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 0);
 
-                float x = width / _cornerWidth;
-                _corner.fillAmount = x;
+                _corner.fillAmount = width / cornerWidth;
             }
             else
             {
