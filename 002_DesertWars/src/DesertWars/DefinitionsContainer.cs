@@ -37,9 +37,9 @@ namespace DesertWars
 		[ContextMenu("Get all chars")]
 		public void GetAllChars()
 		{
-			var hset = new HashSet<char>();
-			var hset2 = new HashSet<char>();
-			var hset3 = new HashSet<char>();
+			var casedChars = new HashSet<char>();
+			var japaneseKoreanChars = new HashSet<char>();
+			var chineseChars = new HashSet<char>();
 			// Entries before index 13 are skipped, so with 13 or fewer entries all three files are
 			// written empty. Every locale string must be non-null.
 			for (int i = 13; i < _localizationDefContainer.LocalizationDef.Count; i++)
@@ -47,59 +47,56 @@ namespace DesertWars
 				var locDef = _localizationDefContainer.LocalizationDef[i];
 				// Cased scripts add both lower and upper forms; for example, "Go" adds g, o, G and
 				// O. Case conversion uses the current culture.
-				hset.UnionWith(locDef.ru_RU.ToLower());
-				hset.UnionWith(locDef.ru_RU.ToUpper());
-				hset.UnionWith(locDef.en_US.ToLower());
-				hset.UnionWith(locDef.en_US.ToUpper());
-				hset.UnionWith(locDef.fr_FR.ToLower());
-				hset.UnionWith(locDef.fr_FR.ToUpper());
-				hset.UnionWith(locDef.it_IT.ToLower());
-				hset.UnionWith(locDef.it_IT.ToUpper());
-				hset.UnionWith(locDef.de_DE.ToLower());
-				hset.UnionWith(locDef.de_DE.ToUpper());
-				hset.UnionWith(locDef.es_ES.ToLower());
-				hset.UnionWith(locDef.es_ES.ToUpper());
-				hset.UnionWith(locDef.es_MX.ToLower());
-				hset.UnionWith(locDef.es_MX.ToUpper());
-				hset.UnionWith(locDef.pt_BR.ToLower());
-				hset.UnionWith(locDef.pt_BR.ToUpper());
-				hset.UnionWith(locDef.pt_PT.ToLower());
-				hset.UnionWith(locDef.pt_PT.ToUpper());
+				casedChars.UnionWith(locDef.ru_RU.ToLower());
+				casedChars.UnionWith(locDef.ru_RU.ToUpper());
+				casedChars.UnionWith(locDef.en_US.ToLower());
+				casedChars.UnionWith(locDef.en_US.ToUpper());
+				casedChars.UnionWith(locDef.fr_FR.ToLower());
+				casedChars.UnionWith(locDef.fr_FR.ToUpper());
+				casedChars.UnionWith(locDef.it_IT.ToLower());
+				casedChars.UnionWith(locDef.it_IT.ToUpper());
+				casedChars.UnionWith(locDef.de_DE.ToLower());
+				casedChars.UnionWith(locDef.de_DE.ToUpper());
+				casedChars.UnionWith(locDef.es_ES.ToLower());
+				casedChars.UnionWith(locDef.es_ES.ToUpper());
+				casedChars.UnionWith(locDef.es_MX.ToLower());
+				casedChars.UnionWith(locDef.es_MX.ToUpper());
+				casedChars.UnionWith(locDef.pt_BR.ToLower());
+				casedChars.UnionWith(locDef.pt_BR.ToUpper());
+				casedChars.UnionWith(locDef.pt_PT.ToLower());
+				casedChars.UnionWith(locDef.pt_PT.ToUpper());
 				// Japanese, Korean and Chinese go into separate sets as given, with no case
 				// folding.
-				hset2.UnionWith(locDef.ja_JP);
-				hset2.UnionWith(locDef.ko_KR);
-				hset3.UnionWith(locDef.zh_CN);
-				hset3.UnionWith(locDef.zh_TW);
+				japaneseKoreanChars.UnionWith(locDef.ja_JP);
+				japaneseKoreanChars.UnionWith(locDef.ko_KR);
+				chineseChars.UnionWith(locDef.zh_CN);
+				chineseChars.UnionWith(locDef.zh_TW);
 			}
-			var chars = hset.ToArray();
-			var charsStr = new string(chars);
-			Debug.Log(hset.Count + " chars");
-			Debug.Log(charsStr);
-			var path = Application.dataPath + "/" + "chars.txt";
+			var casedText = new string(casedChars.ToArray());
+			Debug.Log(casedChars.Count + " chars");
+			Debug.Log(casedText);
+			var casedPath = Application.dataPath + "/" + "chars.txt";
 
-			Debug.Log(path);
+			Debug.Log(casedPath);
 			// Writes under the Assets folder when run in the editor, overwriting any existing
 			// file.
-			System.IO.File.WriteAllText(path, charsStr);
+			System.IO.File.WriteAllText(casedPath, casedText);
 
-			var chars2 = hset2.ToArray();
-			var charsStr2 = new string(chars2);
-			Debug.Log(hset2.Count + " jp kr chars");
-			Debug.Log(charsStr2);
-			var path2 = Application.dataPath + "/" + "jp_kr_chars.txt";
+			var japaneseKoreanText = new string(japaneseKoreanChars.ToArray());
+			Debug.Log(japaneseKoreanChars.Count + " jp kr chars");
+			Debug.Log(japaneseKoreanText);
+			var japaneseKoreanPath = Application.dataPath + "/" + "jp_kr_chars.txt";
 
-			Debug.Log(path2);
-			System.IO.File.WriteAllText(path2, charsStr2);
+			Debug.Log(japaneseKoreanPath);
+			System.IO.File.WriteAllText(japaneseKoreanPath, japaneseKoreanText);
 
-			var chars3 = hset3.ToArray();
-			var charsStr3 = new string(chars3);
-			Debug.Log(hset3.Count + " cn chars");
-			Debug.Log(charsStr3);
-			var path3 = Application.dataPath + "/" + "cn_chars.txt";
+			var chineseText = new string(chineseChars.ToArray());
+			Debug.Log(chineseChars.Count + " cn chars");
+			Debug.Log(chineseText);
+			var chinesePath = Application.dataPath + "/" + "cn_chars.txt";
 
-			Debug.Log(path3);
-			System.IO.File.WriteAllText(path3, charsStr3);
+			Debug.Log(chinesePath);
+			System.IO.File.WriteAllText(chinesePath, chineseText);
 		}
 	}
 }
