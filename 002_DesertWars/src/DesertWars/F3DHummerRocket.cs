@@ -26,7 +26,7 @@ namespace DesertWars
         public float Damage = 150;
 
         CarScript _owner;
-        Coroutine cor;
+        Coroutine _runToTarget;
         public float LifeetimeCurrent;
 
         float lastSpeed;
@@ -44,7 +44,7 @@ namespace DesertWars
             Target = target;
 
             _smokeParticles.Play();
-            cor = StartCoroutine(RunToTarget());
+            _runToTarget = StartCoroutine(RunToTarget());
         }
 
         [ContextMenu("Stop")]
@@ -52,7 +52,7 @@ namespace DesertWars
         {
             transform.position = new Vector3(1.12f, 1.44f, -1.98f);
             transform.rotation = Quaternion.Euler(-90, 0, 0);
-            StopCoroutine(cor);
+            StopCoroutine(_runToTarget);
         }
 
         IEnumerator RunToTarget()
