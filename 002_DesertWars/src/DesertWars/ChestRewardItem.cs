@@ -70,8 +70,8 @@ namespace DesertWars
 			_goToGarageButton.onClick.AddListener(() =>
 			{
 				// The popup that owns the tile is hidden before the garage screen is shown.
-				var gameObject = GetComponentInParent<RewardsPopupScreen>().gameObject;
-				_gui.Hide(gameObject, false);
+				var popup = GetComponentInParent<RewardsPopupScreen>().gameObject;
+				_gui.Hide(popup, false);
 
 				// Car ids are checked first, so an id present in both dictionaries opens the car
 				// selector.
@@ -91,7 +91,7 @@ namespace DesertWars
 		/// <summary>
 		/// Resets every icon first, because tiles can be reused for rewards of another type.
 		/// </summary>
-		public void UpdateReward(ChestsRewardDef def, bool upgradeble)
+		public void UpdateReward(ChestsRewardDef def, bool upgradable)
 		{
 			_def = def;
 			_stringBuilder.Length = 0;
@@ -99,8 +99,8 @@ namespace DesertWars
 			_weaponTokenIcon.gameObject.SetActive(false);
 			_softIcon.gameObject.SetActive(false);
 			// This only enables or disables the button component; it does not change interactable.
-			_goToGarageButton.enabled = upgradeble;
-			_upgrade.SetActiveFast(upgradeble);
+			_goToGarageButton.enabled = upgradable;
+			_upgrade.SetActiveFast(upgradable);
 			switch (def.ItemType)
 			{
 				case "ingame":
@@ -115,7 +115,7 @@ namespace DesertWars
 				case "real":
 					break;
 				case "tokens":
-					_glow.enabled = upgradeble;
+					_glow.enabled = upgradable;
 					// A token reward that matches no car is looked up among the weapons.
 					BaseItem item = _defs.CarDefs.FirstOrDefault(c => c.Id == def.ItemId);
 					
