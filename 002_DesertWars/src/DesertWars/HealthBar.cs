@@ -27,7 +27,7 @@ namespace DesertWars
         private StringBuilder _stringBuilder = new StringBuilder(128, 128);
 
         private float _tweenSpeed = 0.3f;
-        private AlignToWorldObject _allign;
+        private AlignToWorldObject _align;
         private Sequence _sequence;
         private List<GameObject> activeNumbers = new List<UnityEngine.GameObject>();
         private static List<GameObject> numbersPool = new List<GameObject>();
@@ -46,7 +46,7 @@ namespace DesertWars
             // The prefab instance in the scene is only a template for position and alpha; it is
             // made invisible so it never shows on its own.
             _floatingCombatTextPrefab.GetComponent<CanvasGroup>().alpha = 0f;
-            _allign = GetComponent<AlignToWorldObject>();
+            _align = GetComponent<AlignToWorldObject>();
             _distanceLabel.SetText(ownerName);
 
             // The pool is static and shared by every bar, so entries destroyed with an earlier
@@ -74,13 +74,13 @@ namespace DesertWars
         {
             while (true)
             {
-                if (_allign != null && _allign.Target && CarScript.Player)
+                if (_align != null && _align.Target && CarScript.Player)
                 {
                     _stringBuilder.Length = 0;
                     // Truncates toward zero to whole metres; the next line then rounds down to a
                     // multiple of ten, e.g. 137.8 becomes 137 and then 130, so the label changes
                     // less often.
-                    int distance = (int)(_allign.Target.position - CarScript.Player.transform.position).magnitude;
+                    int distance = (int)(_align.Target.position - CarScript.Player.transform.position).magnitude;
                     distance = distance / 10 * 10;
                     _stringBuilder.ConcatFormat("{0}m", distance);
                     _distanceLabel.SetText(_stringBuilder);
@@ -157,10 +157,10 @@ namespace DesertWars
                 barsAmount = health / healthPerBar + 1; //jus in case
                 Rect parentRect = (_barsLayout.transform as RectTransform).rect;
                 // Share of a bar the remainder lacks: for a remainder of 20, 1 - 20/50 = 0.6.
-                float remainderOne = 1.0f - remainder * 1.0f / healthPerBar;
+                float missingShare = 1.0f - remainder * 1.0f / healthPerBar;
                 // Spacing is the missing share of one bar's width, e.g. width 300 with 3 bars
                 // gives 100 * 0.6 = 60.
-                _barsLayout.spacing = (parentRect.width / barsAmount) * remainderOne;
+                _barsLayout.spacing = (parentRect.width / barsAmount) * missingShare;
             }
 
             // Bars beyond barsAmount are hidden; when health needs more bars than the array holds,
@@ -264,9 +264,9 @@ namespace DesertWars
         {
             // Numbers left mid-flight when the bar is disabled are hidden here, since the
             // coroutines that would hide them stop with the object.
-            foreach (var num in activeNumbers)
+            foreach (var number in activeNumbers)
             {
-                num.SetActive(false);
+                number.SetActive(false);
             }
 
             activeNumbers.Clear();
