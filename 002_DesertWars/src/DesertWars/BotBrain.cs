@@ -88,9 +88,9 @@ namespace DesertWars
 
             // The path target is a separate scene object, not a child, so it can be moved freely.
             // OnDestroy deletes it.
-            GameObject car_path_target = new GameObject("car_path_target");
-            car_path_target.AddComponent<BotTarget>();
-            _targetDummy = car_path_target.transform;
+            GameObject pathTarget = new GameObject("car_path_target");
+            pathTarget.AddComponent<BotTarget>();
+            _targetDummy = pathTarget.transform;
             _vehiclePath.target = _targetDummy;
             Bots.Add(this);
 
@@ -262,7 +262,7 @@ namespace DesertWars
             RandomPoint = 3,
         }
 
-        private List<RatedTarget> ratedTagets = new List<RatedTarget>(10);
+        private List<RatedTarget> ratedTargets = new List<RatedTarget>(10);
 
         /// <summary>
         /// Rates enemy cars and active pickups, and the lowest rank wins. Cars are ranked by cost
@@ -281,7 +281,7 @@ namespace DesertWars
             bool otherTeamCollectedAllBarrels = OtherTeamCollectedAllBarrels();
             bool myTeamCollectedAllBarrels = MyTeamCollectedAllBarrels();         
 
-            ratedTagets.Clear();
+            ratedTargets.Clear();
             for (int j = 0; j < CarScript.PlayersList.Count; j++)
             {
                 CarScript enemyCar = CarScript.PlayersList[j];
@@ -318,7 +318,7 @@ namespace DesertWars
                 // score of 0 gives infinity, which puts that car last.
                 var rank = GetPriorityValue(enemyCar.transform.position) / score;
 
-                ratedTagets.Add(new RatedTarget()
+                ratedTargets.Add(new RatedTarget()
                 {
                     target = enemyCar.transform,
                     rank = rank
@@ -339,7 +339,7 @@ namespace DesertWars
                     // (2/4) = 2.5, so pickups rank higher as the enemy's score pulls ahead.
                     // Integer division applies if the scores are ints.
                     var rank = GetPriorityValue(pickUpItem.transform.position) / (3f - (enemyTeamScore - PickupItem.AllPickupItems.Count) / 4f);
-                    ratedTagets.Add(new RatedTarget()
+                    ratedTargets.Add(new RatedTarget()
                     {
                         target = pickUpItem.transform,
                         rank = rank
@@ -349,19 +349,19 @@ namespace DesertWars
 
             // When there is no candidate, nothing is chosen and CurrPriorityTransform keeps its
             // old value.
-            if (ratedTagets.Count == 0)
+            if (ratedTargets.Count == 0)
                 return null;
 
-            var minRankTarget = ratedTagets.OrderBy(t => t.rank).First();
+            var minRankTarget = ratedTargets.OrderBy(t => t.rank).First();
             var result = minRankTarget.target;
             CurrPriorityTransform = result;
             // A result is either a car or a pickup, so at most one of the two events below is
             // sent.
-            var carScriptz = result.GetComponent<CarScript>();
-            if (carScriptz != null)
+            var car = result.GetComponent<CarScript>();
+            if (car != null)
             {
                 CurrenTargetType = TargetType.Car;
-                _targetCar = carScriptz;
+                _targetCar = car;
                 _attackTargetTimestamp = Time.time;
                 _fsm.ProcessEvent(FSMBot.FsmEvent.attack);
             }
@@ -407,10 +407,9 @@ namespace DesertWars
             // The angle term adds between 12 and 24, which favours targets ahead of the car.
             // Distance is scaled up by the height difference and divided by current speed, with
             // speed clamped to at least 1 so a stopped car does not divide by zero.
-            float priorityValue = Mathf.Abs(Mathf.Sin(_vehicleBotInput.GetAngleToTarget(position) / 2f) + 1f) * 12f + 
-                                  Vector3.Distance(transform.position, position) * (1f + Mathf.Abs(transform.position.y - position.y)) /
-                                  Mathf.Clamp(_carScript._vehicleController.speed,1f,float.MaxValue);
-            return priorityValue;
+            return Mathf.Abs(Mathf.Sin(_vehicleBotInput.GetAngleToTarget(position) / 2f) + 1f) * 12f + 
+                   Vector3.Distance(transform.position, position) * (1f + Mathf.Abs(transform.position.y - position.y)) /
+                   Mathf.Clamp(_carScript._vehicleController.speed,1f,float.MaxValue);
         }
 
         private void Update()
