@@ -167,19 +167,19 @@ namespace DesertWars
         /// </summary>
         private void GoToPremiumShop()
         {
-            DraviBex.UI.GenericMessageBoxDef tx = new DraviBex.UI.GenericMessageBoxDef();
-            tx.Icon = "message_box_assert";
-            tx.Description = string.Format(_localizationData.Get("NotEnoughMoney"), _localizationData.Get("bank_real_genetiv"));
-            tx.ButtonAAction = () => { };
-            tx.ButtonALabel = _localizationData.Get("common_cancel");
-            tx.ButtonBAction = () =>
+            DraviBex.UI.GenericMessageBoxDef messageBox = new DraviBex.UI.GenericMessageBoxDef();
+            messageBox.Icon = "message_box_assert";
+            messageBox.Description = string.Format(_localizationData.Get("NotEnoughMoney"), _localizationData.Get("bank_real_genetiv"));
+            messageBox.ButtonAAction = () => { };
+            messageBox.ButtonALabel = _localizationData.Get("common_cancel");
+            messageBox.ButtonBAction = () =>
             {
 				CloseOnTapAnywhere();
 				_gui.Show<PremiumShopScreen>().ShowCrystalsScreen();
             };
-            tx.ButtonBLabel = _localizationData.Get("GoToBank");
+            messageBox.ButtonBLabel = _localizationData.Get("GoToBank");
 
-            DraviBex.UI.GenericMessageBoxScreen.Show (tx);
+            DraviBex.UI.GenericMessageBoxScreen.Show (messageBox);
 		}
 
 		/// <summary>
@@ -219,16 +219,16 @@ namespace DesertWars
 		{
             if (_chestSlotsModule.IsAnyOpeningChests())
             {
-                DraviBex.UI.GenericMessageBoxDef tx = new DraviBex.UI.GenericMessageBoxDef();
-                tx.Icon = "message_box_assert";
-                tx.Caption = string.Empty;
-                tx.Description = _localizationData.Get("chestOpeningConflict");
-                tx.ButtonALabel = _localizationData.Get("common_ok");
-                tx.ButtonAAction = () => { };
-                tx.ButtonBLabel = _localizationData.Get("common_cancel");
-                tx.ButtonBAction = () => { };
+                DraviBex.UI.GenericMessageBoxDef messageBox = new DraviBex.UI.GenericMessageBoxDef();
+                messageBox.Icon = "message_box_assert";
+                messageBox.Caption = string.Empty;
+                messageBox.Description = _localizationData.Get("chestOpeningConflict");
+                messageBox.ButtonALabel = _localizationData.Get("common_ok");
+                messageBox.ButtonAAction = () => { };
+                messageBox.ButtonBLabel = _localizationData.Get("common_cancel");
+                messageBox.ButtonBAction = () => { };
 
-                DraviBex.UI.GenericMessageBoxScreen.Show(tx);
+                DraviBex.UI.GenericMessageBoxScreen.Show(messageBox);
             }
             else
             {
