@@ -478,8 +478,8 @@ namespace DesertWars
             {
                 // Puts the pickup on a random point of a 0.5 radius circle around the spawn point;
                 // normalized puts it on the edge, not inside the circle.
-                Vector2 indisdeUnit = UnityEngine.Random.insideUnitCircle.normalized * .5f;
-                Vector3 spawnCubeOffset = new Vector3(indisdeUnit.x, 0, indisdeUnit.y);
+                Vector2 pointOnCircle = UnityEngine.Random.insideUnitCircle.normalized * .5f;
+                Vector3 spawnCubeOffset = new Vector3(pointOnCircle.x, 0, pointOnCircle.y);
                 GameObject cubeGameObject = PhotonNetwork.InstantiateSceneObject(_pickablePrefabName, _cubeSpawnPoint.position + spawnCubeOffset, Quaternion.identity, 0, null);
                 PickupItem pickupItem = cubeGameObject.GetComponent<PickupItem>();
                 pickupItem.Drop(_cubeSpawnPoint.position, false, true, true);
@@ -499,14 +499,14 @@ namespace DesertWars
 
         private void OnEnable()
         {
-            BackButtonHandler.OnExitToMenu += OnLeaveBatte;
-            BackButtonHandler.OnExitGame += OnLeaveBatte;
+            BackButtonHandler.OnExitToMenu += OnLeaveBattle;
+            BackButtonHandler.OnExitGame += OnLeaveBattle;
         }
         
         private void OnDisable()
         {
-            BackButtonHandler.OnExitToMenu -= OnLeaveBatte;
-            BackButtonHandler.OnExitGame -= OnLeaveBatte;
+            BackButtonHandler.OnExitToMenu -= OnLeaveBattle;
+            BackButtonHandler.OnExitGame -= OnLeaveBattle;
         }
         
         /// <summary>
@@ -515,14 +515,14 @@ namespace DesertWars
         private void OnApplicationPause(bool paused)
         {
             if (paused)
-                OnLeaveBatte();
+                OnLeaveBattle();
         }
 
         /// <summary>
         /// Reports the battle as abandoned, with the time played since MatchStartTime and the
         /// current score.
         /// </summary>
-        public void OnLeaveBatte()
+        public void OnLeaveBattle()
         {
             CarState activeCarClone = _carsModule.ActiveCarClone;
             int myId = PhotonNetwork.player.ID;
