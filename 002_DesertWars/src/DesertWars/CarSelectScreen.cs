@@ -215,18 +215,18 @@ namespace DesertWars
 
 		private void SetupGrid()
 		{
-			var screenRatio = (float) Screen.width / (float) Screen.height;
+			var screenRatio = (float) Screen.width / Screen.height;
 			// Ratios below 1.45 (a 4:3 screen is 1.33) get a two-row grid that is centred and not
 			// scrolled; wider screens get one scrolling row.
-			var wideFormat = screenRatio < 1.45f;
-			_grid.constraintCount = wideFormat ? 2: 1;
+			var twoRowGrid = screenRatio < 1.45f;
+			_grid.constraintCount = twoRowGrid ? 2: 1;
 			_grid.CalculateLayoutInputVertical();
 			RectTransform gridRT = _grid.GetComponent<RectTransform>();
 
 			ScrollRect scrollRect = _scrollRectTransform.GetComponent<ScrollRect>();
-			scrollRect.enabled = !wideFormat;
+			scrollRect.enabled = !twoRowGrid;
 
-			if ( wideFormat )
+			if ( twoRowGrid )
 			{
 				gridRT.anchorMin = new Vector2( 0.5f, 0.5f );
 				gridRT.anchorMax = new Vector2( 0.5f, 0.5f );
@@ -271,13 +271,12 @@ namespace DesertWars
 					// If target is not one of _items, IndexOf gives -1 and the offset is computed
 					// from that.
 					var index = _items.IndexOf( target.GetComponent<ItemView>() );
-					var rt = _scrollRectTransform.rect;
-					var viewportWidth = rt.width / 2f; // center
+					var viewportCenter = _scrollRectTransform.rect.width / 2f; // center
 
 					// Moves the selected cell's left edge to the viewport centre. With 200 wide
 					// cells, spacing 10, index 3 and an 800 wide viewport: 3*200 + 3*10 - 400 =
 					// 230, so the grid is placed at x = -230.
-					var xPos = _grid.cellSize.x * index + _grid.spacing.x * index - viewportWidth;
+					var xPos = _grid.cellSize.x * index + _grid.spacing.x * index - viewportCenter;
 
 					gridRT.anchoredPosition = new Vector2( -xPos, 0.0f );
 				}
@@ -369,8 +368,8 @@ namespace DesertWars
 
 			// ItemId must match a CarType member name exactly, or Enum.Parse throws and the
 			// selection stops partway.
-			CarType cType = (CarType)System.Enum.Parse(typeof(CarType), itemView.ItemId);
-			GarageCameraController.instance.SetCarSelectionPreset(cType);
+			CarType carType = (CarType)System.Enum.Parse(typeof(CarType), itemView.ItemId);
+			GarageCameraController.instance.SetCarSelectionPreset(carType);
 
 			target = itemView.GetComponent<RectTransform> ();
 
@@ -413,7 +412,7 @@ namespace DesertWars
 			_upgradeCostSoft.text = "<sprite name=money_soft> " + _nextUpgrade.IngamePrice.ToStringFast();
 			// Fill is the token progress toward the next price, capped at 1; for example 30 of 50
 			// tokens gives 0.6, and 70 of 50 gives 1 and shows the ready animation.
-			float amount = Mathf.Clamp01((float)tokens/(float)_nextUpgrade.TokenPrice);
+			float amount = Mathf.Clamp01((float)tokens/_nextUpgrade.TokenPrice);
 			_upgradeSliderFill.fillAmount = amount;
 			_upgradeReanyAnim.SetActive(amount >= 1f);
 
@@ -525,8 +524,8 @@ namespace DesertWars
 					// The running upgrade is on the selected car, so the upgrade dialog opens
 					// again, where it can be sped up.
 					if (_definitions.CarDefDict [_upgradesModule.CurrentUpgrade.Value.Def.ItemId].Id == _currUpgradeDef.ItemId) {
-						UpgradeScreen updScreen = _gui.Show<UpgradeScreen>(GuiScreenType.Dialog);
-						updScreen.ShowUpgrade (new UpgradeInfo (nextUpgrade), _definitions.CarUpgradeDefs);
+						UpgradeScreen upgradeScreen = _gui.Show<UpgradeScreen>(GuiScreenType.Dialog);
+						upgradeScreen.ShowUpgrade (new UpgradeInfo (nextUpgrade), _definitions.CarUpgradeDefs);
 					} else {
 						if (_moneyModule.Tokens (_selectedItemView.ItemId) >= nextUpgrade.TokenPrice) {
 							_dialogUtils.ShowUpgradeConflict(new UpgradeInfo(nextUpgrade));
@@ -535,8 +534,8 @@ namespace DesertWars
 						}
 					}
 				} else {
-					UpgradeScreen updScreen = _gui.Show<UpgradeScreen>(GuiScreenType.Dialog);
-					updScreen.ShowUpgrade (new UpgradeInfo (nextUpgrade), _definitions.CarUpgradeDefs);
+					UpgradeScreen upgradeScreen = _gui.Show<UpgradeScreen>(GuiScreenType.Dialog);
+					upgradeScreen.ShowUpgrade (new UpgradeInfo (nextUpgrade), _definitions.CarUpgradeDefs);
 				}
 
 			}		
