@@ -151,7 +151,7 @@ namespace DesertWars {
             while (hitpoints < maxHitpoints) {
                 timer += Time.deltaTime;
 
-                HealthRegenAmount += _regenPerSecond * Time.deltaTime/ maxHitpoints;;
+                HealthRegenAmount += _regenPerSecond * Time.deltaTime/ maxHitpoints;
 
                 if (timer >= 1f) {
                     
@@ -225,12 +225,12 @@ namespace DesertWars {
                     if (di.damagerViewId == damagerViewId) {
                         var playerLookingForDamager = CarScript.GetByViewId (damagerViewId);
                         if (playerLookingForDamager != null) {
-                            var namagerDir = playerLookingForDamager.transform.position - transform.position;
-                            namagerDir.y = 0;
-                            namagerDir = transform.InverseTransformDirection (namagerDir);
+                            var damagerDir = playerLookingForDamager.transform.position - transform.position;
+                            damagerDir.y = 0;
+                            damagerDir = transform.InverseTransformDirection (damagerDir);
 
-                            Vector2 namagerDirV2 = new Vector2 (namagerDir.x, namagerDir.z);
-                            di.dir = namagerDirV2.normalized;
+                            Vector2 flatDamagerDir = new Vector2 (damagerDir.x, damagerDir.z);
+                            di.dir = flatDamagerDir.normalized;
 
                             di.recentDamage = di.recentDamage + (damageAmount / maxHitpoints * 10);
                             di.recentDamage = Mathf.Clamp01 (di.recentDamage);
@@ -245,11 +245,11 @@ namespace DesertWars {
             }
         }
 
-        public const float DestoryEffectTime = 2.4f;
+        public const float DestroyEffectTime = 2.4f;
 
         private IEnumerator DebugDestroy () {
             ShowDeathEffect ();
-            yield return new WaitForSeconds (DestoryEffectTime);
+            yield return new WaitForSeconds (DestroyEffectTime);
 
             Destroy (gameObject);
 
@@ -324,7 +324,7 @@ namespace DesertWars {
         private IEnumerator DestroyWithEffect () {
             
             ShowDeathEffect ();
-            yield return new WaitForSeconds (DestoryEffectTime);
+            yield return new WaitForSeconds (DestroyEffectTime);
 
             StopCoroutine(StopRotation());
             _rigidbody.velocity = Vector3.zero;
@@ -378,19 +378,19 @@ namespace DesertWars {
                 if (hitpoints < maxHitpoints) {
                     float newHitpoints = Mathf.Clamp (hitpoints + healValue, healValue, _upgradeDef.HitPoints);
 
-                    var a = newHitpoints - hitpoints;
+                    var healed = newHitpoints - hitpoints;
                     hitpoints = newHitpoints;
 
-                    OnHeal.Invoke (healerViewId, a);
+                    OnHeal.Invoke (healerViewId, healed);
                 }
             }
         }
 
         [PunRPC]
         public void RemoteAddBarrier (int targetId, float amount) {
-            float maxHealth = Mathf.RoundToInt(maxHitpoints * _abilitiesSettings.PctHealthMaxBarrier);
+            float maxBarrier = Mathf.RoundToInt(maxHitpoints * _abilitiesSettings.PctHealthMaxBarrier);
             barierPoints += amount;
-            barierPoints = Mathf.Clamp(barierPoints, 0, maxHealth);
+            barierPoints = Mathf.Clamp(barierPoints, 0, maxBarrier);
             OnHeal.Invoke (targetId, amount);
         }
 
@@ -400,10 +400,10 @@ namespace DesertWars {
                 if (hitpoints < maxHitpoints) {
                     float newHitpoints = Mathf.Clamp (hitpoints + healValue, healValue, _upgradeDef.HitPoints);
 
-                    var a = newHitpoints - hitpoints;
+                    var healed = newHitpoints - hitpoints;
                     hitpoints = newHitpoints;
 
-                    OnHeal.Invoke (healerViewId, a);
+                    OnHeal.Invoke (healerViewId, healed);
                 }
             } else {
                 _photonView.RPC (
@@ -489,7 +489,7 @@ namespace DesertWars {
             public Effect effect;
         }
 
-        private float _damageAgrigatorTimer;
+        private float _damageAggregatorTimer;
         private int _lastDamagerViewId;
 
         public Action OnDebugDeath = () => { };
@@ -509,17 +509,17 @@ namespace DesertWars {
                 }
             }
 
-            if (_accumulatedDamage > _minDamageToSend && _damageAgrigatorTimer >= 0) {
+            if (_accumulatedDamage > _minDamageToSend && _damageAggregatorTimer >= 0) {
                 
                 _photonView.RPC (
                     "RemoteApplyDamage", PhotonTargets.All, _lastDamagerViewId, _photonView.viewID, _accumulatedDamage
                 );
                 _accumulatedDamage = 0;
-                _damageAgrigatorTimer = 0;
+                _damageAggregatorTimer = 0;
             }
 
             if (_accumulatedDamage > 0) {
-                _damageAgrigatorTimer += Time.deltaTime;
+                _damageAggregatorTimer += Time.deltaTime;
             }
 
             if (_owner.IsMainPlayer) {
@@ -556,12 +556,12 @@ namespace DesertWars {
                     }
                     var playerLookingForDamager = CarScript.GetByViewId (di.damagerViewId);
                     if (playerLookingForDamager != null) {
-                        var namagerDir = playerLookingForDamager.transform.position - transform.position;
-                        namagerDir.y = 0;
-                        namagerDir = transform.InverseTransformDirection (namagerDir);
+                        var damagerDir = playerLookingForDamager.transform.position - transform.position;
+                        damagerDir.y = 0;
+                        damagerDir = transform.InverseTransformDirection (damagerDir);
                     
-                        Vector2 namagerDirV2 = new Vector2 (namagerDir.x, namagerDir.z);
-                        di.dir = namagerDirV2.normalized;
+                        Vector2 flatDamagerDir = new Vector2 (damagerDir.x, damagerDir.z);
+                        di.dir = flatDamagerDir.normalized;
                     }
                     
                     damagerInfos[i] = di;
