@@ -191,8 +191,8 @@ public class HUD : MonoBehaviour
 	    _statusLineTween = DOTween.Sequence();
 	    _countdownTextTween = DOTween.Sequence();
 
-	    _scoreboardStateHolder.OnUpdateState += ScoreboardStateHolderOnOnUpdateState;
-	    shaderValue = Shader.PropertyToID("_Flow");
+	    _scoreboardStateHolder.OnUpdateState += OnScoreboardUpdated;
+	    _flowPropertyId = Shader.PropertyToID("_Flow");
 
 		_graphicRaycaster = _gui.Canvas.GetComponent<GraphicRaycaster>();
 		_graphicRaycasterPopups = _gui.PopUpCanvas.GetComponent<GraphicRaycaster>();
@@ -200,7 +200,7 @@ public class HUD : MonoBehaviour
 		// In Skirmish the panels are not filled on start. They wait for the first scoreboard
 		// update instead.
 		if (GameModePicker.GameMode != GameMode.Skirmish)
-			ScoreboardStateHolderOnOnUpdateState();
+			OnScoreboardUpdated();
     }
 
 	private void OnEnable()
@@ -237,7 +237,7 @@ public class HUD : MonoBehaviour
 		}
 
 		if (_scoreboardStateHolder != null)
-			_scoreboardStateHolder.OnUpdateState -= ScoreboardStateHolderOnOnUpdateState;
+			_scoreboardStateHolder.OnUpdateState -= OnScoreboardUpdated;
 
 		if (_radialHealthBar != null)
 		{
@@ -250,7 +250,7 @@ public class HUD : MonoBehaviour
 	/// ignored. A player who changed team is moved to the other list, and players gone from the
 	/// scoreboard are dropped.
 	/// </summary>
-	private void ScoreboardStateHolderOnOnUpdateState()
+	private void OnScoreboardUpdated()
 	{
 		SetPlayerBarrels(_scoreboardStateHolder.GetScore(PhotonNetwork.player.ID));
 		foreach (var player in _scoreboardStateHolder.State.Players)
@@ -515,18 +515,18 @@ public class HUD : MonoBehaviour
 		// Shows one segment per healthPerBar points and widens the spacing to shorten a partial
 		// last segment. For example, 100 gives 2 bars with no spacing. 120 gives 3 bars, with a
 		// remainder of 20, a ratio of 0.6 and spacing of width/3*0.6.
-		int tmp = (health % healthPerBar);
+		int remainder = (health % healthPerBar);
 		int numberOfBars = 0;
-		if (tmp == 0)
+		if (remainder == 0)
 		{
 			numberOfBars = (health / healthPerBar);
 			_barsLayout.spacing = 0f;
 		} else {
-			numberOfBars = ((health - tmp) / healthPerBar + 1);
+			numberOfBars = ((health - remainder) / healthPerBar + 1);
 
 			var rect = ((RectTransform)_barsLayout.transform).rect;
-			float tmp2 = 1.0f - (tmp) * 1.0f / healthPerBar;
-			_barsLayout.spacing = (rect.width / numberOfBars) * tmp2;
+			float missingShare = 1.0f - (remainder) * 1.0f / healthPerBar;
+			_barsLayout.spacing = (rect.width / numberOfBars) * missingShare;
 		}
 
 	    // Segments beyond the length of _bars are never shown, whatever the health.
@@ -653,7 +653,7 @@ public class HUD : MonoBehaviour
         effectIcons.Clear();
     }
 
-    int shaderValue;
+    int _flowPropertyId;
 
 	private MatchStatisticScreen _statsScreen;
 	private MatchStatisticScreen _matchStatisticScreen;
@@ -689,9 +689,9 @@ public class HUD : MonoBehaviour
 		UpdateScoreBackground(_playerScoreBackground, _playerScore);
 
 		// Both raycasters receive clicks only while a dialog is open.
-		var any = _gui.AnyVisibleDialog;
-		_graphicRaycaster.enabled = any;
-		_graphicRaycasterPopups.enabled = any;
+		var dialogVisible = _gui.AnyVisibleDialog;
+		_graphicRaycaster.enabled = dialogVisible;
+		_graphicRaycasterPopups.enabled = dialogVisible;
 	}
 	
 	public void ShowHint(string text)
