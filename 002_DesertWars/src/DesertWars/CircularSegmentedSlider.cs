@@ -36,7 +36,7 @@ namespace DesertWars
 
             int degree = 0;
             // With 12 segments and a progress of 0.5, this gives ceil(180/30) = 6 lit segments.
-            int part = Mathf.CeilToInt((360 * progress)/(360/_totalSegments));
+            int litSegments = Mathf.CeilToInt((360 * progress)/degreesByPart);
             _segmentImage.gameObject.SetActive(true);
             for (int i = 0; i < _segments.Length; i++)
             {
@@ -50,7 +50,7 @@ namespace DesertWars
                 degree += degreesByPart;
             }
 
-            for(int i = 0; i < _segments.Length&& i < part; i++)
+            for(int i = 0; i < _segments.Length&& i < litSegments; i++)
             {
                 _segments[i].color = Color.white;
             }
