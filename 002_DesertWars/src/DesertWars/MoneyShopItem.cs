@@ -34,13 +34,13 @@ namespace DesertWars
                 return;
             }
             
-            // The store price string is split on spaces into amount and currency; array[1] throws
-            // IndexOutOfRangeException if the string has no space.
-            string[] array = _purchaser.GetPriceString(_def.Id).Split(new char[]
+            // The store price string is split on spaces into amount and currency; priceParts[1]
+            // throws IndexOutOfRangeException if the string has no space.
+            string[] priceParts = _purchaser.GetPriceString(_def.Id).Split(new char[]
             {
                 ' '
             });
-            Price.text = string.Format("<color=#74E3E8FF>{0}</color> {1}", array[0], array[1]);
+            Price.text = string.Format("<color=#74E3E8FF>{0}</color> {1}", priceParts[0], priceParts[1]);
         }
 
         protected override void UpdateView()
