@@ -262,7 +262,7 @@ public class RewardsPopupScreen : MonoBehaviour
             colorOut *= 0.75f;
             colorOut.a = 1;
             StringCache.builder.Length = 0;
-            StringCache.builder.ConcatFormat("<color=#{0}>{1}", ColorUnitls.ColorToHex(colorOut), _localizationData.Get("resource"));
+            StringCache.builder.ConcatFormat("<color=#{0}>{1}", ColorUtils.ColorToHex(colorOut), _localizationData.Get("resource"));
             rewardType.SetText(StringCache.builder);
             StringCache.builder.Length = 0;
             StringCache.builder.ConcatFormat("{0}", _localizationData.Get("bank_inapp"));
@@ -324,7 +324,7 @@ public class RewardsPopupScreen : MonoBehaviour
                 currentAmount = _moneyModule.Tokens(reward.ItemId);
                 beforeAmount = currentAmount - reward.Amount;
                 StringCache.builder.Length = 0;
-                StringCache.builder.ConcatFormat("<color=#{0}>{1}", ColorUnitls.ColorToHex(typeColor), _localizationData.Get(rarityDef.Car));
+                StringCache.builder.ConcatFormat("<color=#{0}>{1}", ColorUtils.ColorToHex(typeColor), _localizationData.Get(rarityDef.Car));
                 rewardType.SetText(StringCache.builder);
                 var nextCarUpgrade = _carsModule.GetNextOrLastUpgrade(reward.ItemId);
                 tokensNeeded = nextCarUpgrade.TokenPrice;
@@ -341,7 +341,7 @@ public class RewardsPopupScreen : MonoBehaviour
                 currentAmount = _moneyModule.Tokens(reward.ItemId);
                 beforeAmount = currentAmount - reward.Amount;
                 StringCache.builder.Length = 0;
-                StringCache.builder.ConcatFormat("<color=#{0}>{1}", ColorUnitls.ColorToHex(typeColor), _localizationData.Get(rarityDef.Weapon));
+                StringCache.builder.ConcatFormat("<color=#{0}>{1}", ColorUtils.ColorToHex(typeColor), _localizationData.Get(rarityDef.Weapon));
                 rewardType.SetText(StringCache.builder);
                 var nextWeaponUpgrade = _weaponsModule.GetNextOrLastUpgrade(reward.ItemId);
                 tokensNeeded = nextWeaponUpgrade.TokenPrice;

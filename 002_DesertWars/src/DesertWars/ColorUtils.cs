@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace DesertWars
 {
-    public static class ColorUnitls
+    public static class ColorUtils
     {
         /// <summary>RRGGBBAA without '#', as rich text colour tags take it.</summary>
         public static string ColorToHex(Color color)
