@@ -262,6 +262,6 @@ public class ConnectAndJoinToGrabPoints : Photon.PunBehaviour
                                      }
                  };
         GenericMessageBoxScreen.Show(md);
-        GameStatistics.OnDisconneect(cause.ToString());
+        GameStatistics.OnDisconnect(cause.ToString());
     }
 }

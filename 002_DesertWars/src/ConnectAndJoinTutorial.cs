@@ -147,6 +147,6 @@ public class ConnectAndJoinTutorial : Photon.PunBehaviour
                                      }
                  };
         GenericMessageBoxScreen.Show(md);
-        GameStatistics.OnDisconneect(cause.ToString());
+        GameStatistics.OnDisconnect(cause.ToString());
     }
 }

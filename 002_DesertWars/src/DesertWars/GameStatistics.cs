@@ -11,7 +11,7 @@ namespace DesertWars
             Log("UnableToConnect", "cause", cause);
         }
 
-        public static void OnDisconneect(string cause)
+        public static void OnDisconnect(string cause)
         {
             Log("Disconnect", "cause", cause);
         }
