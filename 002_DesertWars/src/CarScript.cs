@@ -783,7 +783,7 @@ public class CarScript : Photon.PunBehaviour
     {
         ContainerHolder.Container.BuildUp(this);
 
-        _scoreboardStateHolder.OnUpdateState += ScoreboardStateHolderOnOnUpdateState;
+        _scoreboardStateHolder.OnUpdateState += OnScoreboardUpdated;
         
         // The lobby copy is disabled before PlayersList.Add, so it never appears in the global
         // player list.
@@ -1134,7 +1134,7 @@ public class CarScript : Photon.PunBehaviour
         _vehicleController.maxSpeedForward = currSpeed;
     }
 
-    private void ScoreboardStateHolderOnOnUpdateState()
+    private void OnScoreboardUpdated()
     {
         var scoreboardPlayer = _scoreboardStateHolder.State.Players.FirstOrDefault(x => x.UnitId == UnitIdUtils.GetUnitId(PhotonView.viewID));
         if (scoreboardPlayer != null)
@@ -1220,7 +1220,7 @@ public class CarScript : Photon.PunBehaviour
         }
         if (_scoreboardStateHolder != null)
         {
-            _scoreboardStateHolder.OnUpdateState -= ScoreboardStateHolderOnOnUpdateState;
+            _scoreboardStateHolder.OnUpdateState -= OnScoreboardUpdated;
         }
     }
 
