@@ -475,7 +475,7 @@ namespace DesertWars
 
 			var fx = car.GetComponentInChildren<Forge3D.F3DFXController>();
 
-			var mainWeaponId = _carsModule.GetMainWeaponIdbyCarId(carId);
+			var mainWeaponId = _carsModule.GetMainWeaponIdByCarId(carId);
 
 			var weaponDef = _definitions.WeaponDefDict[mainWeaponId];
 

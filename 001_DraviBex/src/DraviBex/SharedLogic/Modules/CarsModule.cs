@@ -134,7 +134,7 @@ namespace DraviBex.SharedLogic.Modules
 		/// <summary>
 		/// A locked car shows its default main weapon.
 		/// </summary>
-		public String GetMainWeaponIdbyCarId(String carId)
+		public String GetMainWeaponIdByCarId(String carId)
 		{
 			var carState = GetCarState(carId);
 			if (carState != null && carState.MainWeaponId != null)
