@@ -40,7 +40,7 @@ namespace DesertWars
 			{
 				// Server payloads arrive as a dictionary whose key 0 holds the serialized bytes.
 				var contentDict = (Dictionary<byte, object>) content;
-				var rawMessage = (byte[]) contentDict[(byte) (0)];
+				var rawMessage = (byte[]) contentDict[0];
 				var deserializedMessage = MessagePackSerializer.Deserialize<DesertWarsServerMessage>(rawMessage);
 				OnServerMessage(deserializedMessage);
 			}

@@ -24,9 +24,9 @@ namespace DesertWars
       {
         // Normalized before y is dropped, so a body well above or below is pushed less, e.g. at
         // 45° about 0.71 of the force.
-        Vector3 v3 = (otherRigidbody.position - transform.position).normalized;
-        v3 = new Vector3(v3.x, 0, v3.z);
-        otherRigidbody.AddForce((float)_force * v3 * Time.deltaTime, ForceMode.Force);
+        Vector3 direction = (otherRigidbody.position - transform.position).normalized;
+        direction = new Vector3(direction.x, 0, direction.z);
+        otherRigidbody.AddForce(_force * direction * Time.deltaTime, ForceMode.Force);
       }
     }
   }
