@@ -55,7 +55,7 @@ namespace DesertWars
         [SerializeField] private Button _settingsButton;
         
         private float _maxCoolness;
-        private Action<string> _calculaceCoolness;
+        private Action<string> _calculateCoolness;
         
         private void Awake()
         {
@@ -75,11 +75,11 @@ namespace DesertWars
             
             // The lambda is kept in a field so OnDestroy can unsubscribe the same delegate
             // instance; a fresh lambda there would not match and would leave the handler attached.
-            _calculaceCoolness = (car) => {
+            _calculateCoolness = (car) => {
                 CalculateCarCoolness();
             };
             
-            _carsModule.OnCarChanged.Subscribe(_calculaceCoolness);
+            _carsModule.OnCarChanged.Subscribe(_calculateCoolness);
             _gui.OnChangeScreen += ShowBackButton;
             _addMoneyButton.onClick.AddListener(OpenBankScreen);
 
@@ -88,7 +88,7 @@ namespace DesertWars
             _levelButton.onClick.AddListener((OpenProfile));
 
             _backButton.onClick.AddListener(BackButton);
-            _ratingButton.onClick.AddListener(OpenLeadeboard);
+            _ratingButton.onClick.AddListener(OpenLeaderboard);
             _settingsButton.onClick.AddListener(OpenSettings);
 
             _desertWarsLeaderboardModule.OnHonorPointsChanged.Subscribe(OnHonorPointsChanged);
@@ -114,7 +114,7 @@ namespace DesertWars
             OnHonorPointsChanged();
         }
 
-        private void LevelUp(System.DateTime obj)
+        private void LevelUp(System.DateTime levelUpTime)
         {
             var dataDef = new GenericMessageBoxDef
             {
@@ -163,7 +163,7 @@ namespace DesertWars
 
             if (_carsModule != null)
             {
-                _carsModule.OnCarChanged.Unsubscribe(_calculaceCoolness);
+                _carsModule.OnCarChanged.Unsubscribe(_calculateCoolness);
             }
             
             if (_gui != null)
@@ -347,7 +347,7 @@ namespace DesertWars
             _gui.Show<SettingsScreen>();
         }
 
-        void OpenLeadeboard()
+        void OpenLeaderboard()
         {
             // The leaderboard needs the server, so local-state mode shows a notice instead of
             // opening it.
