@@ -37,21 +37,21 @@ namespace DesertWars
         {
             ContainerHolder.Container.BuildUp(this);
 
-            for (int def = 0; def < _definitions.PremiumPackDefs.Count; def++)
+            for (int i = 0; i < _definitions.PremiumPackDefs.Count; i++)
             {
                 // Packs whose id contains "test" are never listed.
-                if (_definitions.PremiumPackDefs[def].Id.Contains("test"))
+                if (_definitions.PremiumPackDefs[i].Id.Contains("test"))
                 {
                     continue;
                 }
                 
-                var obj = Instantiate(_premiumScreenItemPrefab, _container, false);
-                obj.Def = _definitions.PremiumPackDefs[def];
+                var item = Instantiate(_premiumScreenItemPrefab, _container, false);
+                item.Def = _definitions.PremiumPackDefs[i];
                 // The best offer tag follows the definition index, not the shown position, so
                 // skipping a test pack at index 0 or 1 shifts which card gets it.
-                if (def == 1)
+                if (i == 1)
                 {
-                    obj.SetAsBestOffer();
+                    item.SetAsBestOffer();
                 }
             }
 

@@ -75,8 +75,8 @@ namespace DesertWars
             
             // Same amount and currency split as MoneyShopItem; it needs at least one space in the
             // price string.
-            string[] array = _purchaser.GetPriceString(_def.Id).Split(" ".ToCharArray());
-            Price.text = string.Format("<color=#74E3E8FF>{0}</color> {1}", array[0], array[1]);
+            string[] priceParts = _purchaser.GetPriceString(_def.Id).Split(" ".ToCharArray());
+            Price.text = string.Format("<color=#74E3E8FF>{0}</color> {1}", priceParts[0], priceParts[1]);
         }
 
         public override void OnClickBuy()

@@ -45,12 +45,12 @@ namespace DesertWars
         [SerializeField] private LootboxShopItem _lootboxItemPrefab;
         [SerializeField] private GameObject _blocker;
 
-        private bool _IsInitialized = false;
+        private bool _isInitialized = false;
 
         [ContextMenu("TestBlocker")]
         public void TestBlocker()
         {
-            _IsInitialized = true;
+            _isInitialized = true;
         }
 
         /// <summary>
@@ -111,13 +111,13 @@ namespace DesertWars
 
             for (var i = 0; i < premiumChests.Length; i++)
             {
-                var shopitem = Instantiate(_lootboxItemPrefab, _lootboxContainer, false);
-                shopitem.gameObject.SetActive(true);
+                var shopItem = Instantiate(_lootboxItemPrefab, _lootboxContainer, false);
+                shopItem.gameObject.SetActive(true);
                 // First throws if no chest def has this tag, which would stop the coroutine before
                 // the remaining chests and button sounds are set up.
-                shopitem.Def = _definitions.ChestDefs.First(d => d.Tag == premiumChests[i]);
+                shopItem.Def = _definitions.ChestDefs.First(d => d.Tag == premiumChests[i]);
                 // The chest's position in premiumChests is passed as its price index.
-                shopitem.UpdatePrice(i);
+                shopItem.UpdatePrice(i);
             }
             
             var buttons = GetComponentsInChildren<Button>(true);
