@@ -63,35 +63,35 @@ namespace DesertWars
         {
             // Instantiate first, then parent with worldPositionStays false so the card takes the
             // container's layout.
-            var rip = Instantiate(_moneyPacketPrefab);
-            rip.gameObject.SetActive(true);
-            rip.transform.SetParent(_container, false);
-            rip.ShowBankItem(id);
+            var card = Instantiate(_moneyPacketPrefab);
+            card.gameObject.SetActive(true);
+            card.transform.SetParent(_container, false);
+            card.ShowBankItem(id);
         }
 
         public void AddPremiumPacket(string id)
         {
-            var rip = Instantiate(_premiumScreenItem);
-            rip.gameObject.SetActive(true);
-            rip.transform.SetParent(_container, false);
+            var card = Instantiate(_premiumScreenItem);
+            card.gameObject.SetActive(true);
+            card.transform.SetParent(_container, false);
             // Throws KeyNotFoundException when the id is not in PremiumPackDefDict.
-            rip.Def = _definitions.PremiumPackDefDict[id];
+            card.Def = _definitions.PremiumPackDefDict[id];
         }
 
         public void AddOffer(string id)
         {
             // Offers are matched by bank id, not by offer id; an unknown id gives null and the
             // next line throws.
-            var bankCardsDef = _definitions.OfferDefs.FirstOrDefault(x => x.BankId == id);
+            var offerDef = _definitions.OfferDefs.FirstOrDefault(x => x.BankId == id);
             // Looks up a direct child named after the offer card; when none exists, nothing is
             // added.
-            var trasnform = _container.Find(bankCardsDef.OfferCardName);
-            if (trasnform != null)
+            var template = _container.Find(offerDef.OfferCardName);
+            if (template != null)
             {
-                var rip = Instantiate(trasnform.GetComponent<OfferScreenItem>());
-                rip.gameObject.SetActive(true);
-                rip.transform.SetParent(_container, false);
-                rip.Def = bankCardsDef;
+                var card = Instantiate(template.GetComponent<OfferScreenItem>());
+                card.gameObject.SetActive(true);
+                card.transform.SetParent(_container, false);
+                card.Def = offerDef;
             }
         }
 
