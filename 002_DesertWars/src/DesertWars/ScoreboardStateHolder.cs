@@ -76,14 +76,13 @@ namespace DesertWars
         /// </summary>
         private ScoreboardPlayerState GetByUnitId(int unitId)
         {
-            ScoreboardPlayerState player = null;
             foreach (var p in _scoreboardState.Players)
             {
                 if (p.UnitId == unitId)
                     return p;
             }
 
-            return player;
+            return null;
         }
 
         public int GetFrags(int unitId)
