@@ -94,11 +94,11 @@ namespace DesertWars
 			_playerIdentity.OnPlayerNameChanged.Subscribe(OnPlayerNameChanged);
 
 			_language.options.Clear();
-			foreach (var languge in _localization.Languages)
+			foreach (var locale in _localization.Languages)
 			{
 				_language.options.Add(new Dropdown.OptionData
 				{
-					text = _localization.Get(languge)
+					text = _localization.Get(locale)
 				});
 			}
 			// The caption is set by hand because clearing and refilling options does not refresh
@@ -250,7 +250,7 @@ namespace DesertWars
 
 		public void OnClickChangeName()
 		{
-			var changeNameScreen = _gui.Show<ChangeNameScreen>(GuiScreenType.Settings);
+			_gui.Show<ChangeNameScreen>(GuiScreenType.Settings);
 		}
 
 		public void ToggleNotifications()
@@ -263,15 +263,15 @@ namespace DesertWars
 			_androidNotifications.SendNotification("Title", "Description", 7000);
 		}
 
-		public void SetButtons(bool en)
+		public void SetButtons(bool isOn)
 		{
-			if (en) { PlayerPrefs.SetInt(InputKey, 0); PlayerPrefs.Save(); }
+			if (isOn) { PlayerPrefs.SetInt(InputKey, 0); PlayerPrefs.Save(); }
 
 		}
 
-		public void SetJoystick(bool en)
+		public void SetJoystick(bool isOn)
 		{
-			if (en) { PlayerPrefs.SetInt(InputKey, 1); PlayerPrefs.Save(); }
+			if (isOn) { PlayerPrefs.SetInt(InputKey, 1); PlayerPrefs.Save(); }
 		}
 
 		public void ToUClick()
