@@ -60,29 +60,29 @@ namespace DesertWars
         private void Update()
         {
             if (!_owner.PhotonView.isMine) return;
-            bool stucked = IsStucked();
+            bool stuck = IsStuck();
 	        
-            if (!stucked)
+            if (!stuck)
             {
-                stuckedTime = 0f;
+                stuckTime = 0f;
                 return;
             }
 	        
-            stuckedTime += Time.deltaTime;
+            stuckTime += Time.deltaTime;
 	        
-            if (stuckedTime > _stuckedOnBottomMaxTime)
+            if (stuckTime > _stuckOnBottomMaxTime)
             {
-                stuckedTime = 0f;
+                stuckTime = 0f;
                 _owner.ResetThisVehicle();
             }
         }
 
-        private const float _stuckedOnBottomMaxTime = 1.6f;
-        private float stuckedTime = 0f;
+        private const float _stuckOnBottomMaxTime = 1.6f;
+        private float stuckTime = 0f;
 
 
         
-        public bool IsStucked()
+        public bool IsStuck()
         {
             // The car counts as stuck only when the driver is pressing throttle and it is barely
             // moving. Standing still with no input never counts.
@@ -111,9 +111,7 @@ namespace DesertWars
             // More than 50 degrees of pitch or roll while touching a side counts as stuck.
             float xAngle = angles.x > 180f ? 360f - angles.x : angles.x;
             float zAngle = angles.z > 180f ? 360f - angles.z : angles.z;
-            bool stucked = zAngle > 50f || xAngle > 50f;
-            
-            return stucked;
+            return zAngle > 50f || xAngle > 50f;
         }
     }
 }
