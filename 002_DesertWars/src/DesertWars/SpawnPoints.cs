@@ -89,10 +89,10 @@ namespace DesertWars
             var allColliders = carGo.GetComponentsInChildren<Collider>();
             // First throws if no force field is set up for this team.
             var forceField = ForceFields.First(x => x.Team == team);
-            foreach (var playerColliders in allColliders)
+            foreach (var carCollider in allColliders)
             {
                 // Every collider on the car, including children, ignores its own team's field.
-                Physics.IgnoreCollision(playerColliders, forceField.ForceField);
+                Physics.IgnoreCollision(carCollider, forceField.ForceField);
             }
         }
     }

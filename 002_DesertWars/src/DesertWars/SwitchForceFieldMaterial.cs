@@ -13,14 +13,14 @@ namespace DesertWars
         [SerializeField] private Forcefield_Mobile _forcefieldMobile;
 
         private int opacity;
-        private int multiplyer;
+        private int multiplier;
 
-        private float bubleRadius = 16.5f;
+        private float bubbleRadius = 16.5f;
 
         IEnumerator Start()
         {
             opacity = Shader.PropertyToID("_Opacity");
-            multiplyer = Shader.PropertyToID("_VertexColorMultiplier");
+            multiplier = Shader.PropertyToID("_VertexColorMultiplier");
             // Each instance gets its own copies of both materials, so the per-frame opacity writes
             // below do not change the shared assets used by other objects.
             this._allyMaterial = Instantiate(this._allyMaterial);
@@ -42,12 +42,12 @@ namespace DesertWars
             // This is the distance in bubble radii, minus one. At the surface (16.5 units) it is
             // 0. At 33 units it is 1. Inside the bubble it is negative, and Mathf.Lerp clamps it
             // to the near-end values.
-            float dist = (Camera.main.transform.position - transform.position).magnitude / bubleRadius;
+            float dist = (Camera.main.transform.position - transform.position).magnitude / bubbleRadius;
             dist -= 1f;
             // Opacity goes from 0.125 at the surface to 0.4 at one radius beyond it. The vertex
             // color multiplier goes the other way, from 4 to 2.5.
             this._renderer.sharedMaterial.SetFloat(opacity, Mathf.Lerp(0.125f, 0.4f, dist));
-            this._renderer.sharedMaterial.SetFloat(multiplyer, Mathf.Lerp(4f, 2.5f, dist));
+            this._renderer.sharedMaterial.SetFloat(multiplier, Mathf.Lerp(4f, 2.5f, dist));
         }
     }
 }
