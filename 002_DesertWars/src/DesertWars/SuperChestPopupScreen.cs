@@ -36,8 +36,8 @@ namespace DesertWars
         {
             _closeOnTapAnywhere.onClick.AddListener(CloseOnTapAnywhere);
             _closeButton.onClick.AddListener(CloseOnTapAnywhere);
-            // Shows the current star count against a fixed 25.
-            _progressText.text = string.Format("<color=#74E3E8FF>{0}</color>/{1}", _kingChestModule.Stars, 25);
+            // Shows the current star count against the fixed MaxStars (25).
+            _progressText.text = string.Format("<color=#74E3E8FF>{0}</color>/{1}", _kingChestModule.Stars, KingChestModule.MaxStars);
         }
 
         private void OnDisable()
