@@ -26,23 +26,23 @@ namespace DesertWars
             float xRecentDamage = 0;
             float yRecentDamage = 0; 
 
-            var servedVsY = y.photonView.viewID;
-            var servedVsX = x.photonView.viewID;
+            var yViewId = y.photonView.viewID;
+            var xViewId = x.photonView.viewID;
 
-            var dicInfos = _owner.damageable.damagerInfos;
+            var damagerInfos = _owner.damageable.damagerInfos;
 
             // A car missing from the owner's damager list counts as zero recent damage. If a car
             // is listed twice, the last entry wins.
-            for(int i = 0; i < dicInfos.Count; i++)
+            for(int i = 0; i < damagerInfos.Count; i++)
             {
-                if (servedVsX == dicInfos[i].damagerViewId)
+                if (xViewId == damagerInfos[i].damagerViewId)
                 {
-                    xRecentDamage = dicInfos[i].recentDamage;
+                    xRecentDamage = damagerInfos[i].recentDamage;
                 }
 
-                if (servedVsY == dicInfos[i].damagerViewId)
+                if (yViewId == damagerInfos[i].damagerViewId)
                 {
-                    yRecentDamage = dicInfos[i].recentDamage;
+                    yRecentDamage = damagerInfos[i].recentDamage;
                 }
             }
         
