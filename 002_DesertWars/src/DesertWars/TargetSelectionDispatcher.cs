@@ -45,7 +45,7 @@ namespace DesertWars
                 _timeAccumulator -= _timeToStep;
                 if (_index >= 0 && _index < _selectors.Count)
                     _selectors[_index].UpdateTargets();
-                _index = (_index = _index + 1) % count;
+                _index = (_index + 1) % count;
                 if (_index == startIndex)
                     break;
             }

@@ -77,15 +77,15 @@ namespace DesertWars
                 _dispatcher.RemoveTargetSelector(this);
         }
 
-        bool IsTargetTooFarTooShoot(CarScript car)
+        bool IsTargetTooFarToShoot(CarScript car)
         {
             float sqrDist = (car.transform.position - transform.position).sqrMagnitude;
 
-            float maxDist = Owner.weaponController.MaxDistanceToShoot * Owner.weaponController.MaxDistanceToShoot;
+            float sqrMaxDist = Owner.weaponController.MaxDistanceToShoot * Owner.weaponController.MaxDistanceToShoot;
 
             // Squared distances are compared, so the 5 is slack on the squared range. At range
             // 100, the limit of 10005 allows about 100.02.
-            if (sqrDist > (maxDist + 5))
+            if (sqrDist > (sqrMaxDist + 5))
                 return true;
             else
                 return false;
@@ -102,11 +102,11 @@ namespace DesertWars
             if ((car.damageable.hitBox != null && car.IsInvisible) || Owner == null)
                 return false;
 
-            if (IsTargetTooFarTooShoot(car))
+            if (IsTargetTooFarToShoot(car))
                 return false;
 
             var ownerPos = Owner.weaponController.CurrentSocket.position;
-            var dist = (car.damageable.hitBox.transform.position + car.damageable.hitBox.center) - ownerPos;
+            var direction = (car.damageable.hitBox.transform.position + car.damageable.hitBox.center) - ownerPos;
             DistanceToCar[car] = -1;
          
             
@@ -115,7 +115,7 @@ namespace DesertWars
             var closestCarFound = false;
 
             // Ray length is 150 units whatever the weapon range, and triggers are ignored.
-            int hitsCount = Physics.RaycastNonAlloc(ownerPos, dist, raycastHits, 150, Physics.AllLayers, QueryTriggerInteraction.Ignore);
+            int hitsCount = Physics.RaycastNonAlloc(ownerPos, direction, raycastHits, 150, Physics.AllLayers, QueryTriggerInteraction.Ignore);
 
             for(int i = 0; i < hitsCount; i++)
             {
@@ -160,14 +160,14 @@ namespace DesertWars
 
                 viewAngles = Owner.weaponController.GetWeaponAngles();
 
-                Vector3 dirrNrmlsd = car.transform.position - Owner.transform.position;
+                Vector3 toCar = car.transform.position - Owner.transform.position;
                 // Anything behind the car is out of view, whatever the angles.
-                if(Vector3.Dot(dirrNrmlsd, Owner.transform.forward) < 0)
+                if(Vector3.Dot(toCar, Owner.transform.forward) < 0)
                 {
                     return false;
                 }
 
-                Vector3 localPos = Owner.transform.InverseTransformDirection(dirrNrmlsd);
+                Vector3 localPos = Owner.transform.InverseTransformDirection(toCar);
 
                 // Horizontal and vertical angles are measured separately in the car's local space,
                 // and each is checked against its own limit.
