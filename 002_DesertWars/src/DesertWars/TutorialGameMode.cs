@@ -161,7 +161,7 @@ namespace DesertWars
 
 			carGo.SetActive (true);
 
-			var carTargetSelector = (TargetSelector)null;
+			TargetSelector carTargetSelector = null;
 			while (carTargetSelector == null)
 			{
 				carTargetSelector = carGo.GetComponentInChildren<TargetSelector> ();
@@ -409,13 +409,13 @@ namespace DesertWars
 			}
 		}
 
-		void ActivateWaypoint (int wid)
+		void ActivateWaypoint (int waypointIndex)
 		{
 			for (int i = 0; i < waypoints.Length; i++)
 			{
 				waypoints [i].gameObject.SetActive (false);
 			}
-			waypoints [wid].gameObject.SetActive (true);
+			waypoints [waypointIndex].gameObject.SetActive (true);
 		}
 
 		private PickupItem SpawnCube (Vector3 position, bool useImpulse = true)
