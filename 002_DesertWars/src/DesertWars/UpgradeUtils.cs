@@ -46,7 +46,7 @@ namespace DesertWars
         /// Raises at most one unlock notification per call; the rest are marked as shown without
         /// being notified.
         /// </summary>
-        public static void CheckItemsForUnlock(DraviBex.SharedLogicBase.ISharedLogicModule module, DesertWarsNotificationsManager _notificationsManager)
+        public static void CheckItemsForUnlock(DraviBex.SharedLogicBase.ISharedLogicModule module, DesertWarsNotificationsManager notificationsManager)
         {
             // Checks the exact runtime type, so any module that is not a CarsModule is cast to
             // WeaponsModule, and the cast fails for other types.
@@ -68,7 +68,7 @@ namespace DesertWars
                 }
                 else
                 {
-                    _notificationsManager.AddNotification(NotificationType.ItemUnlock, itemIds[i]);
+                    notificationsManager.AddNotification(NotificationType.ItemUnlock, itemIds[i]);
                     isNotificationShown = true;
                 }
             }
