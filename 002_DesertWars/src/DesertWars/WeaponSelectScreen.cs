@@ -179,7 +179,7 @@ namespace DesertWars
         {
             // Width over height; for example 1024x768 gives 1.33, which counts as a tablet, while
             // 1920x1080 gives 1.78, which does not.
-            float ratio = (float)Screen.width / (float)Screen.height;
+            float ratio = (float)Screen.width / Screen.height;
             bool isTablet = ratio < 1.45f;
             if (isTablet)
             {
@@ -482,8 +482,8 @@ namespace DesertWars
             WeaponDef weaponDef = _weaponsModule.GetDefById(weaponId);
             // Sets the weapon def used by the FX controller on the garage car, so the preview
             // shows this weapon's effects.
-            F3DFXController f3 = SetupCarScreen.GarageCar.GetComponentInChildren<F3DFXController>();
-            f3.weaponDef = weaponDef;
+            F3DFXController fxController = SetupCarScreen.GarageCar.GetComponentInChildren<F3DFXController>();
+            fxController.weaponDef = weaponDef;
             FullRedraw();
         }
 
@@ -517,7 +517,7 @@ namespace DesertWars
 
             // Token progress is capped at 0..1. For example, 7 of 10 tokens gives 0.7. If
             // TokenPrice is 0, a positive count becomes infinity, which clamps to 1.
-            float progress = Mathf.Clamp01((float)tokenCount / (float)_nextUpgradeDef.TokenPrice);
+            float progress = Mathf.Clamp01((float)tokenCount / _nextUpgradeDef.TokenPrice);
             _upgradeSliderFill.fillAmount = progress;
             _upgradeReanyAnim.SetActive(progress >= 1);
 
