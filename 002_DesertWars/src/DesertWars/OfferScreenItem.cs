@@ -114,9 +114,9 @@ namespace DesertWars
             _price.text = _purchaser.GetPriceString(Def.BankId, 1);
             // The original price is the current price scaled up by the discount: a 25% discount
             // gives 0.75 and a multiplier of about 1.333. A discount of 100 divides by zero.
-            decimal discount = (100m - Def.Discount) / 100m;
-            decimal n = 1m / discount;
-            _oldPrice.text = _purchaser.GetPriceString(Def.BankId, n);
+            decimal priceFactor = (100m - Def.Discount) / 100m;
+            decimal oldPriceFactor = 1m / priceFactor;
+            _oldPrice.text = _purchaser.GetPriceString(Def.BankId, oldPriceFactor);
         }
 
         public void OnPointerClick(PointerEventData eventData)

@@ -102,11 +102,11 @@ namespace DesertWars
                     Debug.LogError("Can't find offer with id = " + offerDef.OfferCardName);
                     continue;                    
                 }
-                var button = Instantiate(prefab);
-                button.gameObject.SetActive(true);
-                RectTransform rectTransform = button.GetComponent<RectTransform>();
+                var card = Instantiate(prefab);
+                card.gameObject.SetActive(true);
+                RectTransform rectTransform = card.GetComponent<RectTransform>();
                 rectTransform.SetParent(_container, false);
-                button.SetOffer(activeOffer);
+                card.SetOffer(activeOffer);
             }
             // Prefabs sitting in the container are hidden so only the clones show.
             foreach (var offerItemPrefab in _offerItemPrefabs)
