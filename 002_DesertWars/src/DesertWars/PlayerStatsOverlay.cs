@@ -207,13 +207,13 @@ namespace DesertWars
         {
             CarState car = _carsModule.ActiveCarClone;
             // Throws KeyNotFoundException if the car's upgrade id has no definition.
-            var carUpgradedef = _defs.Defs.CarUpgradeDefDict[car.UpgradeId];
+            var carUpgradeDef = _defs.Defs.CarUpgradeDefDict[car.UpgradeId];
             // A car with no weapon upgrade id uses the weapon's first upgrade as its base level.
-            var weaponUpgradedef = string.IsNullOrEmpty(car.MainWeaponUpgradeId)
+            var weaponUpgradeDef = string.IsNullOrEmpty(car.MainWeaponUpgradeId)
                 ? _weaponsModule.GetFirstUpgrade(car.MainWeaponId)
                 : _defs.Defs.WeaponUpgradeDefDict[car.MainWeaponUpgradeId]; 
 
-            float currentRes = carUpgradedef.HitPoints + weaponUpgradedef.Damage;
+            float currentCoolness = carUpgradeDef.HitPoints + weaponUpgradeDef.Damage;
             
             //current max mechine HP
             float maxHP = 0;
@@ -245,7 +245,7 @@ namespace DesertWars
 
             if (_coolnessSlider != null)
             {
-                _coolnessSlider.OnValueChange(currentRes, 0, _maxCoolness);
+                _coolnessSlider.OnValueChange(currentCoolness, 0, _maxCoolness);
             }
         }
         
