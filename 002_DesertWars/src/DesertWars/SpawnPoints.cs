@@ -43,7 +43,7 @@ namespace DesertWars
             if (message.SpawnPlayer != null)
             {
                 var spawnPlayer = message.SpawnPlayer;
-                OnSpawnPointChose(spawnPlayer.PlayerId, (byte) spawnPlayer.Team, spawnPlayer.SpawnPointIndex);
+                OnSpawnPointChosen(spawnPlayer.PlayerId, (byte) spawnPlayer.Team, spawnPlayer.SpawnPointIndex);
             }
         }
 
@@ -56,7 +56,7 @@ namespace DesertWars
         /// Acts on messages for the local player and, on the master client, for bot seats; other
         /// players spawn their own cars.
         /// </summary>
-        public void OnSpawnPointChose(int playerId, byte teamByte, int spawnPointIndex)
+        public void OnSpawnPointChosen(int playerId, byte teamByte, int spawnPointIndex)
         {
             if (playerId == PhotonNetwork.player.ID)
             {
