@@ -43,7 +43,7 @@ namespace DesertWars
             if (message.SpawnPlayer != null)
             {
                 var spawnPlayer = message.SpawnPlayer;
-                OnSpawnPointChose(spawnPlayer.PlayerId, (byte) spawnPlayer.Team, spawnPlayer.SpawnPointIndex);
+                OnSpawnPointChosen(spawnPlayer.PlayerId, (byte) spawnPlayer.Team, spawnPlayer.SpawnPointIndex);
             }
         }
 
@@ -56,7 +56,7 @@ namespace DesertWars
         /// Acts on messages for the local player and, on the master client, for bot seats; other
         /// players spawn their own cars.
         /// </summary>
-        public void OnSpawnPointChose(int playerId, byte teamByte, int spawnPointIndex)
+        public void OnSpawnPointChosen(int playerId, byte teamByte, int spawnPointIndex)
         {
             if (playerId == PhotonNetwork.player.ID)
             {
@@ -89,10 +89,10 @@ namespace DesertWars
             var allColliders = carGo.GetComponentsInChildren<Collider>();
             // First throws if no force field is set up for this team.
             var forceField = ForceFields.First(x => x.Team == team);
-            foreach (var playerColliders in allColliders)
+            foreach (var carCollider in allColliders)
             {
                 // Every collider on the car, including children, ignores its own team's field.
-                Physics.IgnoreCollision(playerColliders, forceField.ForceField);
+                Physics.IgnoreCollision(carCollider, forceField.ForceField);
             }
         }
     }
