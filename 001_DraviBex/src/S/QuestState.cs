@@ -98,7 +98,7 @@ namespace S
      /// </summary>
      [Key(0)] public string Id;
      [Key(1)] public long Timestamp;
-     [Key(2)] public bool CompleteRegistred;
+     [Key(2)] public bool CompleteRegistered;
      [Key(3)] public bool RevenueUsed;
      [Key(4)] public int Completed;
 

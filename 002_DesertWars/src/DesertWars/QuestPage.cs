@@ -141,7 +141,7 @@ namespace DesertWars
 
                 // A quest completed and already claimed is hidden unless its def marks it always
                 // visible.
-                if (questDef.AlwaysVisible == false && (quests[i].CompleteRegistred && quests[i].RevenueUsed == true))
+                if (questDef.AlwaysVisible == false && (quests[i].CompleteRegistered && quests[i].RevenueUsed == true))
                 {
                     continue;
                 }

@@ -68,14 +68,14 @@ namespace DraviBex.SharedLogic.Modules
 
 		public QuestState[] QuestStates() => State.Quests.ToArray();
 
-		public bool AnyCompletedQuests => State.Quests.Any(q => q.CompleteRegistred && !q.RevenueUsed);
+		public bool AnyCompletedQuests => State.Quests.Any(q => q.CompleteRegistered && !q.RevenueUsed);
 
 		/// <summary>
 		/// Only regular quests can be rerolled, and only while a reroll is left for the day.
 		/// </summary>
 		public bool HasQuestsToReroll(DateTime time, string questClass) =>
 			questClass == QuestClass.Regular && RerollsLeft(time) > 0 &&
-			State.Quests.Any(q => !q.CompleteRegistred && _questDefsDictionary[q.Id].QuestClass == questClass);
+			State.Quests.Any(q => !q.CompleteRegistered && _questDefsDictionary[q.Id].QuestClass == questClass);
 
 		/// <summary>
 		/// Reports quests of the state that have no def, or whose revenue has no def.
@@ -107,7 +107,7 @@ namespace DraviBex.SharedLogic.Modules
 		}
 
 		QuestState GetActiveQuest(string questId) =>
-			State.Quests.FirstOrDefault(q => q.Id == questId && !q.CompleteRegistred);
+			State.Quests.FirstOrDefault(q => q.Id == questId && !q.CompleteRegistered);
 
 		void AddProgress(QuestState questState, int delta)
 		{
@@ -117,7 +117,7 @@ namespace DraviBex.SharedLogic.Modules
 			if (questState.Completed < questDef.Amount)
 				return;
 
-			questState.CompleteRegistred = true;
+			questState.CompleteRegistered = true;
 			OnQuestCompleted.Schedule(questDef);
 		}
 
@@ -139,7 +139,7 @@ namespace DraviBex.SharedLogic.Modules
 		[SharedCommand]
 		internal void IncrementQuestByTypeSL(string questType, int increment)
 		{
-			foreach (var quest in State.Quests.Where(q => !q.CompleteRegistred && _questDefsDictionary[q.Id].QuestType == questType).ToList())
+			foreach (var quest in State.Quests.Where(q => !q.CompleteRegistered && _questDefsDictionary[q.Id].QuestType == questType).ToList())
 				AddProgress(quest, increment);
 		}
 
@@ -165,7 +165,7 @@ namespace DraviBex.SharedLogic.Modules
 
 			var quest = State.Quests[index];
 			// Paid once, and only for a completed quest.
-			if (!quest.CompleteRegistred || quest.RevenueUsed)
+			if (!quest.CompleteRegistered || quest.RevenueUsed)
 				return;
 
 			GiveRevenue(quest, doubleRevenue, CommandTimestamp);
@@ -187,7 +187,7 @@ namespace DraviBex.SharedLogic.Modules
 		[SharedCommand]
 		internal void RerollQuest(string questId)
 		{
-			var index = State.Quests.FindIndex(q => q.Id == questId && !q.CompleteRegistred);
+			var index = State.Quests.FindIndex(q => q.Id == questId && !q.CompleteRegistered);
 			if (index < 0 || _questDefsDictionary[questId].QuestClass != QuestClass.Regular)
 				return;
 
