@@ -811,8 +811,8 @@ public class CarScript : Photon.PunBehaviour
             PlayerTeam = Team;
             _hud.HealthVisible = true;
 
-            var camcon = GameObject.FindGameObjectWithTag("CameraController");
-            camController = camcon.GetComponent<VehicleCameraController>();
+            var cameraControllerObject = GameObject.FindGameObjectWithTag("CameraController");
+            camController = cameraControllerObject.GetComponent<VehicleCameraController>();
             camController.target = this.transform;
 
             _targetFrameSpawner.ForceSpawn();

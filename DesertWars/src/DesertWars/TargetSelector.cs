@@ -31,10 +31,10 @@ namespace DesertWars
             get { return _owner; }
             // Rebuilds the comparer so sorting uses the new owner's position, damage list and
             // weapon.
-            set { _comp = new TargetComparer(value); _owner = value;}
+            set { _comparer = new TargetComparer(value); _owner = value;}
         }
 
-        TargetComparer _comp;
+        TargetComparer _comparer;
 
         public float lockValue;
 
@@ -269,7 +269,7 @@ namespace DesertWars
                 }
             }
 
-            targetableCars.Sort(_comp);
+            targetableCars.Sort(_comparer);
 
             if (targetableCars.Count > 0)
             {
