@@ -32,7 +32,7 @@ namespace DesertWars
         /// missing one throws before the remaining sensors are sized.
         /// </summary>
         [ContextMenu("RecaclulateTriggerSizes")]
-        public void RecaclulateTriggerSizes()
+        public void RecalculateTriggerSizes()
         {
             var baseBoxCollider = this.GetComponent<BoxCollider>();
 
