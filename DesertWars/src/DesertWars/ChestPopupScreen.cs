@@ -308,14 +308,14 @@ namespace DesertWars
 
             // Full duration used as the slider's denominator, scaled by
             // PremiumModule.ChestOpenTimeFactor while a subscription is active.
-            float timeForEndTime = chestDef.OpenTimeSeconds;
+            float fullOpenTime = chestDef.OpenTimeSeconds;
             if (_purchaser.IsAnySubscriptionActive())
             {
-                timeForEndTime *= PremiumModule.ChestOpenTimeFactor;
+                fullOpenTime *= PremiumModule.ChestOpenTimeFactor;
             }
 			// Fraction of time left, from 1 at the start down to 0. For 1800 s left of 3600 s the
 			// value is 0.5.
-			_sliderValue = (float)timeLeft.TotalSeconds / timeForEndTime;
+			_sliderValue = (float)timeLeft.TotalSeconds / fullOpenTime;
 			_timeLeftSlider.value = _sliderValue;
             if (_purchaser.IsAnySubscriptionActive())
             {
