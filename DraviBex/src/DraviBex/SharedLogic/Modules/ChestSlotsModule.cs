@@ -123,7 +123,7 @@ namespace DraviBex.SharedLogic.Modules
 			if (MoneyModule.Buy(OnFailedToReduceTimeByMoney, _moneyModule, 0, price))
 			{
 				var chestTag = State.ChestsSlotsInfo[slotIndex].ChestTag;
-				var chestDef = _chestModule.GetChestByTag(chestTag);
+				_chestModule.GetChestByTag(chestTag);
 
 
 				State.ChestsSlotsInfo[slotIndex].HasChest = false;
