@@ -43,15 +43,15 @@ public class CameraSpeedEffects : MonoBehaviour
 	        return;
 	    }
 
-	    var pd = CarScript.Player.damageable;
+	    var playerDamageable = CarScript.Player.damageable;
 		currentFactor = Mathf.Lerp(currentFactor, _factor, Time.deltaTime * 5);
 		
-	    if(pd.isAlive)
+	    if(playerDamageable.isAlive)
 		    camera.fieldOfView = minFov + (maxFov - minFov) * currentFactor;
 		
-	    vignette.VignettePower = maxVignettePower * currentFactor;;
+	    vignette.VignettePower = maxVignettePower * currentFactor;
 
-	    float healthWithRegen = pd.Health + pd.HealthRegenAmount;
+	    float healthWithRegen = playerDamageable.Health + playerDamageable.HealthRegenAmount;
 	    vignette.DamagePower = Mathf.Clamp01((0.4f - healthWithRegen) / 0.25f) * maxVignettePower;
 
         var localPos = camera.transform.localPosition;
@@ -61,12 +61,12 @@ public class CameraSpeedEffects : MonoBehaviour
 	    vignette.pows[0] = 0;
 	    vignette.pows[1] = 0;
 	    
-	    for (var i = 0; i < Mathf.Min(pd.damagerInfos.Count, 2); i++)
+	    for (var i = 0; i < Mathf.Min(playerDamageable.damagerInfos.Count, 2); i++)
 	    {
-	        var di = pd.damagerInfos[i];
-	        vignette.pows[i] = di.recentDamage;
-	        ref var d = ref vignette.dirs[i];
-	        d = di.dir;
+	        var damagerInfo = playerDamageable.damagerInfos[i];
+	        vignette.pows[i] = damagerInfo.recentDamage;
+	        ref var dir = ref vignette.dirs[i];
+	        dir = damagerInfo.dir;
 	    }
 	}
 }
