@@ -54,7 +54,7 @@ public class TokenPacksScreen : MonoBehaviour
 		for (int i = 0; i < 3; i++)
 		{
 			// Clones sit beside the template, which is then hidden.
-			packItems[i] = Instantiate(prefab, prefab.transform.parent) as TokenPackItem;
+			packItems[i] = Instantiate(prefab, prefab.transform.parent);
 			var btn = packItems[i].GetComponent<Button>();
 			// Copied so each click handler keeps its own index.
 			int id = i;
@@ -129,8 +129,8 @@ public class TokenPacksScreen : MonoBehaviour
 			_stringBuilder.Length = 0;
 			// The price string is split on spaces; the first two parts go into the two slots of
 			// priceFormat, so it must contain a space.
-			var str = _purchaser.GetPriceString(currentPacks[i].Id, 1).Split(' ');
-			pack.priceText.SetText(_stringBuilder.ConcatFormat(priceFormat, str[0], str[1]));
+			var priceParts = _purchaser.GetPriceString(currentPacks[i].Id, 1).Split(' ');
+			pack.priceText.SetText(_stringBuilder.ConcatFormat(priceFormat, priceParts[0], priceParts[1]));
 		}
 	}
 
