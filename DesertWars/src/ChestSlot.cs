@@ -141,10 +141,10 @@ public class ChestSlot : MonoBehaviour
         if (slotInfo.HasChest && _chestSlotsModule.RemainingToOpenTime(slotId, _sharedTime.Now, _purchaser.IsAnySubscriptionActive()).Ticks <= 0)  // Open the chest
         {
             // The tag is read before TryOpenChest, which may empty the slot.
-            var ChestTag = _chestSlotsModule.GetSlotInfo(slotId).ChestTag;
-            var list = SharedLogicCommand.ChestSlotsModule.TryOpenChest(slotId, _purchaser.IsAnySubscriptionActive());
-            var reward = _gui.Show<ChestPopupScreen>(GuiScreenType.PopUp);
-            reward.ShowRewards(ChestTag, list);
+            var chestTag = _chestSlotsModule.GetSlotInfo(slotId).ChestTag;
+            var rewards = SharedLogicCommand.ChestSlotsModule.TryOpenChest(slotId, _purchaser.IsAnySubscriptionActive());
+            var chestPopup = _gui.Show<ChestPopupScreen>(GuiScreenType.PopUp);
+            chestPopup.ShowRewards(chestTag, rewards);
         }
         else if (slotInfo.HasChest) //View chest content
         {
