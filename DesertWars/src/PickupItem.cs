@@ -159,15 +159,15 @@ public class PickupItem : Photon.MonoBehaviour, IPunObservable {
     public void OnTriggerEnter(Collider other) {
         var root = other.transform.root;
         // Objects without a Damageable, or with zero health, cannot pick up.
-        Damageable dmg = root.GetComponent<Damageable>();
-        if (dmg == null || Mathf.Approximately(dmg.Health, 0)) {
+        Damageable damageable = root.GetComponent<Damageable>();
+        if (damageable == null || Mathf.Approximately(damageable.Health, 0)) {
             return;
         }
 
-        CarScript script = other.transform.root.GetComponent<CarScript>();
+        CarScript car = other.transform.root.GetComponent<CarScript>();
 
         // For a new player (IsNoob), enemy cars with a score above 2 cannot pick up.
-        if (script != null && _expModule.IsNoob && script.Team != CarScript.PlayerTeam && script.CurrScore > 2) {
+        if (car != null && _expModule.IsNoob && car.Team != CarScript.PlayerTeam && car.CurrScore > 2) {
             return;
         }
 
