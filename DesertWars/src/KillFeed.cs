@@ -22,13 +22,13 @@ public class KillFeed : MonoBehaviour
 		kill.transform.SetAsFirstSibling();
 		kill.SetActive(true);
 		
-		var script = kill.AddComponent<KillFeedItem>();
+		var feedItem = kill.AddComponent<KillFeedItem>();
 		
-		script.SetImages(kill.GetComponentsInChildrenExceptParent<Image>());
+		feedItem.SetImages(kill.GetComponentsInChildrenExceptParent<Image>());
 		// The killer icon takes its own team's colour and the victim icon takes the other team's
 		// colour.
-		script.SetSprites(killerIcon,	victimIcon, isMyTeamKill == false ? _enemyTeamColor : _myTeamColor,  isMyTeamKill == false ? _myTeamColor : _enemyTeamColor);
-		StartCoroutine(script.DestroyThis());
+		feedItem.SetSprites(killerIcon,	victimIcon, isMyTeamKill == false ? _enemyTeamColor : _myTeamColor,  isMyTeamKill == false ? _myTeamColor : _enemyTeamColor);
+		StartCoroutine(feedItem.DestroyThis());
 	}
 
 	public void ClearFeed()
