@@ -20,7 +20,7 @@ public class AdsManager : MonoBehaviour
       zone = null;
     }
 
-    var options = new ShowOptions { resultCallback = AdCallbackhandler };
+    var options = new ShowOptions { resultCallback = AdCallbackHandler };
 
     // Replaces any earlier pending callback even when no ad is shown; it runs only for a Finished
     // result.
@@ -32,7 +32,7 @@ public class AdsManager : MonoBehaviour
     }
   }
 
-  void AdCallbackhandler(ShowResult result)
+  void AdCallbackHandler(ShowResult result)
   {
     switch (result)
     {
