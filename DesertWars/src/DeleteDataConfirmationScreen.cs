@@ -42,10 +42,10 @@ public class DeleteDataConfirmationScreen : MonoBehaviour
         });
     }
 
-    private char Validate(string str, int charIndex, char addedChar)
+    private char Validate(string text, int charIndex, char addedChar)
     {
         StringCache.builder.Length = 0;
-        StringCache.builder.Append(str);
+        StringCache.builder.Append(text);
         StringCache.builder.Append(addedChar);
         // Case-insensitive: "Confirm" and "CONFIRM" both enable the button.
         confirm.interactable = StringCache.builder.ToString().ToLower() == "confirm";
