@@ -25,10 +25,10 @@ public class PuppetWheelsController : MonoBehaviour
         {
             var wheel = _vehicleController.wheels[i];
             // At quality zero the wheel colliders are switched off as well as the pose updates.
-            wheel.wheelCollider.enabled = _qualitySettingsManager.CurrentQuality > 0;
+            wheel.wheelCollider.enabled = _qualitySettingsManager.CurrentQuality > DraviBex.QualitySwitcher.QualityLevel.VeryLow;
         }
 
-        enabled = _qualitySettingsManager.CurrentQuality > 0;
+        enabled = _qualitySettingsManager.CurrentQuality > DraviBex.QualitySwitcher.QualityLevel.VeryLow;
     }
 
     private void Update()
