@@ -890,10 +890,10 @@ public class CarScript : Photon.PunBehaviour
     {
         // The wait of 2.4 s plus the remainder of the timer equals the total respawn delay.
         // Example: 7 gives 2.4 + 4.6.
-        yield return new WaitForSeconds(2.4f);
+        yield return new WaitForSeconds(Damageable.DestroyEffectTime);
         isOnFire = false;
         isHealed = false;
-        var time = timer - 2.4f;
+        var time = timer - Damageable.DestroyEffectTime;
 
         // Removes through RemoveEffect so the HUD icons and the fire and heal flags are cleared
         // with each effect.
