@@ -1377,7 +1377,7 @@ public class CarScript : Photon.PunBehaviour
         {
             // The ammo display never shows more than 10 segments, whatever the weapon's magazine
             // size.
-            var ammo = Mathf.Clamp(weaponController.weaponUpgradeDef.Ammo, 0, 10);
+            var ammoSegments = Mathf.Clamp(weaponController.weaponUpgradeDef.Ammo, 0, 10);
 
             if (targetSelector.enabled)
             {
@@ -1396,7 +1396,7 @@ public class CarScript : Photon.PunBehaviour
                 Debug.Log("TargetArea.instance == null");
                 return;
             }
-            TargetArea.instance.SetMaxAmmo(ammo);
+            TargetArea.instance.SetMaxAmmo(ammoSegments);
             TargetArea.instance.ammoBlock.SetActive(weaponController.weaponUpgradeDef.Ammo > 0);
             
             
