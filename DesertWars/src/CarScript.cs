@@ -890,10 +890,10 @@ public class CarScript : Photon.PunBehaviour
     {
         // The wait of 2.4 s plus the remainder of the timer equals the total respawn delay.
         // Example: 7 gives 2.4 + 4.6.
-        yield return new WaitForSeconds(2.4f);
+        yield return new WaitForSeconds(Damageable.DestroyEffectTime);
         isOnFire = false;
         isHealed = false;
-        var time = timer - 2.4f;
+        var time = timer - Damageable.DestroyEffectTime;
 
         // Removes through RemoveEffect so the HUD icons and the fire and heal flags are cleared
         // with each effect.
@@ -1377,7 +1377,7 @@ public class CarScript : Photon.PunBehaviour
         {
             // The ammo display never shows more than 10 segments, whatever the weapon's magazine
             // size.
-            var ammo = Mathf.Clamp(weaponController.weaponUpgradeDef.Ammo, 0, 10);
+            var ammoSegments = Mathf.Clamp(weaponController.weaponUpgradeDef.Ammo, 0, 10);
 
             if (targetSelector.enabled)
             {
@@ -1396,7 +1396,7 @@ public class CarScript : Photon.PunBehaviour
                 Debug.Log("TargetArea.instance == null");
                 return;
             }
-            TargetArea.instance.SetMaxAmmo(ammo);
+            TargetArea.instance.SetMaxAmmo(ammoSegments);
             TargetArea.instance.ammoBlock.SetActive(weaponController.weaponUpgradeDef.Ammo > 0);
             
             
